@@ -1,0 +1,8 @@
+using BrataRen.Framework.Core;
+
+namespace BrataRen.Framework.Services.InstrumentsSDK
+{
+    public class GetPublicIPRESTRequest : GGRESTBaseRequest
+    {        
+    }
+}

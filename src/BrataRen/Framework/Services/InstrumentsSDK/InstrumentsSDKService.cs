@@ -1,0 +1,66 @@
+using BrataRen.Framework.Core;
+using BrataRen.Framework.Logger;
+using System;
+
+namespace BrataRen.Framework.Services.InstrumentsSDK
+{
+    public class InstrumentsSDKService : AbstractService, IInstrumentsSDKService
+    {
+        private IInstrumentsSDKServiceAPIAdapter adapter;
+        private readonly LogWriter logger;
+
+        public InstrumentsSDKService()
+            : base(null)
+        {
+            logger = GGLogger.GetLogWriter(typeof(InstrumentsSDKService));
+        }
+
+        public void Awake()
+        {
+            adapter = new GGInstrumentsSDKServiceAPIAdapter();            
+        }
+
+        public void Start()
+        {
+            
+        }
+
+        public void Destroy()
+        {
+        }        
+       
+
+        async void _getPublicIP(Action<string> i_successCallback, Action i_errorCallback) {
+            try
+            {
+                GetPublicIPRESTResponse response = await adapter.GetPublicIP();
+                i_successCallback(response.IPAddress);
+            }
+            catch (Exception ex)
+            {
+                logger.Critical(ex.Message);
+                if (ex.GetType() == typeof(GGException))
+                {
+                    throw;
+                }
+                else
+                {
+                    throw GGExceptionHelper.CreateException(10008, typeof(InstrumentsSDKService), new string[] { ex.Message });
+                }
+            }
+        }
+
+        public void GetPublicIP(Action<string> i_successCallback, Action i_errorCallback)
+        {
+            try
+            {
+                _getPublicIP(i_successCallback, i_errorCallback);
+            }
+            catch(Exception ex)
+            {
+                logger.Debug("An exception occured during _getPublicIP call [" + ex.Message + "]");
+                throw;
+            }            
+        }        
+    }
+}

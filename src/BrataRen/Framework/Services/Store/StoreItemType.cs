@@ -1,0 +1,16 @@
+/*
+ * Purchasable items: an ad-removal item and six themes that also appear in Theme.
+ */
+namespace BrataRen.Framework.Services.Store
+{
+    public enum StoreItemType
+    {
+        REMOVE_ADS,
+        THEME_AUTUMN,
+        THEME_BLACK,
+        THEME_GARRAGE,
+        THEME_ICE,
+        THEME_PURPLE,
+        THEME_SUMMER
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class MoveForIphoneX : MonoBehaviour
+{
+
+    public float deltaY = -40;
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace SRDebugger
+{
+    /// <summary>
+    /// Called when the pinned UI canvas is created.
+    /// </summary>
+    public delegate void PinnedUiCanvasCreated(RectTransform canvasTransform);
+}

@@ -1,0 +1,57 @@
+/*
+ * On start, enlarges the UI on dense screens: when the reported DPI exceeds the threshold, the
+ * sibling CanvasScaler switches to constant pixel size, its scale factor is multiplied by the
+ * retina scale, and pixel-perfect rendering can be turned off.
+ */
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace SRF.UI
+{
+	[RequireComponent(typeof(CanvasScaler))]
+	[AddComponentMenu("SRF/UI/Retina Scaler")]
+	public class SRRetinaScaler : SRMonoBehaviour
+	{
+		[SerializeField]
+		private bool _disablePixelPerfect;
+
+		[SerializeField]
+		private float _retinaScale = 2f;
+
+		[SerializeField]
+		private int _thresholdDpi = 250;
+
+		public int ThresholdDpi
+		{
+			get
+			{
+				return _thresholdDpi;
+			}
+		}
+
+		public float RetinaScale
+		{
+			get
+			{
+				return _retinaScale;
+			}
+		}
+
+		private void Start()
+		{
+			float num = Screen.dpi;
+			// Screen.dpi is 0 when unknown, so such devices keep their scaling; with the defaults
+			// a 326 DPI screen passes 250 and a scale factor of 1 becomes 2.
+			if (!(num <= 0f) && num > (float)ThresholdDpi)
+			{
+				CanvasScaler component = GetComponent<CanvasScaler>();
+				component.uiScaleMode = CanvasScaler.ScaleMode.ConstantPixelSize;
+				component.scaleFactor *= RetinaScale;
+				if (_disablePixelPerfect)
+				{
+					base.GetComponent<Canvas>().pixelPerfect = false;
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,92 @@
+using BrataRen.Framework.Services;
+using BrataRen.Framework.Services.Theme;
+
+public class SpecialDayThemeManager : UnityEngine.MonoBehaviour
+{
+	private bool isSpecialDayThemeActivated = false;
+
+	private const string DB_KEY__ACTIVE_SPECIAL_DAY_THEME = "activeSpecialTheme";
+
+	private const string DB_KEY__THEME_BEFORE_SPECIAL = "themeBeforeSpecialTheme";
+
+	public const string SPECIAL_DAY_THEME = "specialDayTheme";
+
+	private static SpecialDayThemeManager instance;
+
+	private Theme specialDayTheme = Theme.EMPTY;
+
+	public static SpecialDayThemeManager Instance
+	{
+		get
+		{
+			if (instance == null)
+			{
+				instance = new SpecialDayThemeManager();
+			}
+			return instance;
+		}
+	}
+
+	private void Awake()
+	{
+		instance = this;
+	}
+
+	private void Start()
+	{
+		GameServices.GetThemeService().AddListener(OnThemeChanged);
+		int @int = GameServices.GetNetConfig().GetInt("specialDayTheme", -1);
+		if (@int != -1)
+		{
+			isSpecialDayThemeActivated = true;
+			specialDayTheme = (Theme)@int;
+		}
+	}
+
+	private void OnThemeChanged()
+	{
+		if (IsSpecialThemeActive() && GameServices.GetThemeService().GetCurrentTheme() != specialDayTheme)
+		{
+			GameServices.GetDB().SetInt("themeBeforeSpecialTheme", (int)GameServices.GetThemeService().GetCurrentTheme(), save: true);
+		}
+	}
+
+	public bool IsSpecialThemeActive()
+	{
+		return isSpecialDayThemeActivated;
+	}
+
+	public Theme GetActiveTheme()
+	{
+		return specialDayTheme;
+	}
+
+	public void ActivateTheme(Theme theme)
+	{
+		if (!System.Enum.IsDefined(typeof(Theme), theme))
+		{
+			UnityEngine.Debug.Log("[SpecialDayThemeManager] Theme " + theme + " is not exist in current theme enum");
+			return;
+		}
+		int @int = GameServices.GetDB().GetInt("activeSpecialTheme", -1);
+		if (@int != (int)theme)
+		{
+			GameServices.GetDB().SetInt("themeBeforeSpecialTheme", (int)GameServices.GetThemeService().GetCurrentTheme(), save: true);
+			isSpecialDayThemeActivated = true;
+			specialDayTheme = theme;
+			GameServices.GetThemeService().SwitchTheme(specialDayTheme);
+			GameServices.GetDB().SetInt("activeSpecialTheme", (int)theme, save: true);
+		}
+	}
+
+	public void DeactivateTheme()
+	{
+		if (GameServices.GetThemeService().GetCurrentTheme() == specialDayTheme)
+		{
+			int @int = GameServices.GetDB().GetInt("themeBeforeSpecialTheme", 2);
+			GameServices.GetThemeService().SwitchTheme((Theme)@int);
+		}
+		isSpecialDayThemeActivated = false;
+		specialDayTheme = Theme.EMPTY;
+	}
+}

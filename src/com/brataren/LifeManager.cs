@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace com.brataren
+{
+	public class LifeManager : ManagerBase<LifeManager>
+	{
+	}
+}
