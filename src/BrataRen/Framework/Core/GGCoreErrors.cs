@@ -111,7 +111,7 @@ namespace BrataRen.Framework.Core
         /// <param name="i_source"></param>
         /// <param name="i_args"></param>
         /// <returns></returns>
-        public static GGException CreateException(int i_errorCode, Type i_source, string[] i_args = null) {
+        public static GGException CreateException(int i_errorCode, Type i_source, params string[] i_args) {
             return new GGException(i_errorCode, CreateErrorMessage(i_errorCode, i_source, i_args));
         }
 
@@ -122,7 +122,7 @@ namespace BrataRen.Framework.Core
         /// <param name="i_exception"></param>
         /// <param name="i_args"></param>
         /// <returns></returns>
-        public static GGException CreateException(int i_errorCode, Exception i_exception, string[] i_args = null) {
+        public static GGException CreateException(int i_errorCode, Exception i_exception, params string[] i_args) {
             return new GGException(i_errorCode, CreateErrorMessage(i_errorCode, i_exception.Message, i_args), i_exception);
         }
 
@@ -133,7 +133,7 @@ namespace BrataRen.Framework.Core
         /// <param name="i_message"></param>
         /// <param name="i_args"></param>
         /// <returns></returns>
-        public static GGException CreateException(int i_errorCode, string i_message, string[] i_args = null) {
+        public static GGException CreateException(int i_errorCode, string i_message, params string[] i_args) {
             return new GGException(i_errorCode, CreateErrorMessage(i_errorCode, i_message, i_args));
         }
 
@@ -144,7 +144,7 @@ namespace BrataRen.Framework.Core
         /// <param name="i_source"></param>
         /// <param name="i_args"></param>
         /// <returns></returns>
-        public static string CreateErrorMessage(int i_errorCode, Type i_source, string[] i_args = null) {
+        public static string CreateErrorMessage(int i_errorCode, Type i_source, params string[] i_args) {
             //GET MESSAGE FIRST
             var message = GGErrorRepository.GetErrorMessage(i_errorCode);
 
@@ -174,11 +174,11 @@ namespace BrataRen.Framework.Core
         /// <param name="i_message"></param>
         /// <param name="i_args"></param>
         /// <returns></returns>
-        public static string CreateErrorMessage(int i_errorCode, string i_message, string[] i_args = null) {
+        public static string CreateErrorMessage(int i_errorCode, string i_message, params string[] i_args) {
             //BUILD MESSAGE..
             var msgBuilder = new StringBuilder();
             msgBuilder.Append("[" + i_errorCode + "] ");
-            msgBuilder.Append(!string.IsNullOrEmpty(i_message) ? (i_args != null ? string.Format(i_message, i_args) : i_message) : " [message_not_defined] " + getArgsStr(i_args));
+            msgBuilder.Append(!string.IsNullOrEmpty(i_message) ? (i_args != null && i_args.Length > 0 ? string.Format(i_message, i_args) : i_message) : " [message_not_defined] " + getArgsStr(i_args));
 
             return msgBuilder.ToString();
         }

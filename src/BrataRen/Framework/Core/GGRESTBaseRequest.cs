@@ -1,4 +1,3 @@
-using BrataRen.Framework.Dependency;
 using Newtonsoft.Json;
 using UnityEngine;
 

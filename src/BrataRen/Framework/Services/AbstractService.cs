@@ -23,6 +23,10 @@ namespace BrataRen.Framework.Services
 		//Logger
 		protected LogWriter aba;
 
+		//Subclasses read the same writer as logger or Log
+		protected LogWriter logger { get { return aba; } }
+		protected LogWriter Log { get { return aba; } }
+
 		//Sub context def
 		protected ISubContextDef contextDef;
 		#endregion
