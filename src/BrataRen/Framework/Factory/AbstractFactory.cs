@@ -93,7 +93,7 @@ namespace BrataRen.Framework.Factory
         }
 
         public int Count() {
-            return factoryDataMap.Count();
+            return initialized ? factoryDataMap.Count() : 0;
         }
     }
 }

@@ -44,7 +44,7 @@ namespace BrataRen.Framework.Factory
 
         public static IFactory Remove(string i_factoryKey) {
             //GET
-            IFactory factoryToRemove = factoryMap[i_factoryKey];
+            IFactory factoryToRemove = Get(i_factoryKey);
 
             //REMOVE AND DO NOT DESTROY
             Remove(i_factoryKey, false);
@@ -54,7 +54,7 @@ namespace BrataRen.Framework.Factory
 
         public static bool Remove(string i_factoryKey, bool i_destroyFactory) {
             bool result = false;
-            if (factoryMap != null && i_factoryKey != null) {
+            if (factoryMap != null && i_factoryKey != null && factoryMap.ContainsKey(i_factoryKey)) {
                 if (i_destroyFactory) {
                     //DESTROY BEFORE REMOVE
                     var factoryToRemove = factoryMap[i_factoryKey];
@@ -62,7 +62,7 @@ namespace BrataRen.Framework.Factory
                 }
 
                 //REMOVE FINALLY
-                factoryMap.Remove(i_factoryKey);
+                result = factoryMap.Remove(i_factoryKey);
             }
             return result;
         }

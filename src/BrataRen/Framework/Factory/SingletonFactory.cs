@@ -8,7 +8,7 @@ namespace BrataRen.Framework.Factory
 			instanceFactory = true;
         }
 
-	    public new bool Init(bool i_storeAsSingleton = false)
+	    public override bool Init(bool i_storeAsSingleton = false)
 	    {
 			bool init = base.Init(i_storeAsSingleton);
 			if (init) {

@@ -22,7 +22,7 @@ namespace BrataRen.Framework.Http
 
 		public void Get(string i_url, HttpResponseHandler i_callback, bool i_onlyBytes = false, bool i_includeHTTPHeader = false)
 		{
-			coroutineController.Start(request(i_url, null, i_callback, i_onlyBytes, false));
+			coroutineController.Start(request(i_url, null, i_callback, i_onlyBytes, i_includeHTTPHeader));
 		}
 
 		public void Post(string i_url, Byte[] i_payload, HttpResponseHandler i_callback, bool i_includeHTTPHeader = false, Dictionary<string, string> i_headers = null)

@@ -99,7 +99,7 @@ namespace BrataRen.Framework.Services
 			}
 			else
 			{
-				logger.Log(LogLevel.Custom, "Service object is null with service key \"" + i_serviceKey.FullName + "\". Skipping in this load operation.", "#ff0000");
+				logger.Log(LogLevel.Custom, "Service object is null with service key \"" + (i_serviceKey != null ? i_serviceKey.FullName : "null") + "\". Skipping in this load operation.", "#ff0000");
 				success = false;
 			}
 

@@ -99,6 +99,9 @@ namespace BrataRen.Framework.Core.EventSystem
             if (!string.IsNullOrEmpty(i_eventType) && eventBinderMap.ContainsKey(i_eventType) && eventBinderMap[i_eventType] != null) {
                 //REV-IE iteration
                 for (var i = eventBinderMap[i_eventType].Count - 1; i >= 0;--i) {
+                    //A callback may have removed more than itself
+                    if (i >= eventBinderMap[i_eventType].Count)
+                        continue;
                     var listener = eventBinderMap[i_eventType][i];
 
                     //---

@@ -4,7 +4,6 @@ using UnityEngine;
 using System.Linq;
 using System.ComponentModel;
 using BrataRen.Framework;
-using BrataRen.Framework.Data;
 using BrataRen.Framework.Logger;
 using BrataRen.Framework.Services;
 using BrataRen.Framework.Services.SQLite;
@@ -228,7 +227,8 @@ namespace BrataRen.Framework.Services.Database
 				break;
 
 			case DataType.Float:
-				result = (float)value;
+				// SQLite gives a REAL back as a double
+				result = Convert.ToSingle (value);
 				break;
 
 			case DataType.Bool:
@@ -527,7 +527,7 @@ namespace BrataRen.Framework.Services.Database
 
 					if (dataBaseValue.CompareTo(inGameValue) != 0) {
 						UpdateCollection (dataCollection, rawValue, value, currentType, valueType, sqlFieldName);
-						Error ("Value is not matching with the database value for Key: " + key + " FinalValue: " + finalValue + " FinalValueType: " + finalValue.GetType() + " -> CompareValue: " + dataBaseValue);
+						Error ("Value is not matching with the database value for Key: " + key + " FinalValue: " + finalValue + " FinalValueType: " + (finalValue == null ? "NULL" : finalValue.GetType().ToString()) + " -> CompareValue: " + dataBaseValue);
 						dataCollection.Dump (_adapter);
 						return;
 					}
@@ -539,7 +539,7 @@ namespace BrataRen.Framework.Services.Database
 			private void UpdateCollection (DataCollection dataCollection, object rawValue, object value, System.Type currentType, SqlitePrefsAdapter.DataType valueType, string sqlFieldName)
 			{
 				dataCollection.filteredValue = value;
-				dataCollection.filteredValueType = currentType;
+				dataCollection.filteredValueType = value == null ? null : value.GetType();
 				dataCollection.value = rawValue;
 				dataCollection.valueType = rawValue == null ? null : rawValue.GetType();
 				dataCollection.dataType = valueType;
