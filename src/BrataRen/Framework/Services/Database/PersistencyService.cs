@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using BrataRen.Framework.Services.Analytics;
 
 using UnityEngine;
-using UnityEngine.Assertions;
 
 using Object = System.Object;
 
