@@ -1,0 +1,36 @@
+// Stand-in for UnityEngine.Time: the clock of the stand-in's frame loop (StandIns.Engine), which
+// advances it by a fixed step per frame; timeScale scales game time, not real time.
+namespace UnityEngine
+{
+    public static class Time
+    {
+        public static float time { get; internal set; }
+        public static float deltaTime { get; internal set; }
+        public static float unscaledTime { get; internal set; }
+        public static float unscaledDeltaTime { get; internal set; }
+        public static float realtimeSinceStartup { get; internal set; }
+        public static float timeSinceLevelLoad { get; internal set; }
+        public static float fixedDeltaTime { get; set; } = 0.02f;
+        public static float smoothDeltaTime { get { return deltaTime; } }
+        public static float timeScale { get; set; } = 1f;
+        public static int frameCount { get; internal set; }
+
+        internal static void Advance(float dt)
+        {
+            unscaledDeltaTime = dt;
+            deltaTime = dt * timeScale;
+            unscaledTime += dt;
+            realtimeSinceStartup += dt;
+            time += deltaTime;
+            timeSinceLevelLoad += deltaTime;
+            frameCount++;
+        }
+
+        internal static void Reset()
+        {
+            time = deltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = timeSinceLevelLoad = 0f;
+            timeScale = 1f;
+            frameCount = 0;
+        }
+    }
+}
