@@ -32,9 +32,9 @@ namespace BrataRen.Framework.Services.SQLite {
 
         public T EqualsToNull()
         {
-            string token = Helper.ApplyFieldAlias(_fieldName, _fieldAlias)
-                + " IS " + ((_notToken) ? "NOT " : "") + "NULL";
-            ApplyToken(token);
+            // Through ApplyPartialToken, so that HAVING wraps the field in its aggregate
+            ApplyPartialToken(Helper.ApplyFieldAlias(_fieldName, _fieldAlias),
+                "IS " + ((_notToken) ? "NOT " : "") + "NULL");
             return _parent;
         }
 

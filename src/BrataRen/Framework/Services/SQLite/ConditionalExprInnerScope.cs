@@ -38,7 +38,8 @@ namespace BrataRen.Framework.Services.SQLite
             string expressions = string.Join((_groupOpr != null ? " " + _groupOpr : string.Empty) + " ", _tokens.ToArray());
             if (_groupOpr != null)
             {
-                expressions = _groupOpr + " " + expressions;
+                // The group keeps together in parentheses: "AND (b = 1 AND c = 2)"
+                expressions = _groupOpr + " (" + expressions + ")";
             }
             Apply(expressions);
             return _parent;
@@ -51,7 +52,8 @@ namespace BrataRen.Framework.Services.SQLite
 
         public void ApplySubSelect(Type sender, string query)
         {
-            _tokens.Add(Helper.ApplyFieldAlias(_scopeFieldName, _scopeFieldAlias) + " " + query);
+            // The sub-select already starts with its field: "f IN (SELECT ...)"
+            _tokens.Add(query);
         }
 
         public virtual void ApplyConditionalExpr(Type sender, string token)

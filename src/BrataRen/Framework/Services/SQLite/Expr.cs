@@ -152,13 +152,14 @@ namespace BrataRen.Framework.Services.SQLite
 
         public T Like(string wildcard)
         {
-            Apply(Helper.ApplyLiteral<string>(wildcard), "LIKE");
+            // Not() inverts LIKE, GLOB, BETWEEN and IN too
+            Apply(Helper.ApplyLiteral<string>(wildcard), GetNotOpr() + "LIKE");
             return _parent;
         }
 
         public T Glob(string unixWildcard)
         {
-            Apply(Helper.ApplyLiteral<string>(unixWildcard), "GLOB");
+            Apply(Helper.ApplyLiteral<string>(unixWildcard), GetNotOpr() + "GLOB");
             return _parent;
         }
 
@@ -209,6 +210,11 @@ namespace BrataRen.Framework.Services.SQLite
             return _notToken ? "!=" : "=";
         }
 
+        protected string GetNotOpr()
+        {
+            return _notToken ? "NOT " : string.Empty;
+        }
+
         protected string GetGreaterThanOpr()
         {
             if (_equalsOr)
@@ -229,12 +235,12 @@ namespace BrataRen.Framework.Services.SQLite
 
         protected void ApplyBetween(string fromValue, string toValue)
         {
-            ApplyPartialToken(Helper.ApplyFieldAlias(_fieldName, _fieldAlias), "BETWEEN " + fromValue + " AND " + toValue);
+            ApplyPartialToken(Helper.ApplyFieldAlias(_fieldName, _fieldAlias), GetNotOpr() + "BETWEEN " + fromValue + " AND " + toValue);
         }
 
         protected void ApplyIn(string[] expressions)
         {
-            ApplyPartialToken(Helper.ApplyFieldAlias(_fieldName, _fieldAlias), "IN (" + string.Join(", ", expressions) + ")");
+            ApplyPartialToken(Helper.ApplyFieldAlias(_fieldName, _fieldAlias), GetNotOpr() + "IN (" + string.Join(", ", expressions) + ")");
         }
 
         protected void Apply(string expression, string opr = null)

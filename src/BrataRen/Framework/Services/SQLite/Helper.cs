@@ -54,8 +54,8 @@ namespace BrataRen.Framework.Services.SQLite
                 return ((bool) (object) value) ? "1" : "0";
             }
 
-            // Default behaviour is to cast to string
-            return value.ToString();
+            // Default behaviour is to cast to string, with a '.' decimal point whatever the device's culture
+            return Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         public static string[] ApplyLiteralList<T>(IEnumerable<T> value)

@@ -79,8 +79,9 @@ namespace BrataRen.Framework.Services.SQLite
 		/// <returns>true if the connection is closed now</returns>
 		public bool TryCloseConnection()
 		{
-			if (   _connection.State == ConnectionState.Open
-				|| _connection.State == ConnectionState.Broken)
+			// the connection is null once closed
+			if (_connection != null && (_connection.State == ConnectionState.Open
+				|| _connection.State == ConnectionState.Broken))
 			{
 				CloseConnectionImmediately();
 				return true;
