@@ -38,9 +38,11 @@ namespace StandIns
             foreach (var go in Objects.ToArray()) Forget(go);
             Objects.Clear(); Roots.Clear(); Coroutines.Clear(); timers.Clear(); destroyQueue.Clear(); Errors.Clear();
             context.Clear();
+            Sounds.Clear();
             context.Install();
             Time.Reset();
             Input.Reset();
+            UnityEngine.EventSystems.EventSystem.Reset();
             Screen.SetResolution(Screen.DefaultWidth, Screen.DefaultHeight, true);
             QuitRequested = false;
             Directory.CreateDirectory(dataFolder);
@@ -60,6 +62,7 @@ namespace StandIns
             Time.Advance(seconds);
             Input.BeginFrame();
             RunStarts();
+            UnityEngine.EventSystems.EventSystem.Process();
             Send("Update");
             RunCoroutines(false);
             RunTimers();
@@ -376,5 +379,14 @@ namespace StandIns
             return Objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<Camera>()
                           .Where(c => c.enabled && !c.destroyed).OrderBy(c => c.depth);
         }
+    }
+}
+
+namespace StandIns
+{
+    public static partial class Engine
+    {
+        // The names of the audio clips played since the reset, in order.
+        public static readonly List<string> Sounds = new List<string>();
     }
 }

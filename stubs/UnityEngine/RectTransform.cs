@@ -170,7 +170,12 @@ namespace UnityEngine
         public string sortingLayerName = "Default";
         float scale = 1f;
 
-        public float scaleFactor { get { return scale; } set { scale = value; } }
+        // A CanvasScaler beside it sets the factor for the screen, as it does in the engine.
+        public float scaleFactor
+        {
+            get { var scaler = GetComponent<UI.CanvasScaler>(); return scaler != null && isRootCanvas ? scaler.ScaleFor(Screen.width, Screen.height) : scale; }
+            set { scale = value; }
+        }
         public bool isRootCanvas
         {
             get { var p = transform.parent; return p == null || p.GetComponentInParent<Canvas>() == null; }

@@ -1,0 +1,235 @@
+// Stand-in for UnityEngine.EventSystems: the pointer events of the engine's event system. Each frame
+// the stand-in's frame loop (StandIns.Engine) hands the fed pointer to EventSystem.Process, which finds
+// the topmost UI graphic under it (by its RectTransform's screen rect, CanvasGroups and canvas order)
+// or, through a camera's PhysicsRaycaster, the nearest collider, and sends down/up/click and, while
+// the pointer is held, enter/exit to the handlers there and in their parents, as the engine does.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using StandIns;
+using UnityEngine.UI;
+
+namespace UnityEngine.EventSystems
+{
+    public interface IEventSystemHandler { }
+    public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
+    public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
+    public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
+    public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
+    public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
+    public interface ISelectHandler : IEventSystemHandler { void OnSelect(BaseEventData eventData); }
+    public interface IDeselectHandler : IEventSystemHandler { void OnDeselect(BaseEventData eventData); }
+
+    public class UIBehaviour : MonoBehaviour
+    {
+        public virtual bool IsActive() { return isActiveAndEnabled; }
+    }
+
+    public class BaseEventData
+    {
+        public BaseEventData(EventSystem eventSystem) { currentInputModule = null; }
+        public BaseInputModule currentInputModule { get; private set; }
+        public GameObject selectedObject { get { return EventSystem.current == null ? null : EventSystem.current.currentSelectedGameObject; } }
+        public bool used { get; private set; }
+        public void Use() { used = true; }
+    }
+
+    public struct RaycastResult
+    {
+        public GameObject gameObject;
+        public float distance;
+        public Vector2 screenPosition;
+        public Vector3 worldPosition;
+        public bool isValid { get { return gameObject != null; } }
+    }
+
+    public class PointerEventData : BaseEventData
+    {
+        public enum InputButton { Left, Right, Middle }
+        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
+        public int pointerId { get; set; }
+        public Vector2 position { get; set; }
+        public Vector2 delta { get; set; }
+        public Vector2 pressPosition { get; set; }
+        public InputButton button { get; set; }
+        public int clickCount { get; set; }
+        public float clickTime { get; set; }
+        public bool eligibleForClick { get; set; }
+        public bool dragging { get; set; }
+        public GameObject pointerEnter { get; set; }
+        public GameObject pointerPress { get; set; }
+        public GameObject rawPointerPress { get; set; }
+        public RaycastResult pointerCurrentRaycast { get; set; }
+        public RaycastResult pointerPressRaycast { get; set; }
+        public Camera enterEventCamera { get { return null; } }
+        public Camera pressEventCamera { get { return null; } }
+        public List<GameObject> hovered = new List<GameObject>();
+    }
+
+    public abstract class BaseInputModule : UIBehaviour { }
+    public class StandaloneInputModule : BaseInputModule { }
+    public abstract class BaseRaycaster : UIBehaviour { }
+    public class PhysicsRaycaster : BaseRaycaster { }
+    public class Physics2DRaycaster : PhysicsRaycaster { }
+
+    public class EventSystem : UIBehaviour
+    {
+        public static EventSystem current { get; set; }
+        public GameObject currentSelectedGameObject { get; private set; }
+        public GameObject firstSelectedGameObject { get; set; }
+        public bool sendNavigationEvents { get; set; } = true;
+        public int pixelDragThreshold { get; set; } = 10;
+
+        void OnEnable() { if (current == null) current = this; }
+        void OnDisable() { if (current == this) current = null; }
+
+        public void SetSelectedGameObject(GameObject selected)
+        {
+            if (currentSelectedGameObject == selected) return;
+            var data = new BaseEventData(this);
+            Handlers.Send<IDeselectHandler>(currentSelectedGameObject, h => h.OnDeselect(data));
+            currentSelectedGameObject = selected;
+            Handlers.Send<ISelectHandler>(selected, h => h.OnSelect(data));
+        }
+        public void SetSelectedGameObject(GameObject selected, BaseEventData data) { SetSelectedGameObject(selected); }
+
+        public bool IsPointerOverGameObject() { return IsPointerOverGameObject(-1); }
+        public bool IsPointerOverGameObject(int pointerId) { return Raycast(Input.mousePosition).isValid; }
+
+        public void RaycastAll(PointerEventData data, List<RaycastResult> results)
+        {
+            results.Clear();
+            var hit = Raycast(data.position);
+            if (hit.isValid) results.Add(hit);
+        }
+
+        // ---- the stand-in's pointer processing ----
+
+        static PointerEventData pointer;
+
+        internal static void Reset() { pointer = null; current = null; }
+
+        // The topmost UI graphic that takes raycasts at the point, else the nearest collider seen by a
+        // camera that has a PhysicsRaycaster.
+        internal static RaycastResult Raycast(Vector2 point)
+        {
+            var ui = Graphic.RaycastTargets().LastOrDefault(g => g.rectTransform.ScreenRect().Contains(point));
+            if (ui != null) return new RaycastResult { gameObject = ui.gameObject, screenPosition = point };
+            foreach (var cam in Engine.Cameras().Reverse())
+            {
+                if (cam.GetComponent<PhysicsRaycaster>() == null || !cam.GetComponent<PhysicsRaycaster>().isActiveAndEnabled) continue;
+                var hit = Physics.RaycastCollider(cam.ScreenPointToRay(point), cam.farClipPlane);
+                if (hit != null) return new RaycastResult { gameObject = hit.gameObject, screenPosition = point };
+            }
+            return default(RaycastResult);
+        }
+
+        internal static void Process()
+        {
+            bool down = Input.GetMouseButtonDown(0), up = Input.GetMouseButtonUp(0), held = Input.GetMouseButton(0);
+            if (!down && !up && !held) return;
+            Vector2 point = Input.mousePosition;
+            if (down) pointer = new PointerEventData(current) { pressPosition = point, position = point };
+            if (pointer == null) return;
+            pointer.delta = point - pointer.position;
+            pointer.position = point;
+            var hit = Raycast(point);
+            pointer.pointerCurrentRaycast = hit;
+            var data = pointer;
+
+            if (down)
+            {
+                data.eligibleForClick = true;
+                data.pointerPressRaycast = hit;
+                data.rawPointerPress = hit.gameObject;
+                Hover(data, hit.gameObject);
+                var pressed = Handlers.SendUp<IPointerDownHandler>(hit.gameObject, h => h.OnPointerDown(data));
+                data.pointerPress = pressed ?? Handlers.Find<IPointerClickHandler>(hit.gameObject);
+                if (current != null && data.pointerPress != current.currentSelectedGameObject) current.SetSelectedGameObject(null);
+            }
+            else if (held) Hover(data, hit.gameObject);
+
+            if (up)
+            {
+                Handlers.Send<IPointerUpHandler>(data.pointerPress, h => h.OnPointerUp(data));
+                var clickTarget = Handlers.Find<IPointerClickHandler>(hit.gameObject);
+                if (data.pointerPress != null && data.pointerPress == clickTarget && data.eligibleForClick)
+                {
+                    data.clickCount = 1;
+                    Handlers.Send<IPointerClickHandler>(data.pointerPress, h => h.OnPointerClick(data));
+                }
+                Hover(data, null);
+                pointer = null;
+            }
+        }
+
+        // Exit from the objects no longer under the pointer, enter into the new ones, parents included.
+        static void Hover(PointerEventData data, GameObject target)
+        {
+            var now = new List<GameObject>();
+            for (var t = target == null ? null : target.transform; t != null; t = t.parent) now.Add(t.gameObject);
+            foreach (var g in data.hovered.ToArray())
+                if (!now.Contains(g)) { data.hovered.Remove(g); Handlers.Send<IPointerExitHandler>(g, h => h.OnPointerExit(data)); }
+            data.pointerEnter = target;
+            for (int i = now.Count - 1; i >= 0; i--)
+                if (!data.hovered.Contains(now[i])) { data.hovered.Add(now[i]); Handlers.Send<IPointerEnterHandler>(now[i], h => h.OnPointerEnter(data)); }
+        }
+    }
+
+    public static class ExecuteEvents
+    {
+        public delegate void EventFunction<T1>(T1 handler, BaseEventData eventData);
+        public static readonly EventFunction<IPointerClickHandler> pointerClickHandler = (h, d) => h.OnPointerClick((PointerEventData)d);
+        public static readonly EventFunction<IPointerDownHandler> pointerDownHandler = (h, d) => h.OnPointerDown((PointerEventData)d);
+        public static readonly EventFunction<IPointerUpHandler> pointerUpHandler = (h, d) => h.OnPointerUp((PointerEventData)d);
+        public static readonly EventFunction<IPointerEnterHandler> pointerEnterHandler = (h, d) => h.OnPointerEnter((PointerEventData)d);
+        public static readonly EventFunction<IPointerExitHandler> pointerExitHandler = (h, d) => h.OnPointerExit((PointerEventData)d);
+
+        public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
+        {
+            return Handlers.Send<T>(target, h => functor(h, eventData));
+        }
+        public static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData eventData, EventFunction<T> callbackFunction) where T : IEventSystemHandler
+        {
+            return Handlers.SendUp<T>(root, h => callbackFunction(h, eventData));
+        }
+        public static GameObject GetEventHandler<T>(GameObject root) where T : IEventSystemHandler { return Handlers.Find<T>(root); }
+    }
+
+    static class Handlers
+    {
+        static IEnumerable<T> On<T>(GameObject go)
+        {
+            if (go == null || !go.activeInHierarchy) return Enumerable.Empty<T>();
+            return go.GetComponents<Component>().Where(c => c is T && (!(c is Behaviour) || ((Behaviour)c).isActiveAndEnabled)).Cast<T>();
+        }
+
+        // Sends to the handlers on the object; whether there were any.
+        internal static bool Send<T>(GameObject go, Action<T> send)
+        {
+            bool any = false;
+            foreach (var h in On<T>(go).ToArray())
+            {
+                any = true;
+                try { send(h); }
+                catch (Exception e) { Engine.LogException(e); }
+            }
+            return any;
+        }
+
+        internal static GameObject Find<T>(GameObject go)
+        {
+            for (var t = go == null ? null : go.transform; t != null; t = t.parent)
+                if (On<T>(t.gameObject).Any()) return t.gameObject;
+            return null;
+        }
+
+        // Sends to the first object from this one up its parents that handles it; that object.
+        internal static GameObject SendUp<T>(GameObject go, Action<T> send)
+        {
+            var target = Find<T>(go);
+            if (target != null) Send(target, send);
+            return target;
+        }
+    }
+}
