@@ -1,16 +1,11 @@
-using Assets.Scripts.ABTest;
 using Assets.Scripts.Game;
 using Assets.Scripts.Game.Component.MBus;
-using Assets.Scripts.UI.Ruby;
-using BrataRen.Framework.Services.Analytics._firebase.purchase_logging.Scripts;
 using System.Collections.Generic;
 using System.ComponentModel;
 using UnityEngine;
 using UnityEngine.UI;
-using Assets.Scripts.UI.Utils;
 using BrataRen.Framework.Services;
 using BrataRen.Framework.Services.Analytics;
-using Assets.Scripts.UI.Manager;
 
 public class ContinueGamePanel : PopupRoot {
 

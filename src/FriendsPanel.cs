@@ -2,9 +2,7 @@
  * Friends list panel reachable through the static Instance set in Awake. SetFriendsList returns
  * the scroll view to its left end, and ClearPrevious destroys every child of FriendsGrid.
  */
-using BrataRen.Framework.Data.Models;
 using BrataRen.Framework.Services;
-using RestKit.Parser;
 using UnityEngine;
 using UnityEngine.UI;
 #pragma warning disable IDE0051 // Remove unused private members

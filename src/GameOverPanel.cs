@@ -492,7 +492,7 @@ public class GameOverPanel : PopupRoot {
     /// <summary>
     /// After the base handling finishes, the main buttons become usable again.
     /// </summary>
-    protected void OnButtonsAnimFinished() {
+    protected override void OnButtonsAnimFinished() {
         base.OnButtonsAnimFinished();
         SetAboutToClose(true);
     }

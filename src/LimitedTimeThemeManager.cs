@@ -1,11 +1,10 @@
-using Google2u;
 using BrataRen.Framework.Services;
 using BrataRen.Framework.Services.Analytics;
-using BrataRen.Framework.Services.DB;
 using BrataRen.Framework.Services.Theme;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 
@@ -57,8 +56,8 @@ public class LimitedTimeThemeManager : MonoBehaviour {
 
             if (startDate == DateTime.MinValue)
             {
-                startDate = DateTime.Parse(json.startDate);
-                GameServices.GetDB().SetString(DB_KEY__START_DAY, startDate.ToShortDateString());
+                startDate = DateTime.Parse(json.startDate, CultureInfo.InvariantCulture);
+                GameServices.GetDB().SetString(DB_KEY__START_DAY, startDate.ToString("d", CultureInfo.InvariantCulture));
             }
 
             if (days == -1)
@@ -233,7 +232,7 @@ public class LimitedTimeThemeManager : MonoBehaviour {
     private void SetUnlockDate(DateTime newTime)
     {
         nextUnlockDate = newTime;
-        GameServices.GetDB().SetString(DB_KEY__NEXT_UNLOCK_DATE, nextUnlockDate.ToShortDateString());
+        GameServices.GetDB().SetString(DB_KEY__NEXT_UNLOCK_DATE, nextUnlockDate.ToString("d", CultureInfo.InvariantCulture));
         Debug.Log(LOG_PREFIX + "Unlock date set. New date: " + nextUnlockDate);
     }
 
@@ -248,7 +247,7 @@ public class LimitedTimeThemeManager : MonoBehaviour {
     private void LoadDatasFromDB()
     {
         data = GameServices.GetDB().GetString(DB_KEY__LAST_DATA, "");
-        nextUnlockDate = DateTime.Parse(GameServices.GetDB().GetString(DB_KEY__NEXT_UNLOCK_DATE, "05/17/2017"));
+        nextUnlockDate = DateTime.Parse(GameServices.GetDB().GetString(DB_KEY__NEXT_UNLOCK_DATE, "05/17/2017"), CultureInfo.InvariantCulture);
 
         string cAux = GameServices.GetDB().GetString(DB_KEY__CHEAP_LIST, "");
         string eAux = GameServices.GetDB().GetString(DB_KEY__EXP_LIST, "");
@@ -263,7 +262,7 @@ public class LimitedTimeThemeManager : MonoBehaviour {
         }
 
         string startDateAux = GameServices.GetDB().GetString(DB_KEY__START_DAY, null);
-        startDate = (startDateAux != null ? DateTime.Parse(startDateAux) : DateTime.MinValue);
+        startDate = (startDateAux != null ? DateTime.Parse(startDateAux, CultureInfo.InvariantCulture) : DateTime.MinValue);
         days = GameServices.GetDB().GetInt(DB_KEY__DAY, -1);
     }
 }

@@ -57,7 +57,7 @@ public class PopupRoot : MonoBehaviour
         });
     }
 
-    protected void OnButtonsAnimFinished()
+    protected virtual void OnButtonsAnimFinished()
     {
         Container.gameObject.SetActive(false);
     }

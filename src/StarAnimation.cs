@@ -6,7 +6,7 @@ public class StarAnimation : UnityEngine.MonoBehaviour
 
 	public UnityEngine.ParticleSystem sparks;
 
-	public void StartAnimation(float delay, UnityEngine.Vector3 startPosition, UnityEngine.GameObject targetSprite, UnityEngine.GameObject targetText, float moveTime, bool useParticle)
+	public void StartAnimation(float delay, UnityEngine.Vector3 startPosition, UnityEngine.GameObject targetSprite, UnityEngine.GameObject targetText, float moveTime, bool useParticle = false)
 	{
 		UnityEngine.GameObject gameObject = GetComponentInChildren<UnityEngine.UI.Image>().gameObject;
 		gameObject.GetComponent<UnityEngine.UI.Image>().color = GameServices.GetThemeService().GetCurrentDictionary().StarAnimationStarColor;

@@ -5,9 +5,7 @@ using System.Linq;
 using BrataRen.Framework.Services;
 using BrataRen.Framework.Services.Store;
 using System.Collections.Generic;
-using BrataRen.Framework.Analytics;
 using BrataRen.Framework.Services.Theme;
-using BrataRen.Framework.Utilities.Async;
 
 public class ThemeBrowser : PopupRoot {
 	public bool isShown;

@@ -9,6 +9,7 @@
 using System;
 
 using Assets.Scripts.Game.Component.Blocks;
+using Type = Assets.Scripts.Game.Component.Blocks.Type;
 
 using UnityEngine;
 

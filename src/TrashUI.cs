@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using BrataRen.Framework.Bridge;
 using BrataRen.Framework.Services;
-using BrataRen.Framework.Services.ThemeService;
 using UnityEngine;
 using UnityEngine.UI;
 

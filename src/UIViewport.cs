@@ -25,7 +25,7 @@ public class UIViewport : MonoBehaviour {
 	Camera mCam;
 
 	void Start () {
-		mCam = camera;
+		mCam = GetComponent<Camera>();
 		
 		if (sourceCamera == null)
 			sourceCamera = Camera.main;
