@@ -196,7 +196,7 @@ namespace UnityEngine.EventSystems
         public static GameObject GetEventHandler<T>(GameObject root) where T : IEventSystemHandler { return Handlers.Find<T>(root); }
     }
 
-    static class Handlers
+    internal static class Handlers
     {
         static IEnumerable<T> On<T>(GameObject go)
         {
