@@ -92,7 +92,7 @@ namespace StandIns
 
         internal static bool IsSerialized(FieldInfo f)
         {
-            if (f.IsStatic || f.IsInitOnly || f.IsLiteral || f.IsNotSerialized) return false;
+            if (f.IsStatic || f.IsInitOnly || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), false)) return false;
             if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true)) return false;
             return IsSerializableType(f.FieldType);
         }
@@ -103,7 +103,7 @@ namespace StandIns
             if (t.IsArray) return t.GetArrayRank() == 1 && IsSerializableType(t.GetElementType());
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return IsSerializableType(t.GetGenericArguments()[0]);
             if (t.IsGenericType || t.IsInterface || t.IsAbstract || typeof(Delegate).IsAssignableFrom(t)) return false;
-            return t.IsValueType ? t.Namespace == "UnityEngine" || t.IsSerializable : t.IsSerializable;
+            return t.IsValueType ? t.Namespace == "UnityEngine" || t.IsDefined(typeof(SerializableAttribute), false) : t.IsDefined(typeof(SerializableAttribute), false);
         }
 
         static object CopyValue(object v, Dictionary<Object, Object> map)
@@ -126,7 +126,7 @@ namespace StandIns
                 foreach (var item in (IList)v) copy.Add(CopyValue(item, map));
                 return copy;
             }
-            if (!t.IsSerializable) return v;
+            if (!t.IsDefined(typeof(SerializableAttribute), false)) return v;
             var clone = Activator.CreateInstance(t, true);
             CopyFields(v, clone, map, false);
             return clone;

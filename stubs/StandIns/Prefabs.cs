@@ -168,7 +168,7 @@ namespace StandIns
                 foreach (var x in v) list.Add(Convert(x, type.GetGenericArguments()[0], root));
                 return list;
             }
-            if (v is JObject && !type.IsPrimitive && type != typeof(string) && type.IsSerializable)
+            if (v is JObject && !type.IsPrimitive && type != typeof(string) && type.IsDefined(typeof(SerializableAttribute), false))
             {
                 var o = Activator.CreateInstance(type, true);
                 foreach (var p in ((JObject)v).Properties()) Set(o, p.Name, p.Value, root);

@@ -35,7 +35,7 @@ namespace TMPro
 
     public abstract class TMP_Text : MaskableGraphic
     {
-        static readonly Regex tag = new Regex(@"<(/?)([a-zA-Z#][^=>]*)(?:=""?([^"">]*)""?)?>");
+        static readonly Regex richTag = new Regex(@"<(/?)([a-zA-Z#][^=>]*)(?:=""?([^"">]*)""?)?>");
 
         [SerializeField] protected string m_text = "";
         public TMP_FontAsset font;
@@ -79,7 +79,7 @@ namespace TMPro
             int at = 0, open = -1;
             string openId = null;
             if (richText)
-                foreach (Match m in tag.Matches(m_text))
+                foreach (Match m in richTag.Matches(m_text))
                 {
                     shown.Append(m_text, at, m.Index - at);
                     at = m.Index + m.Length;
