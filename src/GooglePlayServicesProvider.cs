@@ -86,7 +86,7 @@ public class GooglePlayServicesProvider : IGameService, IProvider
 	{
 		((PlayGamesPlatform)Social.Active).SignOut();
 		GameServices.GetDB ().SetBool (SIGNED_IN, false, true);
-		_isAuthenticated = true;
+		_isAuthenticated = false;
 	}
 
 	public void showLeaderboard ()

@@ -320,13 +320,13 @@ namespace BrataRen.Framework.Services.Advertising
         {
             Boolean _pConsentManageSucceed = true;
             GDPRManager _gdprManager = new GDPRManager();
-            ConsentStatus _consentStatus = ServiceLocator.Instance.GetService<IGDPRClientService>().GetConsentStatus();
-            if (_consentStatus == ConsentStatus.ACCEPT)
+            DataPolicy.ConsentStatus _consentStatus = ServiceLocator.Instance.GetService<IGDPRClientService>().GetConsentStatus();
+            if (_consentStatus == DataPolicy.ConsentStatus.ACCEPT)
             {
                 _logWriter.Debug("Notifying MoPub for Consent as " + _consentStatus);
                 _gdprManager.GrantConsent();
             }
-            else if (_consentStatus == ConsentStatus.DENY)
+            else if (_consentStatus == DataPolicy.ConsentStatus.DENY)
             {
                 _logWriter.Debug("Notifying MoPub for Consent as " + _consentStatus);
                 _gdprManager.RevokeConsent();

@@ -102,7 +102,7 @@ namespace BrataRen.Framework.Services.Store
 					StoreItemType.THEME_AUTUMN, () =>
 					{
 						var alreadyPurchased = GameServices.GetThemeService().IsThemeAvailable(Theme.Theme.AUTUMN);
-						GameServices.GetThemeService().SetThemeAvailable(Theme.Theme.AUTUMN, available: true);
+						GameServices.GetThemeService().SetThemeAvailable(Theme.Theme.AUTUMN, isAvailable: true);
 						return alreadyPurchased;
 					}
 				},
@@ -110,7 +110,7 @@ namespace BrataRen.Framework.Services.Store
 					StoreItemType.THEME_BLACK, () =>
 					{
 						var alreadyPurchased = GameServices.GetThemeService().IsThemeAvailable(Theme.Theme.BLACK);
-						GameServices.GetThemeService().SetThemeAvailable(Theme.Theme.BLACK, available: true);
+						GameServices.GetThemeService().SetThemeAvailable(Theme.Theme.BLACK, isAvailable: true);
 						return alreadyPurchased;
 					}
 				},
@@ -118,7 +118,7 @@ namespace BrataRen.Framework.Services.Store
 					StoreItemType.THEME_GARRAGE, () =>
 					{
 						var alreadyPurchased = GameServices.GetThemeService().IsThemeAvailable(Theme.Theme.GARRAGE);
-						GameServices.GetThemeService().SetThemeAvailable(Theme.Theme.GARRAGE, available: true);
+						GameServices.GetThemeService().SetThemeAvailable(Theme.Theme.GARRAGE, isAvailable: true);
 						return alreadyPurchased;
 					}
 				},
@@ -126,7 +126,7 @@ namespace BrataRen.Framework.Services.Store
 					StoreItemType.THEME_ICE, () =>
 					{
 						var alreadyPurchased = GameServices.GetThemeService().IsThemeAvailable(Theme.Theme.ICE);
-						GameServices.GetThemeService().SetThemeAvailable(Theme.Theme.ICE, available: true);
+						GameServices.GetThemeService().SetThemeAvailable(Theme.Theme.ICE, isAvailable: true);
 						return alreadyPurchased;
 					}
 				},
@@ -134,7 +134,7 @@ namespace BrataRen.Framework.Services.Store
 					StoreItemType.THEME_PURPLE, () =>
 					{
 						var alreadyPurchased = GameServices.GetThemeService().IsThemeAvailable(Theme.Theme.PURPLE);
-						GameServices.GetThemeService().SetThemeAvailable(Theme.Theme.PURPLE, available: true);
+						GameServices.GetThemeService().SetThemeAvailable(Theme.Theme.PURPLE, isAvailable: true);
 						return alreadyPurchased;
 					}
 				},
@@ -142,7 +142,7 @@ namespace BrataRen.Framework.Services.Store
 					StoreItemType.THEME_SUMMER, () =>
 					{
 						var alreadyPurchased = GameServices.GetThemeService().IsThemeAvailable(Theme.Theme.SUMMER);
-						GameServices.GetThemeService().SetThemeAvailable(Theme.Theme.SUMMER, available: true);
+						GameServices.GetThemeService().SetThemeAvailable(Theme.Theme.SUMMER, isAvailable: true);
 						return alreadyPurchased;
 					}
 				},

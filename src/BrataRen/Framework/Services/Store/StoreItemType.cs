@@ -1,5 +1,6 @@
 /*
- * Purchasable items: an ad-removal item and six themes that also appear in Theme.
+ * Purchasable items: an ad-removal item and six themes that also appear in Theme. NONE is the
+ * type of a product the game does not know.
  */
 namespace BrataRen.Framework.Services.Store
 {
@@ -11,6 +12,7 @@ namespace BrataRen.Framework.Services.Store
         THEME_GARRAGE,
         THEME_ICE,
         THEME_PURPLE,
-        THEME_SUMMER
+        THEME_SUMMER,
+        NONE
     }
 }
