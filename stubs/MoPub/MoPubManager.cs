@@ -1,11 +1,12 @@
-// Stand-in for the MoPub SDK's MoPubManager: the object on which the native SDK's callbacks arrive
-// and are raised as static events. Callbacks posted by MoPubAndroid are raised in this object's
-// Update, so they reach the game on the next frame, as messages from the device's SDK do.
+// Stand-in for the MoPub SDK's MoPubManager: where the native SDK's callbacks arrive and are raised
+// as static events. Callbacks posted by MoPubAndroid go through the main thread's loop (the
+// engine's SynchronizationContext), so they reach the game on a later frame, as messages from the
+// device's SDK do.
 using System;
 using System.Collections.Generic;
-using UnityEngine;
+using System.Threading;
 
-public class MoPubManager : MonoBehaviour
+public class MoPubManager
 {
     public static Action<string> OnSdkInitalizedEvent;
 
@@ -31,19 +32,15 @@ public class MoPubManager : MonoBehaviour
     public static Action<string, string, Dictionary<string, object>> OnRewardedVideoClosedEvent;
     public static Action<string, string, Dictionary<string, object>> OnRewardedVideoExpiredEvent;
 
-    static readonly Queue<Action> pending = new Queue<Action>();
-    static MoPubManager instance;
-
-    /// <summary>Queues a callback of the native SDK for the next frame.</summary>
+    /// <summary>Queues a callback of the native SDK for the main thread's next frame.</summary>
     internal static void Post(Action callback)
     {
-        if (instance == null)
+        SynchronizationContext mainThread = SynchronizationContext.Current;
+        if (mainThread == null)
         {
-            var go = new GameObject("MoPubManager");
-            instance = go.AddComponent<MoPubManager>();
-            DontDestroyOnLoad(go);
+            throw new InvalidOperationException("MoPub: called outside the engine's main thread");
         }
-        pending.Enqueue(callback);
+        mainThread.Post(_ => callback(), null);
     }
 
     internal static void Raise<T1>(Action<T1> e, T1 a) { if (e != null) e(a); }
@@ -51,13 +48,4 @@ public class MoPubManager : MonoBehaviour
     internal static void Raise<T1, T2, T3>(Action<T1, T2, T3> e, T1 a, T2 b, T3 c) { if (e != null) e(a, b, c); }
     internal static void Raise<T1, T2, T3, T4>(Action<T1, T2, T3, T4> e, T1 a, T2 b, T3 c, T4 d) { if (e != null) e(a, b, c, d); }
     internal static void Raise<T1, T2, T3, T4, T5>(Action<T1, T2, T3, T4, T5> e, T1 a, T2 b, T3 c, T4 d, T5 f) { if (e != null) e(a, b, c, d, f); }
-
-    void Update()
-    {
-        // Callbacks posted while these run wait for the next frame.
-        for (int count = pending.Count; count > 0; count--)
-        {
-            pending.Dequeue()();
-        }
-    }
 }

@@ -10,7 +10,6 @@ using System;
 using System.Collections.Generic;
 
 using BrataRen.Framework.Services.Analytics;
-using BrataRen.Framework.Services.GameData;
 using BrataRen.Framework.Services.Theme;
 
 using UnityEngine;
