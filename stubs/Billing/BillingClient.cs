@@ -51,6 +51,12 @@ namespace Billing
 
         public static bool IsReady { get; private set; }
 
+        // The engine starting over is a fresh device: not connected, unpaid, nothing owned.
+        static BillingClient()
+        {
+            StandIns.Engine.Resetting += () => { IsReady = false; SetPaidForTests(false); };
+        }
+
         /// <summary>Switches payments on or off; for the tests only.</summary>
         internal static void SetPaidForTests(bool isPaid)
         {

@@ -43,6 +43,12 @@ namespace GooglePlayGames
         bool signedIn;
         string defaultLeaderboard;
 
+        // The engine starting over is a fresh device: nobody signed in.
+        static PlayGamesPlatform()
+        {
+            StandIns.Engine.Resetting += () => { if (instance != null) instance.signedIn = false; };
+        }
+
         public static PlayGamesPlatform Instance
         {
             get { return instance ?? (instance = new PlayGamesPlatform()); }

@@ -33,6 +33,17 @@ public class MoPubAndroid : MoPubBase
 
     public static bool IsSdkInitialized { get; internal set; }
 
+    // The engine starting over is a fresh install: nothing initialised, loaded or shown.
+    static MoPubAndroid()
+    {
+        StandIns.Engine.Resetting += () =>
+        {
+            bannerUnits.Clear(); interstitialUnits.Clear(); rewardedUnits.Clear();
+            loadedInterstitials.Clear(); loadedRewardedVideos.Clear(); banners.Clear();
+            initializing = false; IsSdkInitialized = false; CanCollectPersonalInfo = false;
+        };
+    }
+
     /// <summary>Whether the user allowed personal data to be used for ads.</summary>
     public static bool CanCollectPersonalInfo { get; private set; }
 
