@@ -2,15 +2,12 @@ using Assets.Scripts.Game.Component.Controllers;
 using Assets.Scripts.Game.Component.Grid;
 using Assets.Scripts.Game.Component.MBus;
 using Assets.Scripts.Game.Component.Pieces;
-using Assets.Scripts.Game.Constants;
 using Assets.Scripts.Game.Data;
 using BrataRen;
 using BrataRen.Framework.Bridge;
 using BrataRen.Framework.Core.EventSystem;
-using BrataRen.Framework.Data;
 using BrataRen.Framework.Services;
 using BrataRen.Framework.Services.Advertising;
-using BrataRen.Framework.Services.GDPR;
 using BrataRen.Framework.Util;
 using System;
 using System.Collections.Generic;
@@ -277,7 +274,10 @@ namespace Assets.Scripts.Game
             GetMessageBus().Subscribe(Topic.ScoreUpdate, this);
             GetMessageBus().Subscribe(Topic.PieceTrayNew, this);
             GetMessageBus().Subscribe(Topic.PieceTrayRemove, this);
-            _scoreController = new Component.Controllers.ScoreController(_messageBus, gameData.StartingScore, this);
+            // The saved score comes as an AddScore once the controller is stored: its 1000-point
+            // report reads the score back through this board.
+            _scoreController = new Component.Controllers.ScoreController(_messageBus, 0, this);
+            _messageBus.Publish(new Event(Topic.AddScore, this, new Dictionary<string, object> { { "score", gameData.StartingScore } }));
             _achievementsController = new Assets.Scripts.Game.Component.Controllers.AchievementsController(_messageBus);
             // Star stuff
             if (GameServices.GetGameConfig().GetInt("StarSystemEnabled") == 1)
@@ -327,7 +327,7 @@ namespace Assets.Scripts.Game
             Debug.Log("Banner show request isbannerShown: " + GameServices.GetAdvertising().IsBannerShown());
             CancelDelayedBannerLoad();
             gdprManager = new GDPRManager();
-            if (GameServices.GetGdprClientService().GetConsentStatus() != ConsentStatus.UNKNOWN || !GameServices.GetGdprClientService().IsEEAUser())
+            if (GameServices.GetGdprClientService().GetConsentStatus() != BrataRen.Framework.Services.DataPolicy.ConsentStatus.NO_RESPONSE || !GameServices.GetGdprClientService().IsEEAUser())
             {
                 GameServices.GetAdvertising().ShowBanner();
                 bannerShowRequested = true;
@@ -391,7 +391,7 @@ namespace Assets.Scripts.Game
                 {
                     n++;
                     GridBlock block = blocks[i][j];
-                    if (block.GetBlockType() != BlockType.None)
+                    if (block.GetBlockType() != Component.Blocks.Type.Empty)
                     {
                         ++p;
                     }

@@ -12,12 +12,9 @@ using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Game.Component.Blocks;
 using Assets.Scripts.Game.Data;
-using BrataRen.Framework.Services.Serialization;
-using BrataRen.Framework.Services.Today;
 using BrataRen.Framework.Util;
 using UnityEngine;
 using InitialBlock = Assets.Scripts.Game.Data.InitialBlock;
-using JSONObject = BrataRen.Framework.Json.JSONObject;
 using Type = Assets.Scripts.Game.Component.Blocks.Type;
 
 namespace Assets.Scripts.Game

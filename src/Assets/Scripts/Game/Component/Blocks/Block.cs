@@ -2,6 +2,7 @@ using Assets.Scripts.Game.Component.Grid;
 using Assets.Scripts.Game.Component.MBus;
 using BrataRen.Framework.Services;
 using UnityEngine;
+using Event = Assets.Scripts.Game.Component.MBus.Event;
 
 namespace Assets.Scripts.Game.Component.Blocks
 {

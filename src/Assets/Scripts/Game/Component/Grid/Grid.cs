@@ -6,6 +6,7 @@ using Assets.Scripts.Game.Data;
 using BrataRen.Framework.Services;
 using BrataRen.Framework.Util;
 using UnityEngine;
+using Event = Assets.Scripts.Game.Component.MBus.Event;
 
 namespace Assets.Scripts.Game.Component.Grid
 {

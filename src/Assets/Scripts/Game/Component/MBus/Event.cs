@@ -8,7 +8,7 @@ namespace Assets.Scripts.Game.Component.MBus
         public readonly object Origin;
         public readonly Topic Topic;
 
-        public Event(Topic topic, object origin, IDictionary<string, object> data)
+        public Event(Topic topic, object origin, IDictionary<string, object> data = null)
         {
             Topic = topic;
             Origin = origin;

@@ -1,0 +1,7 @@
+namespace Assets.Scripts.Game.Component.MBus
+{
+    public interface Subscriber
+    {
+        void OnEvent(Event anEvent);
+    }
+}
