@@ -1,0 +1,113 @@
+// The host: does what the engine does when it opens the game's scene (a main camera, the Game object
+// with its splash child, then frames), over the stand-in engine, and reads commands on stdin.
+// Its answers go to stdout; the engine's log and the device's to stderr.
+//
+//   dotnet run --project host [-- <data folder>]     (else GAME_DATA_DIR, else ./game-data)
+//   GAME_SERVER=<base URL of the stand-in server>    points the game's servers at it
+//
+// Commands, one a line:
+//   tap <name> | tap <x> <y>          tap a button by its object's name, or a screen point
+//   drag <from> <to>                  each a screen point "x,y" or an object's name
+//   frames <n> | wait <seconds>       advance the game
+//   screen                            print the screen (texts, buttons, sprites with their rects)
+//   pause | resume                    the app goes to the background / comes back
+//   back                              the Android back key
+//   quit                              leave the app (as the user closing it)
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using Assets.Scripts.Game;
+using StandIns;
+using UnityEngine;
+
+static class Host
+{
+    static TextWriter answer;
+    static int errorsSeen, deviceSeen;
+
+    static void Main(string[] args)
+    {
+        answer = Console.Out;
+        Console.SetOut(Console.Error);
+
+        string data = args.Length > 0 ? args[0] : Environment.GetEnvironmentVariable("GAME_DATA_DIR") ?? "game-data";
+        Engine.Reset(Path.GetFullPath(data));
+        OpenScene();
+        Engine.Until(() => UIManager.Instance != null, 30);
+        Engine.Seconds(1);
+        Report();
+        answer.Write(Engine.Dump());
+
+        string line;
+        while (!Engine.QuitRequested && (line = Console.In.ReadLine()) != null)
+        {
+            var words = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0) continue;
+            if (words[0] == "quit") break;
+            try { Run(words); }
+            catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException) { answer.WriteLine("? " + line); }
+            Report();
+        }
+        if (!Engine.QuitRequested) Engine.Quit();
+    }
+
+    // What the game's scene holds: the main camera and the Game object with its splash.
+    static void OpenScene()
+    {
+        var camera = new GameObject("Main Camera") { tag = "MainCamera" };
+        camera.AddComponent<Camera>().orthographic = true;
+        camera.transform.position = new Vector3(0, 0, -10);
+
+        var game = new GameObject("Game");
+        game.SetActive(false);
+        var splash = new GameObject("splash");
+        splash.transform.SetParent(game.transform);
+        splash.AddComponent<Canvas>();
+        splash.AddComponent<UnityEngine.UI.Image>().sprite = Resources.Load<Sprite>("UI/Sprites/Splash");
+        game.AddComponent<Game>().splash = splash;
+        game.SetActive(true);
+    }
+
+    static void Run(string[] w)
+    {
+        switch (w[0])
+        {
+            case "tap":
+                if (w.Length == 3) Engine.Tap(Number(w[1]), Number(w[2]));
+                else if (!Engine.Tap(w[1])) answer.WriteLine("no button " + w[1]);
+                break;
+            case "drag":
+                Vector2? from = Point(w[1]), to = Point(w[2]);
+                if (from == null || to == null) answer.WriteLine("no object " + (from == null ? w[1] : w[2]));
+                else Engine.Drag(from.Value, to.Value);
+                break;
+            case "frames": Engine.Frames(int.Parse(w[1], CultureInfo.InvariantCulture)); break;
+            case "wait": Engine.Until(() => false, Number(w[1])); break;
+            case "screen": answer.Write(Engine.Dump()); break;
+            case "pause": Engine.Focus(false); Engine.Pause(true); Engine.Frame(); break;
+            case "resume": Engine.Pause(false); Engine.Focus(true); Engine.Frame(); break;
+            case "back": Engine.Key(KeyCode.Escape); break;
+            default: answer.WriteLine("? " + string.Join(" ", w)); break;
+        }
+    }
+
+    static float Number(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
+
+    static Vector2? Point(string s)
+    {
+        var xy = s.Split(',');
+        if (xy.Length == 2) return new Vector2(Number(xy[0]), Number(xy[1]));
+        var go = Engine.Find(s);
+        return go == null ? (Vector2?)null : Engine.ScreenCenter(go);
+    }
+
+    // The errors the game threw and what it asked of the device since the last command.
+    static void Report()
+    {
+        foreach (var e in Engine.Errors.Skip(errorsSeen)) answer.WriteLine("error " + e.GetType().Name + ": " + e.Message);
+        errorsSeen = Engine.Errors.Count;
+        foreach (var d in Device.Log.Skip(deviceSeen)) answer.WriteLine("device " + d);
+        deviceSeen = Device.Log.Count;
+    }
+}
