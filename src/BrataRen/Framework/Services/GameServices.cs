@@ -41,8 +41,6 @@ namespace BrataRen.Framework.Services
 
         private static void InitGGAppCallback(string i_eventType, Dictionary<string, object> i_payload)
         {
-            var beforegGPDDataMigration = new BeforeGGPDDataMigration();
-
             ServiceLocator.Instance.LoadServices(new Dictionary<Type, IService>
             {
                 {typeof(ISettings<SettingsType>), new SettingsProvider() },

@@ -39,14 +39,9 @@ namespace BrataRen.Framework.Services.InstrumentsSDK
             catch (Exception ex)
             {
                 logger.Critical(ex.Message);
-                if (ex.GetType() == typeof(GGException))
-                {
-                    throw;
-                }
-                else
-                {
-                    throw GGExceptionHelper.CreateException(10008, typeof(InstrumentsSDKService), new string[] { ex.Message });
-                }
+                // An exception thrown out of this async void reaches no caller: report through the
+                // error callback instead.
+                i_errorCallback();
             }
         }
 

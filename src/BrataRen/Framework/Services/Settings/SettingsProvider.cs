@@ -17,6 +17,7 @@ namespace BrataRen.Framework.Services.Settings
 	class SettingsProvider : ISettings<SettingsType>
 	{
 		private Dictionary<SettingsType, ISettingsValue> settingsObjects;
+		private IPersistencyService database;
 
 		#region provider
 
@@ -47,6 +48,10 @@ namespace BrataRen.Framework.Services.Settings
 				keyvalue.Value.Clear();
 			}
 			settingsObjects.Clear ();
+		}
+		public void RegisterProvider (IPersistencyService provider)
+		{
+			database = provider;
 		}
 		#endregion
 
@@ -121,7 +126,7 @@ namespace BrataRen.Framework.Services.Settings
 		#endregion
 		#region helpers 
 		private System.Object getDBData(string settingDBKey, System.Object defaultValue,SettingsValue.Type settingsValueType){
-			IPersistencyService db = GameServices.GetDB ();
+			IPersistencyService db = database ?? GameServices.GetDB ();
 
 			if (settingsValueType==SettingsValue.Type.BOOL) {
 				return db.GetBool (settingDBKey, Convert.ToBoolean(defaultValue));
@@ -134,7 +139,7 @@ namespace BrataRen.Framework.Services.Settings
 			return null;
 		}
 		private void setDBData(ISettingsValue settingValue){
-			IPersistencyService db = GameServices.GetDB ();
+			IPersistencyService db = database ?? GameServices.GetDB ();
 
 			if (settingValue.GetSettingType()==SettingsValue.Type.BOOL) {
 				 db.SetBool (settingValue.GetDBKey(), Convert.ToBoolean(settingValue.GetValue()), false);

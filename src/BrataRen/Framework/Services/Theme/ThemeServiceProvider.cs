@@ -8,16 +8,16 @@
  */
 using System;
 using System.Collections.Generic;
-using Assets.Scripts.Framework.Services.Settings;
 using Assets.Scripts.Game.Component.Blocks;
 using UnityEngine;
 
-namespace Assets.Scripts.Framework.Services.Theme
+namespace BrataRen.Framework.Services.Theme
 {
-    class ThemeServiceProvider : Provider, ThemeService
+    class ThemeServiceProvider : IThemeService
     {
         private const string THEME_FOLDER_PATH = "Themes/";
         private const string THEME_DB_KEY = "_theme_";
+        private const string THEME_PURCHASE_DATE_DB_KEY = "_theme_purchase_date_";
         private ThemeDictionary _currentDictionary;
         private readonly List<Action> _listeners = new List<Action>();
         private Theme _currentTheme = Theme.DAY;
@@ -30,6 +30,7 @@ namespace Assets.Scripts.Framework.Services.Theme
         /// <summary>
         /// Static, so unlock flags are shared by every instance and last for the whole process.
         /// DAY, NIGHT and SOFT start unlocked, and the rest wait for the DB or SetThemeAvailable.
+        /// Every theme of the enum has its prefab Themes/Theme_<Name>; EMPTY names no theme.
         /// </summary>
         private static readonly Dictionary<Theme, ThemeInfo> themeDictionary = new Dictionary<Theme, ThemeInfo>
         {
@@ -41,7 +42,37 @@ namespace Assets.Scripts.Framework.Services.Theme
             {Theme.ICE, new ThemeInfo("Theme_Ice")},
             {Theme.PURPLE, new ThemeInfo("Theme_Purple")},
             {Theme.SOFT, new ThemeInfo("Theme_Soft", true)},
-            {Theme.SUMMER, new ThemeInfo("Theme_Summer")}
+            {Theme.SUMMER, new ThemeInfo("Theme_Summer")},
+            {Theme.CHRISTMAS, new ThemeInfo("Theme_Christmas")},
+            {Theme.COFFEE, new ThemeInfo("Theme_Coffee")},
+            {Theme.WINTER, new ThemeInfo("Theme_Winter")},
+            {Theme.BABY, new ThemeInfo("Theme_Baby")},
+            {Theme.BEESHONEY, new ThemeInfo("Theme_Beeshoney")},
+            {Theme.CANDY, new ThemeInfo("Theme_Candy")},
+            {Theme.DESERT, new ThemeInfo("Theme_Desert")},
+            {Theme.DRAGONS, new ThemeInfo("Theme_Dragons")},
+            {Theme.FIREPLACE, new ThemeInfo("Theme_Fireplace")},
+            {Theme.FLOWERGARDENS, new ThemeInfo("Theme_Flowergardens")},
+            {Theme.FOOTBALL, new ThemeInfo("Theme_Football")},
+            {Theme.FOREST, new ThemeInfo("Theme_Forest")},
+            {Theme.HALLOWEEN, new ThemeInfo("Theme_Halloween")},
+            {Theme.ICECREAM, new ThemeInfo("Theme_Icecream")},
+            {Theme.KIDS, new ThemeInfo("Theme_Kids")},
+            {Theme.LOVE, new ThemeInfo("Theme_Love")},
+            {Theme.MOVIES, new ThemeInfo("Theme_Movies")},
+            {Theme.MUSICNOTES, new ThemeInfo("Theme_Musicnotes")},
+            {Theme.NEON, new ThemeInfo("Theme_Neon")},
+            {Theme.OFFICE, new ThemeInfo("Theme_Office")},
+            {Theme.PINK, new ThemeInfo("Theme_Pink")},
+            {Theme.RACING, new ThemeInfo("Theme_Racing")},
+            {Theme.RETRO, new ThemeInfo("Theme_Retro")},
+            {Theme.SCHOOLBOARD, new ThemeInfo("Theme_Schoolboard")},
+            {Theme.SPACE, new ThemeInfo("Theme_Space")},
+            {Theme.TIMECLOCK, new ThemeInfo("Theme_Timeclock")},
+            {Theme.UNDERWATER, new ThemeInfo("Theme_Underwater")},
+            {Theme.WESTERN, new ThemeInfo("Theme_Western")},
+            {Theme.WOOD, new ThemeInfo("Theme_Wood")},
+            {Theme.KITCHEN, new ThemeInfo("Theme_Kitchen")}
         };
 
 
@@ -53,8 +84,8 @@ namespace Assets.Scripts.Framework.Services.Theme
         public void Start()
         {
             UpdateAvailableThemes();
-            _currentTheme = ServiceLocator.GetSettings().GetSettingEnum<Theme>(SettingsType.THEME);
-            ServiceLocator.GetSettings().AddSettingsListener(SettingsType.THEME, OnThemeChange);
+            _currentTheme = GameServices.GetSettings().GetSettingEnum<Theme>(SettingsType.THEME);
+            GameServices.GetSettings().AddSettingsListener(SettingsType.THEME, OnThemeChange);
             InitTheme();
         }
 
@@ -71,6 +102,11 @@ namespace Assets.Scripts.Framework.Services.Theme
         public Sprite GetBlockSprite(Assets.Scripts.Game.Component.Blocks.Type type)
         {
             return _currentDictionary.GetSprite(type);
+        }
+
+        public Sprite GetStrokeSprite()
+        {
+            return _currentDictionary.BLOCK_STROKE;
         }
 
         public Sprite GetBaseSprite()
@@ -133,7 +169,7 @@ namespace Assets.Scripts.Framework.Services.Theme
 
         public void SwitchTheme(Theme theme)
         {
-            ServiceLocator.GetSettings().SetSetting(SettingsType.THEME, theme);
+            GameServices.GetSettings().SetSetting(SettingsType.THEME, theme);
         }
 
         /// <summary>
@@ -153,8 +189,21 @@ namespace Assets.Scripts.Framework.Services.Theme
             }
             // The DB key is the prefix plus the enum name, for example _theme_AUTUMN. This is the
             // same key UpdateAvailableThemes reads on the next start.
-            ServiceLocator.GetDB().SetBool(THEME_DB_KEY + theme, isAvailable, true);
+            if (isAvailable && !themeDictionary[theme].IsAvailable)
+            {
+                GameServices.GetDB().SetLong(THEME_PURCHASE_DATE_DB_KEY + theme, DateTime.UtcNow.Ticks, false);
+            }
+            GameServices.GetDB().SetBool(THEME_DB_KEY + theme, isAvailable, true);
             themeDictionary[theme].IsAvailable = isAvailable;
+        }
+
+        /// <summary>
+        /// The time (UTC) SetThemeAvailable unlocked the theme; DateTime.MinValue for a theme
+        /// that was free from the start or never unlocked.
+        /// </summary>
+        public DateTime GetPurchaseDate(Theme theme)
+        {
+            return new DateTime(GameServices.GetDB().GetLong(THEME_PURCHASE_DATE_DB_KEY + theme, DateTime.MinValue.Ticks), DateTimeKind.Utc);
         }
 
 
@@ -169,7 +218,7 @@ namespace Assets.Scripts.Framework.Services.Theme
                     // built-in unlocked default.
                     if (!themeInfo.IsAvailable)
                     {
-                        themeInfo.IsAvailable = ServiceLocator.GetDB().GetBool(THEME_DB_KEY + theme, false);
+                        themeInfo.IsAvailable = GameServices.GetDB().GetBool(THEME_DB_KEY + theme, false);
                     }
                 }
             }  
@@ -206,7 +255,7 @@ namespace Assets.Scripts.Framework.Services.Theme
 
         private void OnThemeChange()
         {
-            _currentTheme = ServiceLocator.GetSettings().GetSettingEnum<Theme>(SettingsType.THEME);
+            _currentTheme = GameServices.GetSettings().GetSettingEnum<Theme>(SettingsType.THEME);
             InitTheme();
         }
 
