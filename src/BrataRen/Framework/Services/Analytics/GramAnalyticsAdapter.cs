@@ -171,7 +171,7 @@ namespace BrataRen.Framework.Services.Analytics
 
             config.SetMode(service.environment == GGEnvironment.DEVELOPMENT || service.environment == GGEnvironment.TEST
                            ? Mode.DEBUG
-                           : Mode.PRODUCTION);
+                           : Mode.PROD);
 
             return true;
         }
