@@ -3,7 +3,7 @@
 // token; trackEvent() records the event with its token and revenue. As the SDK does, the results
 // come back on later frames to the GameObject named by the delegates' scene name, which calls the
 // success delegate with the device's adid (kept in the data folder) or the failure delegate.
-// Sessions and Events hold what was recorded, for the tests.
+// Sessions and Events hold what was recorded, for the tests; Engine.Reset clears them.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -69,6 +69,9 @@ namespace com.adjust.sdk
         public static readonly List<AdjustEvent> Events = new List<AdjustEvent>();
 
         static AdjustConfig config;
+
+        // a fresh device forgets the SDK's state
+        static Adjust() { StandIns.Engine.Resetting += () => { config = null; Sessions.Clear(); Events.Clear(); }; }
 
         public static void start(AdjustConfig adjustConfig)
         {
