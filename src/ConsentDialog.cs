@@ -143,7 +143,7 @@ public class ConsentDialog : MonoBehaviour, IGDPRControllerAware
 
     private void OnConsentStatusChange(bool isChecked)
     {
-        wipConsentStatus = isChecked ? ConsentStatus.ACCEPT : ConsentStatus.DECLINE;
+        wipConsentStatus = isChecked ? ConsentStatus.ACCEPT : ConsentStatus.DENY;
 
         setConsentStatusText((ConsentStatus)wipConsentStatus);
     }

@@ -309,7 +309,9 @@ namespace BrataRen.Framework.Services.DataPolicy
 
         private void completeProcess()
         {
-            dialogController.OnQueueCompleted -= completeProcess;
+            // Also reached when the dialog prefab could not be loaded (no controller then).
+            if (dialogController != null)
+                dialogController.OnQueueCompleted -= completeProcess;
 
             if (isInternetReachable())
             {

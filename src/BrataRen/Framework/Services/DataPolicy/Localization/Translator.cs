@@ -76,7 +76,7 @@ namespace BrataRen.Framework.Services.DataPolicy.Localization
         public void SetTranslationsFromJSON(string jsonText)
         {
             Dictionary<string, object> dic = JsonConvert.DeserializeObject<Dictionary<string, object>>(jsonText);
-            SystemLanguage currentLanguage = Language;
+            SystemLanguage currentLanguage = (SystemLanguage)Language;
             var languageTextDic = JsonConvert.DeserializeObject<Dictionary<string, string>>(dic["languageText"].ToString());
             string newLanguage = languageTextDic["language"];
             if (currentLanguage.ToString() != newLanguage)
