@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using BrataRen.Framework.Services.ABTest;
-using BrataRen.Framework.Services.GGNetworking;
+using BrataRen.Framework.Util;
 using BrataRen.Framework.GGAnalytics.SDK;
 using UnityEngine;
 
