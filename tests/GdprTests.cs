@@ -77,6 +77,8 @@ public class GdprTests : IDisposable
         typeof(ServiceLocator).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
     }
 
+    static List<string> OpenedUrls { get { return Device.Intents.Select(e => e.Data).ToList(); } }
+
     static IPersistencyService DB { get { return ServiceLocator.Instance.GetService<IPersistencyService>(); } }
 
     static bool Shown(string dialog) { return Engine.Find(dialog) != null; }
@@ -142,10 +144,10 @@ public class GdprTests : IDisposable
         Assert.True(service.ShowPrivacyPolicySettings());
         Assert.True(Shown("PrivacySettingsDialog"));
         Click("TermsOfServiceButton");
-        Assert.Contains("http://m.publisher.example/legal/terms-of-service", Device.OpenedUrls);
+        Assert.Contains("http://m.publisher.example/legal/terms-of-service", OpenedUrls);
         service.ShowPrivacyPolicySettings();
         Click("PrivacyPolicyButton");
-        Assert.Contains("http://m.publisher.example/privacy/policy", Device.OpenedUrls);
+        Assert.Contains("http://m.publisher.example/privacy/policy", OpenedUrls);
 
         // Consent can be changed, and the change is synced at once.
         events.Clear();
@@ -258,7 +260,7 @@ public class GdprTests : IDisposable
         Boot("en_US");
         Click("NoticeAcceptButton");
 
-        Application.internetReachability = NetworkReachability.NotReachable;
+        Device.Online = false;
         Assert.False(service.ShowPrivacyPolicySettings());
         Assert.True(Shown("ErrorDialog"));
         Assert.Equal("No connection", Tmp("ErrorTitle"));
@@ -271,7 +273,7 @@ public class GdprTests : IDisposable
         controller.HandleTermsOfServiceOpenRequest(GDPRDialogController.DialogType.Notice);
         Engine.Frames(2);
         Assert.True(Shown("ErrorDialog"));
-        Assert.DoesNotContain("http://m.publisher.example/legal/terms-of-service", Device.OpenedUrls);
+        Assert.DoesNotContain("http://m.publisher.example/legal/terms-of-service", OpenedUrls);
         Click("ErrorOkButton");
         Assert.True(Shown("NoticeDialog"));
     }
