@@ -53,6 +53,56 @@ public class SqliteTests
         Assert.Contains("SELECT * FROM stats WHERE user_id = 1 UNION SELECT * FROM stats WHERE user_id = 2", text);
     }
 
+    // J28: the inspector-driven example inserts, queries, deletes and closes as its flags ask.
+    [Fact]
+    public void InspectorExampleInsertsQueriesDeletesAndCloses()
+    {
+        StandIns.Engine.Reset(FreshDataFolder());
+        var go = new GameObject("SQLiteExample");
+        go.SetActive(false);
+        var example = go.AddComponent<SQLiteExample>();
+        example._databaseName = "Inspector";
+        example._tableDefinition = new SqliteTable("score", "name", SqliteFieldType.String);
+        example._tableDefinition.AddField("points", SqliteFieldType.Int);
+        example._rowData = new List<UpdateRow>();
+        foreach (var entry in new[] { ("ada", 3), ("ben", 5) })
+            example._rowData.Add(new UpdateRow { fields = new List<UpdateField> {
+                new UpdateField { fieldName = "name", fieldType = SqliteFieldType.String, stringValue = entry.Item1 },
+                new UpdateField { fieldName = "points", fieldType = SqliteFieldType.Int, intValue = entry.Item2 } } });
+        example._query = new SqliteQuery("score") { orderByFieldName = "points", orderType = SqliteOrderType.Descending };
+
+        TextWriter console = Console.Out;
+        var output = new StringWriter();
+        Console.SetOut(output);
+        try
+        {
+            go.SetActive(true);
+            example._doInsertRows = true;
+            example._doQuery = true;
+            StandIns.Engine.Frame();
+            Assert.Contains("Query result: found 2 rows", output.ToString());
+            Assert.Contains(" [0] name=name, type=String, value=ben", output.ToString());
+
+            example._deleteFromTable = "score";
+            example._deleteIndex = new UpdateField { fieldName = "name", fieldType = SqliteFieldType.String, stringValue = "ben" };
+            example._deleteRow = true;
+            example._doQuery = true;
+            StandIns.Engine.Frame();
+            Assert.Contains("Query result: found 1 rows", output.ToString());
+
+            example._doCloseConnection = true;
+            StandIns.Engine.Frame();
+            example._doCloseConnection = true;
+            StandIns.Engine.Frame();
+            Assert.Contains("Closed the database connection.", output.ToString());
+            Assert.Empty(StandIns.Engine.Errors);
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+    }
+
     [Fact]
     public void WhereScopeJoinsItsPredicatesAndGroupsAsCalled()
     {
