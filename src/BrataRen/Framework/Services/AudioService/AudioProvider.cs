@@ -40,5 +40,18 @@ namespace BrataRen.Framework.Services.AudioService
         {
             PlayEffect(effect);
         }
+
+        /// <summary>
+        /// The sound is the SFX setting, which the effect controller follows.
+        /// </summary>
+        public bool IsMuted()
+        {
+            return !GameServices.GetSettings().GetSettingBool(SettingsType.SFX);
+        }
+
+        public void ToggleAudio()
+        {
+            GameServices.GetSettings().SetSetting(SettingsType.SFX, IsMuted());
+        }
     }
 }
