@@ -16,7 +16,7 @@ public class StarAnimation : UnityEngine.MonoBehaviour
 		UnityEngine.Vector3 localScale = gameObject.transform.localScale;
 		gameObject.transform.localScale = UnityEngine.Vector3.zero;
 		gameObject.gameObject.SetActive(value: true);
-		LeanTween.scale(gameObject.gameObject, localScale, 0.25f).setEase(LeanTweenType.easeOutBack).setOnComplete(delegate
+		LeanTween.scale(gameObject.gameObject, localScale, 0.25f).setEase(LeanTweenType.easeOutBack).setOnComplete(() =>
 		{
 			MoveAnimation(gameObject, startPosition, targetSprite, targetText, moveTime, useParticle);
 		}).setDelay(delay);
@@ -33,7 +33,7 @@ public class StarAnimation : UnityEngine.MonoBehaviour
 			new UnityEngine.Vector3(startPosition.x + (targetText.transform.position.x - startPosition.x) / 2f + UnityEngine.Mathf.Abs(targetText.transform.position.y - startPosition.y) / 4f, startPosition.y + (targetText.transform.position.y - startPosition.y) / 2f + UnityEngine.Mathf.Abs(targetText.transform.position.x - startPosition.x) / 4f, 0f),
 			new UnityEngine.Vector3(startPosition.x + (targetText.transform.position.x - startPosition.x) / 2f + UnityEngine.Mathf.Abs(targetText.transform.position.y - startPosition.y) / 4f, startPosition.y + (targetText.transform.position.y - startPosition.y) / 2f + UnityEngine.Mathf.Abs(targetText.transform.position.x - startPosition.x) / 4f, 0f),
 			new UnityEngine.Vector3(targetText.transform.position.x - 10f * GetComponent<UnityEngine.Canvas>().scaleFactor, targetText.transform.position.y + 20f * GetComponent<UnityEngine.Canvas>().scaleFactor, 0f)
-		}, moveTime).setOnComplete(delegate
+		}, moveTime).setOnComplete(() =>
 		{
 			TargetObjectAnimation(targetSprite, targetText);
 			if (useParticle)
@@ -42,7 +42,7 @@ public class StarAnimation : UnityEngine.MonoBehaviour
 				particleEffect.Clear();
 				particleEffect.Play();
 			}
-			LeanTween.delayedCall(1f, delegate
+			LeanTween.delayedCall(1f, () =>
 			{
 				UnityEngine.Object.Destroy(base.gameObject);
 			});
@@ -57,13 +57,13 @@ public class StarAnimation : UnityEngine.MonoBehaviour
 	{
 		LeanTween.cancel(targetSprite);
 		UnityEngine.Vector3 startScale = targetSprite.transform.localScale;
-		LeanTween.scale(targetSprite, new UnityEngine.Vector3(startScale.x * 1.3f, startScale.y * 1.3f, startScale.z * 1.3f), 0.065f).setOnComplete(delegate
+		LeanTween.scale(targetSprite, new UnityEngine.Vector3(startScale.x * 1.3f, startScale.y * 1.3f, startScale.z * 1.3f), 0.065f).setOnComplete(() =>
 		{
 			LeanTween.scale(targetSprite, new UnityEngine.Vector3(startScale.x, startScale.y, startScale.z), 0.065f);
 		});
 		LeanTween.cancel(targetText);
 		UnityEngine.Vector3 startScale2 = targetText.transform.localScale;
-		LeanTween.scale(targetText, new UnityEngine.Vector3(startScale2.x * 1.3f, startScale2.y * 1.3f, startScale2.z * 1.3f), 0.065f).setOnComplete(delegate
+		LeanTween.scale(targetText, new UnityEngine.Vector3(startScale2.x * 1.3f, startScale2.y * 1.3f, startScale2.z * 1.3f), 0.065f).setOnComplete(() =>
 		{
 			LeanTween.scale(targetText, new UnityEngine.Vector3(startScale2.x, startScale2.y, startScale2.z), 0.065f);
 		});

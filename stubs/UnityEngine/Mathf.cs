@@ -9,6 +9,7 @@ namespace UnityEngine
         public const float Epsilon = float.Epsilon;
 
         public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
+        public static float Ceil(float f) { return (float)Math.Ceiling(f); }
         public static int FloorToInt(float f) { return (int)Math.Floor(f); }
         public static int RoundToInt(float f) { return (int)Math.Round(f, MidpointRounding.ToEven); }
         public static float Abs(float f) { return Math.Abs(f); }

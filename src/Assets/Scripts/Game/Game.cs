@@ -7,6 +7,7 @@ using BrataRen.Framework.Services.Advertising;
 using BrataRen.Framework.Services.DataPolicy;
 using UnityEngine;
 using Util = BrataRen.Framework.Util;
+using ConsentStatus = BrataRen.Framework.Services.DataPolicy.ConsentStatus;
 
 namespace Assets.Scripts.Game
 {
