@@ -12,7 +12,6 @@ using System.Collections;
 using System.Collections.Generic;
 using BrataRen.Framework.Services.Database;
 using UnityEngine;
-using BrataRen.Framework.Events;
 using Assets.Scripts.Framework.SceneAttach;
 using BrataRen.Framework;
 using Newtonsoft.Json;
