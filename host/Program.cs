@@ -55,6 +55,9 @@ static class Host
     // What the game's scene holds: the main camera and the Game object with its splash.
     static void OpenScene()
     {
+        // The app's build hands the framework the secret its backends sign their answers with.
+        BrataRen.Framework.Context.Context.GetInstance().PutData(BrataRen.Framework.Core.CoreConsts.Context.NAME,
+            BrataRen.Framework.Core.CoreConsts.Context.KEY__GG_API_SHARED_SECRET, StandIns.Server.StandInServer.SharedSecret, false);
         var camera = new GameObject("Main Camera") { tag = "MainCamera" };
         camera.AddComponent<Camera>().orthographic = true;
         camera.transform.position = new Vector3(0, 0, -10);

@@ -17,6 +17,9 @@ public static class GameRunner
     {
         Engine.Reset(dataFolder);
         UIManager.Instance = null;
+        // The app's build hands the framework the secret its backends sign their answers with.
+        BrataRen.Framework.Context.Context.GetInstance().PutData(BrataRen.Framework.Core.CoreConsts.Context.NAME,
+            BrataRen.Framework.Core.CoreConsts.Context.KEY__GG_API_SHARED_SECRET, StandIns.Server.StandInServer.SharedSecret, false);
 
         var camera = new GameObject("Main Camera") { tag = "MainCamera" };
         camera.AddComponent<Camera>().orthographic = true;

@@ -28,6 +28,9 @@ public class ServicesTests
         typeof(ServiceLocator).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         typeof(GGAppVersionTracker).GetField("initialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         Engine.Reset(folder);
+        // The app's build hands the framework the secret its backends sign their answers with.
+        BrataRen.Framework.Context.Context.GetInstance().PutData(BrataRen.Framework.Core.CoreConsts.Context.NAME,
+            BrataRen.Framework.Core.CoreConsts.Context.KEY__GG_API_SHARED_SECRET, StandIns.Server.StandInServer.SharedSecret, false);
     }
 
     static string Folder()

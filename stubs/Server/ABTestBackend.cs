@@ -23,7 +23,7 @@ namespace StandIns.Server
         public const string Host = "abtest.example";
         public const string TestFile = "abtest.json";
 
-        public static string SharedSecret = Environment.GetEnvironmentVariable("GAME_SHARED_S");
+        public static string SharedSecret = StandInServer.SharedSecret;
 
         public static void Register(StandInServer server)
         {

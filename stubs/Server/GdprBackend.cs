@@ -19,7 +19,7 @@ namespace StandIns.Server
     {
         public const string Host = "gdpr.example";
 
-        public static string SharedSecret = Environment.GetEnvironmentVariable("GAME_SHARED_S");
+        public static string SharedSecret = StandInServer.SharedSecret;
 
         public class Player
         {

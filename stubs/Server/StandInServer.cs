@@ -43,6 +43,10 @@ namespace StandIns.Server
     {
         public const string Setting = "GAME_SERVER";
 
+        /// <summary>The secret the backends sign their answers with (setting GAME_SHARED_S); the host
+        /// hands the same value to the game in the common context, as the app's build does.</summary>
+        public static string SharedSecret = Environment.GetEnvironmentVariable("GAME_SHARED_S") ?? "stand-in-shared-secret";
+
         readonly HttpListener listener = new HttpListener();
         readonly List<KeyValuePair<string, Func<StandInRequest, StandInResponse>>> routes =
             new List<KeyValuePair<string, Func<StandInRequest, StandInResponse>>>();
