@@ -82,8 +82,8 @@ public class PersistencyTests
     public void FutureAdapterMismatchIsReported()
     {
         FreshDataFolder();
-        if (!ServiceLocator.Instance.HasService<IAnalyticsService>())
-            ServiceLocator.Instance.LoadServices(new Dictionary<Type, IService> { { typeof(IAnalyticsService), new RecordingAnalytics() } });
+        typeof(ServiceLocator).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+        ServiceLocator.Instance.LoadServices(new Dictionary<Type, IService> { { typeof(IAnalyticsService), new RecordingAnalytics() } });
         var analytics = Assert.IsType<RecordingAnalytics>(ServiceLocator.Instance.GetService<IAnalyticsService>());
         analytics.Events.Clear();
 

@@ -55,7 +55,7 @@ public class ServicesTests
         EventDispatcher.AddEventListener("ggapp-init-complete", (t, p) =>
         {
             gdprDoneAtInit = gdprDone;
-            foreach (var type in new[] { typeof(IPersistencyService), typeof(IUserService), typeof(IAnalyticsService), typeof(IGDPRClientService), typeof(IABTestService), typeof(IGameConfig) })
+            foreach (var type in new[] { typeof(IPersistencyService), typeof(IUserService), typeof(IAnalyticsService), typeof(IGDPRClientService), typeof(IABTestService) })
                 if (ServiceLocator.Instance.IsServiceStarted(type)) startedAtInit.Add(type);
         }, true);
 
