@@ -44,6 +44,9 @@ public class NetConfigManager : MonoBehaviour
 
     private readonly int localPromoVersion;
 
+    // The engine creates the component with no arguments: no promo is known locally.
+    public NetConfigManager() : this(0) { }
+
     public NetConfigManager(int localPromoVersion)
     {
         this.localPromoVersion = localPromoVersion;
@@ -124,6 +127,7 @@ public class NetConfigManager : MonoBehaviour
 
         if (netConfig.HasKey(KEY_PROMO_VERSION))
         {
+            promoVersion = netConfig.GetInt(KEY_PROMO_VERSION, promoVersion);
             if (promoVersion > localPromoVersion)
             {
                 promoIOSURL = netConfig.GetString("promoIOSURL", promoIOSURL);
