@@ -137,6 +137,8 @@ public class PromoManager: PopupRoot
 	IEnumerator loadPromoIcon(String url){
 		WWW www = new WWW(url);
 		yield return www;
+		// A failed download is neither shown nor saved; the next start tries again.
+		if (!string.IsNullOrEmpty(www.error)) yield break;
 
 		setButtonIconSize(www.texture.width, www.texture.height);
 		MainMenuPromoButton.GetComponent<Image>().sprite = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f));
@@ -152,6 +154,7 @@ public class PromoManager: PopupRoot
 	{
 		WWW www = new WWW(url);
 		yield return www;
+		if (!string.IsNullOrEmpty(www.error)) yield break;
 
 		setBigPictureSize(www.texture.width, www.texture.height);
 		BigPicture.sprite = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f));
