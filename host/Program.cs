@@ -2,8 +2,10 @@
 // with its splash child, then frames), over the stand-in engine, and reads commands on stdin.
 // Its answers go to stdout; the engine's log and the device's to stderr.
 //
-//   dotnet run --project host [-- <data folder>]     (else GAME_DATA_DIR, else ./game-data)
-//   GAME_SERVER=<base URL of the stand-in server>    points the game's servers at it
+//   dotnet run --project host [-- <data folder>] [--server <server folder>]
+//     data folder: the device's app data (else GAME_DATA_DIR, else ./game-data)
+//     --server: starts the stand-in server over that folder and points the game's servers at it;
+//     else GAME_SERVER=<base URL of a stand-in server> does, if set
 //
 // Commands, one a line:
 //   tap <name> | tap <x> <y>          tap a button by its object's name, or a screen point
@@ -19,6 +21,7 @@ using System.IO;
 using System.Linq;
 using Assets.Scripts.Game;
 using StandIns;
+using StandIns.Server;
 using UnityEngine;
 
 static class Host
@@ -31,7 +34,16 @@ static class Host
         answer = Console.Out;
         Console.SetOut(Console.Error);
 
-        string data = args.Length > 0 ? args[0] : Environment.GetEnvironmentVariable("GAME_DATA_DIR") ?? "game-data";
+        int serverArg = Array.IndexOf(args, "--server");
+        StandInServer server = null;
+        if (serverArg >= 0)
+        {
+            server = StandInServer.Start(Path.GetFullPath(args[serverArg + 1]));
+            Environment.SetEnvironmentVariable(StandInServer.Setting, server.BaseUrl);
+            Console.Error.WriteLine("[host] stand-in server " + server.BaseUrl + " over " + server.DataDir);
+        }
+        var positional = args.Where((a, i) => serverArg < 0 || (i != serverArg && i != serverArg + 1)).ToArray();
+        string data = positional.Length > 0 ? positional[0] : Environment.GetEnvironmentVariable("GAME_DATA_DIR") ?? "game-data";
         Engine.Reset(Path.GetFullPath(data));
         OpenScene();
         Engine.Until(() => UIManager.Instance != null, 30);
@@ -50,6 +62,7 @@ static class Host
             Report();
         }
         if (!Engine.QuitRequested) Engine.Quit();
+        if (server != null) server.Dispose();
     }
 
     // What the game's scene holds: the main camera and the Game object with its splash.

@@ -32,4 +32,34 @@ public class StartTests
         Assert.Equal("1234", Engine.Texts()["ScoreLabel"]);
         Assert.Contains("button PlayButton\n", Engine.Dump());
     }
+
+    // The star system is on when the game config says so (an A/B test from the backend): the
+    // star canvas, with the star count kept across starts.
+    [Fact]
+    public void WithTheStarSystemTheMenuShowsTheStarsKept()
+    {
+        var data = GameRunner.NewDataFolder();
+        using (var server = StandInServer.Start(data + "-server"))
+        {
+            File.WriteAllText(server.DataFile(ABTestBackend.TestFile), "{ \"testKey\": \"stars\", \"variants\": { \"on\": { \"StarSystemEnabled\": 1 } } }");
+            Environment.SetEnvironmentVariable(StandInServer.Setting, server.BaseUrl);
+            try
+            {
+                // The test registers during the first start; its values count from the next one.
+                GameRunner.Start(data);
+                Assert.True(Engine.Until(() => GameServices.GetABTest().IsInABTest(), 10));
+                GameRunner.Restart(data);
+                Assert.Empty(Engine.Errors);
+                Assert.Equal("0", Engine.Texts()["StarLabel"]);
+                Assert.Equal("0", Engine.Texts()["ScoreLabel"]);
+
+                GameServices.GetStarService().AddStar(25);
+                GameRunner.Restart(data);
+
+                Assert.Empty(Engine.Errors);
+                Assert.Equal("25", Engine.Texts()["StarLabel"]);
+            }
+            finally { Environment.SetEnvironmentVariable(StandInServer.Setting, null); }
+        }
+    }
 }
