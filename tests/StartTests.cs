@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using BrataRen.Framework.Services;
@@ -34,7 +35,8 @@ public class StartTests
     }
 
     // The star system is on when the game config says so (an A/B test from the backend): the
-    // star canvas, with the star count kept across starts.
+    // star canvas, with the star count kept across starts; on a day-first device too (the
+    // limited-time themes' dates).
     [Fact]
     public void WithTheStarSystemTheMenuShowsTheStarsKept()
     {
@@ -43,6 +45,8 @@ public class StartTests
         {
             File.WriteAllText(server.DataFile(ABTestBackend.TestFile), "{ \"testKey\": \"stars\", \"variants\": { \"on\": { \"StarSystemEnabled\": 1 } } }");
             Environment.SetEnvironmentVariable(StandInServer.Setting, server.BaseUrl);
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("tr-TR");
             try
             {
                 // The test registers during the first start; its values count from the next one.
@@ -59,7 +63,11 @@ public class StartTests
                 Assert.Empty(Engine.Errors);
                 Assert.Equal("25", Engine.Texts()["StarLabel"]);
             }
-            finally { Environment.SetEnvironmentVariable(StandInServer.Setting, null); }
+            finally
+            {
+                Environment.SetEnvironmentVariable(StandInServer.Setting, null);
+                CultureInfo.CurrentCulture = culture;
+            }
         }
     }
 }
