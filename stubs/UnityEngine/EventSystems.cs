@@ -2,7 +2,9 @@
 // the stand-in's frame loop (StandIns.Engine) hands the fed pointer to EventSystem.Process, which finds
 // the topmost UI graphic under it (by its RectTransform's screen rect, CanvasGroups and canvas order)
 // or, through a camera's PhysicsRaycaster, the nearest collider, and sends down/up/click and, while
-// the pointer is held, enter/exit to the handlers there and in their parents, as the engine does.
+// the pointer is held, enter/exit to the handlers there and in their parents, as the engine does. A
+// lifted finger leaves what it was over (exit, as the touch input module sends on touch-up) once the
+// game's scripts have seen the release in that frame: they take it at the next Process.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -105,9 +107,9 @@ namespace UnityEngine.EventSystems
 
         // ---- the stand-in's pointer processing ----
 
-        static PointerEventData pointer;
+        static PointerEventData pointer, lifted;
 
-        internal static void Reset() { pointer = null; current = null; }
+        internal static void Reset() { pointer = null; lifted = null; current = null; }
 
         // The topmost UI graphic that takes raycasts at the point, else the nearest collider seen by a
         // camera that has a PhysicsRaycaster.
@@ -126,6 +128,7 @@ namespace UnityEngine.EventSystems
 
         internal static void Process()
         {
+            if (lifted != null) { Hover(lifted, null); lifted = null; }
             bool down = Input.GetMouseButtonDown(0), up = Input.GetMouseButtonUp(0), held = Input.GetMouseButton(0);
             if (!down && !up && !held) return;
             Vector2 point = Input.mousePosition;
@@ -158,7 +161,7 @@ namespace UnityEngine.EventSystems
                     data.clickCount = 1;
                     Handlers.Send<IPointerClickHandler>(data.pointerPress, h => h.OnPointerClick(data));
                 }
-                Hover(data, null);
+                lifted = data;
                 pointer = null;
             }
         }
