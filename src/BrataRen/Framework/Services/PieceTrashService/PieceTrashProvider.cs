@@ -79,11 +79,11 @@ namespace BrataRen.Framework.Services.PieceTrashService
 
 		public void UseVideo()
 		{
-			GameServices.GetDB().SetInt(DB_VideoWatched, 1);
+			GameServices.GetDB().SetInt(DB_VideoWatched, 1, true);
 		}
 		public void SetVideoAvailable()
 		{
-			GameServices.GetDB().SetInt(DB_VideoWatched, 0);
+			GameServices.GetDB().SetInt(DB_VideoWatched, 0, true);
 		}
 		public int GetFreeSpace()
 		{
@@ -103,7 +103,7 @@ namespace BrataRen.Framework.Services.PieceTrashService
 		public void GiveFullSpace()
 		{
 			UsedSpace = 0;
-			GameServices.GetDB().SetInt(DB_UsedSpaceKey, 0);
+			GameServices.GetDB().SetInt(DB_UsedSpaceKey, 0, true);
 			TriggerListeners();
 		}
 
@@ -114,7 +114,9 @@ namespace BrataRen.Framework.Services.PieceTrashService
 			// bottoms out at zero.
 			if(UsedSpace >= MaxSpace)
 				UsedSpace = MaxSpace;
-			GameServices.GetDB().SetInt(DB_UsedSpaceKey, UsedSpace);
+			// Each write is flushed: a drop comes after the board's own save, and unflushed it was
+			// lost when the app was killed before the next one.
+			GameServices.GetDB().SetInt(DB_UsedSpaceKey, UsedSpace, true);
 			TriggerListeners();
 		}
 
