@@ -96,12 +96,12 @@ namespace UnityEngine
         public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
-            return Walk(transform, includeInactive).SelectMany(g => g.components).FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c));
+            return Below(transform, includeInactive).SelectMany(g => g.components).FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c));
         }
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
-            return Walk(transform, includeInactive).SelectMany(g => g.components).Where(c => !c.destroyed).OfType<T>().ToArray();
+            return Below(transform, includeInactive).SelectMany(g => g.components).Where(c => !c.destroyed).OfType<T>().ToArray();
         }
         public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
         {
@@ -123,6 +123,16 @@ namespace UnityEngine
             for (var t = transform; t != null; t = t.parent)
                 if (includeInactive || t.gameObject.activeInHierarchy) list.AddRange(t.gameObject.GetComponents<T>());
             return list.ToArray();
+        }
+
+        // The object searched from and its descendants: inactive ones only when asked, judged below the
+        // object itself, as the engine does (a hidden dialog's button still finds its label).
+        static IEnumerable<GameObject> Below(Transform root, bool includeInactive)
+        {
+            yield return root.gameObject;
+            foreach (var child in root.children.ToArray())
+                if (includeInactive || child.gameObject.activeSelfFlag)
+                    foreach (var g in Below(child, includeInactive)) yield return g;
         }
 
         // This object and its descendants in hierarchy order; inactive branches only when asked.
