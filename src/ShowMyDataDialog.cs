@@ -81,6 +81,7 @@ public class ShowMyDataDialog : MonoBehaviour, IGDPRControllerAware {
 
     public bool RequestShow(Dictionary<DialogOptions, object> options = null) {
         emailInputField.text = string.Empty;
+        currentText = string.Empty; // else the next Update takes the cleared field for an edit and drops the error below
         if (options != null && options.ContainsKey(DialogOptions.SHOW_ENTER_EMAIL_ERROR) && (bool)options[DialogOptions.SHOW_ENTER_EMAIL_ERROR]) { 
             errorMessage.gameObject.SetActive(true);
         }
@@ -107,7 +108,7 @@ public class ShowMyDataDialog : MonoBehaviour, IGDPRControllerAware {
         return false;
       }
 
-       System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex(@"^([\w-\.]+@([\w-]+\.)+[\w-]{2,4})?$");
+       System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex(@"^([\w-\.]+@([\w-]+\.)+[\w-]{2,})?$"); // any top-level domain length (was {2,4}, which refused e.g. .online)
        if (!regex.IsMatch(email)){
         return false;
        }
