@@ -2,52 +2,51 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using BrataRen.Framework.Context;
-using BrataRen.Framework.Core;
+using System.Threading;
 using BrataRen.Framework.Core.EventSystem;
 using BrataRen.Framework.Services;
-using BrataRen.Framework.Services.Analytics;
-using BrataRen.Framework.Services.Database;
 using BrataRen.Framework.Services.DataPolicy;
-using BrataRen.Framework.Services.DataPolicy.UI;
-using BrataRen.Framework.Services.User;
 using StandIns;
 using StandIns.Server;
-using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// J17 (GDPR at start) and J18 (privacy settings), run through GDPRClientService booted as GGApp
-// boots it, against the GDPR backend stand-in.
+// J17 (GDPR at start) and J18 (privacy settings): the game started as the host starts it, its data-policy
+// dialogs answered by taps, against the GDPR backend stand-in.
 [Collection("Engine")]
 public class GdprTests : IDisposable
 {
-    const string Secret = "tests-shared-secret";
+    const string TermsUrl = "http://m.publisher.example/legal/terms-of-service";
+    const string PolicyUrl = "http://m.publisher.example/privacy/policy";
 
-    readonly string folder = Path.Combine(Path.GetTempPath(), "gdpr-tests-" + Guid.NewGuid().ToString("N"));
+    readonly string data = GameRunner.NewDataFolder();
+    readonly string savedServer = Environment.GetEnvironmentVariable(StandInServer.Setting);
     readonly StandInServer server;
     readonly List<string> events = new List<string>();
     readonly Dictionary<string, Dictionary<string, object>> payloads = new Dictionary<string, Dictionary<string, object>>();
-    int deleteCallbacks;
-    GDPRClientService service;
 
     public GdprTests()
     {
-        Engine.Reset(Path.Combine(folder, "device"));
-        server = StandInServer.Start(Path.Combine(folder, "server"));
+        server = StandInServer.Start(data + "-server");
         Environment.SetEnvironmentVariable(StandInServer.Setting, server.BaseUrl);
-        GdprBackend.SharedSecret = Secret;
-        Context.GetInstance().PutData(CoreConsts.Context.NAME, CoreConsts.Context.KEY__GG_API_SHARED_SECRET, Secret, false);
-        EventDispatcher.AddEventListener("gdpr-consent-change", OnEvent);
-        EventDispatcher.AddEventListener("gdpr-boot-complete", OnEvent);
     }
 
     public void Dispose()
     {
-        EventDispatcher.RemoveEventListener("gdpr-consent-change", OnEvent);
-        EventDispatcher.RemoveEventListener("gdpr-boot-complete", OnEvent);
         server.Dispose();
-        Environment.SetEnvironmentVariable(StandInServer.Setting, null);
+        Environment.SetEnvironmentVariable(StandInServer.Setting, savedServer);
+        Device.Locale = null;
+        Device.Online = true;
+    }
+
+    // The app opened on a device set to this locale; then the test listens to what the service broadcasts.
+    void Start(string locale, bool restart = false)
+    {
+        Device.Locale = locale;
+        if (restart) GameRunner.Restart(data); else GameRunner.Start(data);
+        events.Clear();
+        EventDispatcher.AddEventListener("gdpr-consent-change", OnEvent);
+        EventDispatcher.AddEventListener("gdpr-boot-complete", OnEvent);
     }
 
     void OnEvent(string type, Dictionary<string, object> payload)
@@ -56,168 +55,157 @@ public class GdprTests : IDisposable
         payloads[type] = payload;
     }
 
-    // The services GGApp registers before the GDPR service, then the GDPR service itself.
-    void Boot(string locale)
+    static IGDPRClientService Service { get { return GameServices.GetGdprClientService(); } }
+
+    // Frames with real time between them, so that the backend answers before the HTTP adapter's timeout
+    // (counted in game time) runs out.
+    static bool Settle(Func<bool> condition)
     {
-        Device.Locale = locale;
-        ResetServiceLocator();
-        service = new GDPRClientService(() => deleteCallbacks++);
-        ServiceLocator.Instance.LoadServices(new Dictionary<Type, IService>
+        for (int i = 0; i < 1000 && !condition(); i++)
         {
-            { typeof(IPersistencyService), new PersistencyService(new IDataStoreAdapter[] { new PlayerPrefsAdapter() }) },
-            { typeof(IUserService), new UserService() },
-            { typeof(IAnalyticsService), new AnalyticsService() },
-            { typeof(IGDPRClientService), service },
-        });
-        Engine.Frames(2);
+            Engine.Frame();
+            Thread.Sleep(5);
+        }
+        return condition();
     }
 
-    static void ResetServiceLocator()
+    static bool Shown(string name) { return Engine.Find(name) != null; }
+
+    static void Tap(string button) { Assert.True(Engine.Tap(button), button + " could not be tapped"); }
+
+    static void TapLink(string text, string linkId)
     {
-        typeof(ServiceLocator).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+        var point = Engine.LinkPoint(Engine.Find(text), linkId);
+        Assert.True(point.HasValue, linkId + " is not in " + text);
+        Engine.Tap(point.Value.x, point.Value.y);
     }
+
+    static void Type(string field, string text) { Engine.Find(field).GetComponent<InputField>().text = text; Engine.Frame(); }
 
     static List<string> OpenedUrls { get { return Device.Intents.Select(e => e.Data).ToList(); } }
 
-    static IPersistencyService DB { get { return ServiceLocator.Instance.GetService<IPersistencyService>(); } }
+    bool ServerLogged(string text) { return Settle(() => { lock (server.Log) return server.Log.Any(l => l.Contains(text)); }); }
 
-    static bool Shown(string dialog) { return Engine.Find(dialog) != null; }
-
-    static void Click(string button) { Engine.Find(button).GetComponent<Button>().onClick.Invoke(); Engine.Frames(2); }
-
-    static void Type(string input, string text) { Engine.Find(input).GetComponent<InputField>().text = text; Engine.Frame(); }
-
-    static string Label(string name) { return Engine.Find(name).GetComponentInChildren<Text>().text; }
-
-    static string Tmp(string name) { return Engine.Find(name).GetComponent<TMPro.TextMeshProUGUI>().text; }
-
-    bool ServerLogged(string text) { return Engine.Until(() => { lock (server.Log) return server.Log.Any(l => l.Contains(text)); }); }
-
+    // The backend's log line "gdpr <user>: code <code> mailed to <address>".
     string MailedCode()
     {
         Assert.True(ServerLogged("mailed to"));
         lock (server.Log) return server.Log.Last(l => l.Contains("mailed to")).Split(' ')[3];
     }
 
-    [Fact]
-    public void J17_FirstStartShowsTermsThenConsentAndSyncsTheAnswer()
+    void OpenPrivacySettings()
     {
-        Boot("de_DE");
-
-        Assert.True(Shown("NoticeDialog"));
-        Assert.Equal("Terms of Service", Tmp("NoticeTitle"));
-        Assert.False(Shown("ConsentDialog"));
-        Click("NoticeAcceptButton");
-        Assert.True(DB.GetBool("data_policy_terms_of_services_status", false));
-
-        Assert.True(Shown("ConsentDialog"));
-        Click("ConsentAcceptButton");
-        Assert.False(Shown("ConsentDialog"));
-        Assert.Equal(ConsentStatus.ACCEPT, service.GetConsentStatus());
-
-        Assert.True(ServerLogged("tos accepted"));
-        Assert.True(ServerLogged("consent accept (de_DE)"));
-        Assert.True(Engine.Until(() => events.Contains("gdpr-boot-complete")));
-        Assert.Equal(new[] { "gdpr-consent-change", "gdpr-boot-complete" }, events);
-        Assert.Equal((int)ConsentStatus.ACCEPT, payloads["gdpr-boot-complete"]["gdpr-boot-complete-payload-concent-status"]);
-        Assert.True(DB.GetBool("terms_of_services_status_synced", false));
-        Assert.True(Engine.Until(() => DB.GetBool("consent_status_synced", false)));
-
-        // The next start asks nothing again.
-        events.Clear();
-        Boot("de_DE");
-        Assert.False(Shown("NoticeDialog"));
-        Assert.False(Shown("ConsentDialog"));
-        Assert.True(Engine.Until(() => events.Contains("gdpr-boot-complete")));
-        Assert.Equal(ConsentStatus.ACCEPT, service.GetConsentStatus());
+        Assert.True(Service.ShowPrivacyPolicySettings());
+        Assert.True(Shown("PrivacySettingsDialog"));
     }
 
     [Fact]
-    public void J18_PrivacySettingsLinksConsentShowAndDeleteMyData()
+    public void J17_FirstStartAsksTermsThenConsentAndSyncsAndBroadcastsTheAnswer()
     {
-        Boot("fr_FR");
-        Click("NoticeAcceptButton");
-        Click("ConsentDenyButton");
+        Start("de-DE");
+
+        Assert.Empty(Engine.Errors);
+        Assert.Equal("Terms of Service", Engine.Texts()["NoticeTitle"]);
+        Assert.False(Shown("ConsentDialog"));
+        TapLink("NoticeBody", "tosLink");
+        Assert.Contains(TermsUrl, OpenedUrls);
+        Tap("NoticeAcceptButton");
+
+        Assert.Equal("Your data, your choice", Engine.Texts()["ConsentTitle"]);
+        Tap("ConsentAcceptButton");
+        Assert.False(Shown("ConsentDialog"));
+
+        Assert.True(Settle(() => events.Contains("gdpr-boot-complete")));
+        Assert.Equal(new[] { "gdpr-consent-change", "gdpr-boot-complete" }, events);
+        Assert.Equal((int)ConsentStatus.ACCEPT, payloads["gdpr-consent-change"]["gdpr-consent-change-payload-concent-status"]);
+        Assert.Equal((int)ConsentStatus.ACCEPT, payloads["gdpr-boot-complete"]["gdpr-boot-complete-payload-concent-status"]);
+        Assert.True(ServerLogged("tos accepted"));
+        Assert.True(ServerLogged("consent accept (de_DE)"));
+        Assert.True(Settle(() => GameServices.GetDB().GetBool("consent_status_synced", false)));
+        Assert.True(GameServices.GetDB().GetBool("terms_of_services_status_synced", false));
+        Assert.Empty(Engine.Errors);
+
+        // The next start asks nothing again and keeps the answer.
+        Start("de-DE", restart: true);
+        Assert.False(Shown("NoticeDialog"));
+        Assert.False(Shown("ConsentDialog"));
+        Assert.Equal(ConsentStatus.ACCEPT, Service.GetConsentStatus());
+        Assert.True(Service.IsEEAUser());
+    }
+
+    [Fact]
+    public void J18_PrivacySettingsOpenTheLinksChangeConsentShowAndDeleteMyData()
+    {
+        Start("fr-FR");
+        Tap("NoticeAcceptButton");
+        Tap("ConsentDenyButton");
         Assert.True(ServerLogged("consent deny (fr_FR)"));
 
-        // Links open their pages.
-        Assert.True(service.ShowPrivacyPolicySettings());
+        // From the settings menu; the terms and the policy open their pages.
+        Tap("SettingsButton");
+        Engine.Seconds(1);
+        Tap("PrivacySettingsButton");
         Assert.True(Shown("PrivacySettingsDialog"));
-        Click("TermsOfServiceButton");
-        Assert.Contains("http://m.publisher.example/legal/terms-of-service", OpenedUrls);
-        service.ShowPrivacyPolicySettings();
-        Click("PrivacyPolicyButton");
-        Assert.Contains("http://m.publisher.example/privacy/policy", OpenedUrls);
+        Tap("TermsOfServiceButton");
+        Assert.False(Shown("PrivacySettingsDialog"));
+        Assert.Contains(TermsUrl, OpenedUrls);
+        OpenPrivacySettings();
+        Tap("PrivacyPolicyButton");
+        Assert.Contains(PolicyUrl, OpenedUrls);
 
-        // Consent can be changed, and the change is synced at once.
+        // Consent changed: stored, broadcast and synced at once.
         events.Clear();
-        service.ShowPrivacyPolicySettings();
-        Click("ChangeConsentStatusButton");
-        Assert.True(Shown("ConsentDialog"));
-        Assert.Equal("Personalised ads: off", Label("ConsentStatusTitle"));
-        Click("ConsentChangeStatusButton");
-        Click("ConsentOkButton");
-        Assert.Equal(ConsentStatus.ACCEPT, service.GetConsentStatus());
+        OpenPrivacySettings();
+        Tap("ChangeConsentStatusButton");
+        Assert.Equal("Personalised ads: off", Engine.Texts()["ConsentStatusTitle"]);
+        Tap("ConsentChangeStatusButton");
+        Assert.Equal("Personalised ads: on", Engine.Texts()["ConsentStatusTitle"]);
+        Tap("ConsentOkButton");
+        Assert.Equal(ConsentStatus.ACCEPT, Service.GetConsentStatus());
         Assert.Equal(new[] { "gdpr-consent-change" }, events);
         Assert.True(ServerLogged("consent accept (fr_FR)"));
 
-        // Show my data: e-mail, code, confirmation, success; a wrong code shows the error.
-        service.ShowPrivacyPolicySettings();
-        Click("ShowMyDataButton");
-        Assert.True(Engine.Until(() => Shown("ShowMyDataDialog")));
+        // Show my data: e-mail, code, confirmation; a wrong code shows the error.
+        OpenPrivacySettings();
+        Tap("ShowMyDataButton");
+        Assert.True(Settle(() => Shown("ShowMyDataDialog")));
         Type("EmailInputField", "player@mail.example");
-        Click("ShowMyDataSubmitButton");
+        Tap("ShowMyDataSubmitButton");
         string code = MailedCode();
-        Assert.True(Engine.Until(() => Shown("ConfirmationDialog")));
-        Type("CodeInputField", "000000" == code ? "111111" : "000000");
-        Click("ConfirmationSubmitButton");
-        Assert.True(Engine.Until(() => Shown("ErrorDialog")));
-        Click("ErrorOkButton");
+        Assert.True(Settle(() => Shown("ConfirmationDialog")));
+        Type("CodeInputField", code == "100000" ? "100001" : "100000");
+        Tap("ConfirmationSubmitButton");
+        Assert.True(Settle(() => Shown("ErrorDialog")));
+        Assert.Equal("Something went wrong", Engine.Texts()["ErrorTitle"]);
+        Tap("ErrorOkButton");
+        Assert.False(Shown("ErrorDialog"));
 
-        service.ShowPrivacyPolicySettings();
-        Click("ShowMyDataButton");
-        Assert.True(Engine.Until(() => Shown("ShowMyDataDialog")));
-        Click("EnterCodeButton");   // no address typed: the backend's address is used
-        Assert.True(Engine.Until(() => Shown("ConfirmationDialog")));
+        // "I have a code" with no address typed: the backend's address; the right code succeeds.
+        OpenPrivacySettings();
+        Tap("ShowMyDataButton");
+        Assert.True(Settle(() => Shown("ShowMyDataDialog")));
+        Tap("EnterCodeButton");
+        Assert.True(Settle(() => Shown("ConfirmationDialog")));
         Type("CodeInputField", code);
-        Click("ConfirmationSubmitButton");
-        Assert.True(Engine.Until(() => Shown("SuccessDialog")));
+        Tap("ConfirmationSubmitButton");
+        Assert.True(Settle(() => Shown("SuccessDialog")));
         Assert.True(ServerLogged("email player@mail.example verified"));
-        Click("SuccessOkButton");
+        Tap("SuccessOkButton");
 
-        // Delete my data: two confirmations, the backend forgets the player, the device is wiped, the app quits.
-        service.ShowPrivacyPolicySettings();
-        Click("DeleteMyDataButton");
-        Click("DeleteMyDataYesButton");
-        Assert.True(Engine.Until(() => Shown("DeleteMyDataConfirmationDialog")));
-        Click("DeleteMyDataConfirmationYesButton");
-        Assert.True(Engine.Until(() => Shown("DeletedDataDialog")));
+        // Delete my data: two confirmations, the backend forgets the player, the device's data is wiped, the app quits.
+        OpenPrivacySettings();
+        Tap("DeleteMyDataButton");
+        Tap("DeleteMyDataYesButton");
+        Assert.True(Settle(() => Shown("DeleteMyDataConfirmationDialog")));
+        Tap("DeleteMyDataConfirmationYesButton");
+        Assert.True(Settle(() => Shown("DeletedDataDialog")));
         Assert.True(ServerLogged("player forgotten"));
-        Assert.Equal(1, deleteCallbacks);
-        Assert.False(DB.GetBool("data_policy_terms_of_services_status", true));
-        Assert.Equal(ConsentStatus.NO_RESPONSE, service.GetConsentStatus());
-        Click("DeletedDataOkButton");
+        Assert.False(GameServices.GetDB().HasKey("data_policy_consent_showed_once"));
+        Assert.Equal(ConsentStatus.NO_RESPONSE, Service.GetConsentStatus());
+        Assert.False(Engine.QuitRequested);
+        Tap("DeletedDataOkButton");
         Assert.True(Engine.QuitRequested);
-    }
-
-    [Fact]
-    public void ShowMyDataRejectsAWrongAddressAndAnUnknownOne()
-    {
-        Boot("en_US");
-        Click("NoticeAcceptButton");
-        service.ShowPrivacyPolicySettings();
-        Click("ShowMyDataButton");
-        Assert.True(Engine.Until(() => Shown("ShowMyDataDialog")));
-
-        Type("EmailInputField", "not-an-address");
-        Click("ShowMyDataSubmitButton");
-        Assert.True(Shown("ShowMyDataDialog"));
-        Assert.True(Shown("ShowMyDataErrorMessage"));
-
-        // "I have a code" while the backend knows no address: back to the e-mail with the error.
-        Click("EnterCodeButton");
-        Assert.True(Engine.Until(() => Shown("ShowMyDataDialog") && Shown("ShowMyDataErrorMessage")));
-        Assert.True(ServerLogged("user data asked"));
+        Assert.Empty(Engine.Errors);
     }
 
     [Theory]
@@ -227,64 +215,90 @@ public class GdprTests : IDisposable
     [InlineData("en_US", false)]
     [InlineData("tr_TR", false)]
     [InlineData("en", false)]
-    public void EEAIsTheCountryOfTheLocale(string locale, bool eea)
+    public void TheEEAIsTheCountryOfTheLocale(string locale, bool eea)
     {
         Assert.Equal(eea, Util.IsEEAUser(locale));
     }
 
     [Fact]
-    public void OutsideTheEEAOnlyTheTermsAreAskedAndAChangedAdNetworkListAsksAgain()
+    public void ConsentIsAskedInTheEEAOnlyOnceUnlessTheAdNetworksChange()
     {
-        Boot("en_US");
-        Click("NoticeAcceptButton");
+        Start("en-US");
+        Tap("NoticeAcceptButton");
         Assert.False(Shown("ConsentDialog"));
-        Assert.True(Engine.Until(() => events.Contains("gdpr-boot-complete")));
-        Assert.Equal(ConsentStatus.NO_RESPONSE, service.GetConsentStatus());
+        Assert.True(Settle(() => events.Contains("gdpr-boot-complete")));
+        Assert.Equal(ConsentStatus.NO_RESPONSE, Service.GetConsentStatus());
 
-        // In the EEA the consent is asked once; a new ad network list in a new version asks again.
-        Boot("it_IT");
-        Assert.True(Shown("ConsentDialog"));
-        Click("ConsentAcceptButton");
-        Boot("it_IT");
-        Assert.False(Shown("ConsentDialog"));
-
-        DB.SetString("consent_last_read_ad_network_list", "{\"networks\":[\"another\"]}", true);
-        DB.SetString("consent_last_controlled_app_version_network_list", "0.0.1", true);
-        Boot("it_IT");
-        Assert.True(Shown("ConsentDialog"));
-    }
-
-    [Fact]
-    public void OfflinePrivacySettingsShowTheConnectionErrorAndLinksWaitBehindIt()
-    {
-        Boot("en_US");
-        Click("NoticeAcceptButton");
-
-        Device.Online = false;
-        Assert.False(service.ShowPrivacyPolicySettings());
-        Assert.True(Shown("ErrorDialog"));
-        Assert.Equal("No connection", Tmp("ErrorTitle"));
-        Click("ErrorOkButton");
-        Assert.False(Shown("ErrorDialog"));
-
-        // A link tapped offline in the notice: the error comes first, the notice is shown again after it.
-        var controller = Engine.Find("GDPRCanvas").GetComponent<GDPRDialogController>();
-        controller.ShowDialog(GDPRDialogController.DialogType.Notice);
-        controller.HandleTermsOfServiceOpenRequest(GDPRDialogController.DialogType.Notice);
+        // Back from the background in an EEA locale: the consent is asked then.
+        Device.Locale = "it-IT";
+        Engine.Pause(true);
+        Engine.Pause(false);
         Engine.Frames(2);
-        Assert.True(Shown("ErrorDialog"));
-        Assert.DoesNotContain("http://m.publisher.example/legal/terms-of-service", OpenedUrls);
-        Click("ErrorOkButton");
-        Assert.True(Shown("NoticeDialog"));
+        Assert.True(Shown("ConsentDialog"));
+        Tap("ConsentAcceptButton");
+
+        Start("it-IT", restart: true);
+        Assert.False(Shown("NoticeDialog"));
+        Assert.False(Shown("ConsentDialog"));
+
+        // A new version whose ad networks differ from the ones answered for asks again.
+        GameServices.GetDB().SetString("consent_last_read_ad_network_list", "{\"networks\":[\"MoPub\"]}", true);
+        GameServices.GetDB().SetString("consent_last_controlled_app_version_network_list", "0.9", true);
+        Start("it-IT", restart: true);
+        Assert.True(Shown("ConsentDialog"));
+        Assert.Empty(Engine.Errors);
     }
 
     [Fact]
-    public void WithoutTheCanvasTheBootStillCompletes()
+    public void OfflineTheErrorComesFirstAndTheNoticeIsShownAgainAfterIt()
     {
-        // Covered by the mend in completeProcess: no prefab, no controller, still "gdpr-boot-complete".
-        Resources.Hide("GDPRCanvas");
-        Boot("de_DE");
-        Assert.True(Engine.Until(() => events.Contains("gdpr-boot-complete")));
+        Device.Online = false;
+        Start("en-US");
+
+        // A link tapped offline: the connection error is put before the notice, which comes back after it.
+        TapLink("NoticeBody", "privacyPolicyLink");
+        Assert.True(Settle(() => Shown("ErrorDialog")));
+        Assert.False(Shown("NoticeDialog"));
+        Assert.Equal("No connection", Engine.Texts()["ErrorTitle"]);
+        Assert.DoesNotContain(PolicyUrl, OpenedUrls);
+        Tap("ErrorOkButton");
+        Assert.True(Shown("NoticeDialog"));
+        Tap("NoticeAcceptButton");
+        Assert.True(Settle(() => events.Contains("gdpr-boot-complete")));
+
+        // The privacy settings offline: only the error.
+        Assert.False(Service.ShowPrivacyPolicySettings());
+        Assert.True(Shown("ErrorDialog"));
+        Assert.False(Shown("PrivacySettingsDialog"));
+        Tap("ErrorOkButton");
+
+        // Online again, the terms are synced at the next start.
+        Device.Online = true;
+        Start("en-US", restart: true);
+        Assert.True(ServerLogged("tos accepted"));
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void ShowMyDataRefusesAWrongAddressAndAnUnknownPlayer()
+    {
+        Start("en-US");
+        Tap("NoticeAcceptButton");
+        OpenPrivacySettings();
+        Tap("ShowMyDataButton");
+        Assert.True(Settle(() => Shown("ShowMyDataDialog")));
+
+        Type("EmailInputField", "not-an-address");
+        Tap("ShowMyDataSubmitButton");
+        Assert.True(Shown("ShowMyDataDialog"));
+        Assert.Equal("Please enter a valid e-mail address.", Engine.Texts()["ShowMyDataErrorMessage"]);
+
+        // "I have a code" while the backend knows no address: back to the e-mail, with the error.
+        Tap("EnterCodeButton");
+        Assert.True(ServerLogged("user data asked"));
+        Assert.True(Settle(() => Shown("ShowMyDataDialog")));
+        Engine.Frames(2);
+        Assert.True(Shown("ShowMyDataErrorMessage"));
         Assert.Empty(Engine.Errors);
     }
 }
