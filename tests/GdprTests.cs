@@ -140,6 +140,7 @@ public class GdprTests : IDisposable
         Tap("NoticeAcceptButton");
         Tap("ConsentDenyButton");
         Assert.True(ServerLogged("consent deny (fr_FR)"));
+        Assert.False(MoPubAndroid.CanCollectPersonalInfo);
 
         // From the settings menu; the terms and the policy open their pages.
         Tap("SettingsButton");
@@ -163,6 +164,7 @@ public class GdprTests : IDisposable
         Tap("ConsentOkButton");
         Assert.Equal(ConsentStatus.ACCEPT, Service.GetConsentStatus());
         Assert.Equal(new[] { "gdpr-consent-change" }, events);
+        Assert.True(MoPubAndroid.CanCollectPersonalInfo);
         Assert.True(ServerLogged("consent accept (fr_FR)"));
 
         // Show my data: e-mail, code, confirmation; a wrong code shows the error.
@@ -300,5 +302,27 @@ public class GdprTests : IDisposable
         Engine.Frames(2);
         Assert.True(Shown("ShowMyDataErrorMessage"));
         Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void WithoutTheDialogPrefabTheGameStillStarts()
+    {
+        // The resources as shipped, less the GDPR canvas: the boot completes with no dialog controller.
+        string shipped = Path.Combine(AppContext.BaseDirectory, "Resources"), resources = data + "-resources";
+        foreach (var file in Directory.GetFiles(shipped, "*", SearchOption.AllDirectories).Where(f => Path.GetFileName(f) != "GDPRCanvas.json"))
+        {
+            string copy = Path.Combine(resources, Path.GetRelativePath(shipped, file));
+            Directory.CreateDirectory(Path.GetDirectoryName(copy));
+            File.Copy(file, copy);
+        }
+        Environment.SetEnvironmentVariable("GAME_RESOURCES", resources);
+        try
+        {
+            Start("de-DE");
+            Assert.Empty(Engine.Errors);
+            Assert.False(Shown("NoticeDialog"));
+            Assert.Equal(ConsentStatus.NO_RESPONSE, Service.GetConsentStatus());
+        }
+        finally { Environment.SetEnvironmentVariable("GAME_RESOURCES", null); }
     }
 }
