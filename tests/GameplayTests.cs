@@ -447,6 +447,24 @@ public class GameplayTests
     }
 
     [Fact]
+    public void ABoardLeftForTheMenuNoLongerTimesThePauses()
+    {
+        GameRunner.Start(GameRunner.NewDataFolder());
+        Play();
+        Tap("PauseButton");
+        Tap("HomeButton");
+        Play();
+        Tap("PauseButton");
+        long before = GameServices.GetDB().GetLong("GameDuration", 0);
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        Tap("ResumeButton");
+        System.Threading.Thread.Sleep(1000);
+        Tap("PauseButton");
+        long played = GameServices.GetDB().GetLong("GameDuration", 0) - before;
+        Assert.InRange(played, 1000, clock.ElapsedMilliseconds);
+    }
+
+    [Fact]
     public void GenerationFollowsTheWeights()
     {
         var catalogue = new[]

@@ -585,6 +585,10 @@ namespace Assets.Scripts.Game
             GameServices.GetAdvertising().RemoveListener(AdEvent.BANNER_SHOWN, HandleBannerShown);
             GameServices.GetAdvertising().RemoveListener(AdEvent.BANNER_FAILED, HandleBannerFailed);
             GameServices.GetAdvertising().RemoveListener(AdEvent.BANNER_CLICKED, HandleBannerFailed);
+            // A board left for the menu must stop timing the next game's pauses.
+            UIBridge.RemoveListener(UIEvent.BackClicked, UpdateScoreDBWhenBackClicked);
+            UIBridge.RemoveListener(UIEvent.PauseClicked, OnPauseClicked);
+            UIBridge.RemoveListener(UIEvent.PauseMenuDismissed, OnPauseMenuDismissed);
 
             GetMessageBus().Unsubscribe(Topic.BlocksPlace, this);
             GetMessageBus().Unsubscribe(Topic.DestroyLine, this);
