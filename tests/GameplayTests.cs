@@ -90,20 +90,13 @@ public class GameplayTests
         Engine.Seconds(1);
     }
 
-    static int Placed(Action place)
-    {
-        int before = Engine.Sounds.Count;
-        place();
-        return Engine.Sounds.Count - before;
-    }
-
     static bool Played(string effect, int since = 0)
     {
         return Engine.Sounds.Skip(since).Any(s => s.StartsWith(effect, StringComparison.OrdinalIgnoreCase));
     }
 
     // Starts the game on a fresh data folder with this game saved, as a game left by quitting.
-    static string StartWithSave(GameData data)
+    static void StartWithSave(GameData data)
     {
         string folder = GameRunner.NewDataFolder();
         GameRunner.Start(folder);
@@ -114,7 +107,6 @@ public class GameplayTests
         GameServices.GetGameSettings().SaveGame(save, true);
         GameRunner.Restart(folder);
         Assert.NotNull(TheBoard());
-        return folder;
     }
 
     static InitialBlock[] Blocks(Func<int, int, bool> filled)
