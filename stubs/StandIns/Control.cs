@@ -25,6 +25,8 @@ namespace StandIns
         {
             Press(from.x, from.y);
             for (int i = 1; i <= steps; i++) { var p = Vector2.Lerp(from, to, (float)i / steps); Move(p.x, p.y); }
+            // A finger comes to rest on its target before it lifts.
+            for (int i = 0; i < 30; i++) Move(to.x, to.y);
             Release(to.x, to.y);
         }
 
