@@ -315,6 +315,7 @@ public class GdprTests : IDisposable
             Directory.CreateDirectory(Path.GetDirectoryName(copy));
             File.Copy(file, copy);
         }
+        string savedResources = Environment.GetEnvironmentVariable("GAME_RESOURCES");
         Environment.SetEnvironmentVariable("GAME_RESOURCES", resources);
         try
         {
@@ -323,6 +324,6 @@ public class GdprTests : IDisposable
             Assert.False(Shown("NoticeDialog"));
             Assert.Equal(ConsentStatus.NO_RESPONSE, Service.GetConsentStatus());
         }
-        finally { Environment.SetEnvironmentVariable("GAME_RESOURCES", null); }
+        finally { Environment.SetEnvironmentVariable("GAME_RESOURCES", savedResources); }
     }
 }
