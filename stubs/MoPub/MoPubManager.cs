@@ -32,6 +32,16 @@ public class MoPubManager
     public static Action<string, string, Dictionary<string, object>> OnRewardedVideoClosedEvent;
     public static Action<string, string, Dictionary<string, object>> OnRewardedVideoExpiredEvent;
 
+    // The engine starting over is a new process: nobody listens to the SDK yet.
+    static MoPubManager()
+    {
+        StandIns.Engine.Resetting += () =>
+        {
+            foreach (var field in typeof(MoPubManager).GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static))
+                if (typeof(Delegate).IsAssignableFrom(field.FieldType)) field.SetValue(null, null);
+        };
+    }
+
     /// <summary>Queues a callback of the native SDK for the main thread's next frame.</summary>
     internal static void Post(Action callback)
     {
