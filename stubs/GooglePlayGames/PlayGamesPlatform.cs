@@ -144,7 +144,9 @@ namespace GooglePlayGames
         {
             long best = 0;
             if (signedIn) Load().scores.TryGetValue(leaderboardId, out best);
-            callback(new LeaderboardScoreData { Id = leaderboardId, PlayerScore = new PlayGamesScore(best) });
+            // The scores come over the network: the answer reaches the game on a later frame.
+            var data = new LeaderboardScoreData { Id = leaderboardId, PlayerScore = new PlayGamesScore(best) };
+            System.Threading.SynchronizationContext.Current.Post(_ => callback(data), null);
         }
 
         public void ShowLeaderboardUI()
