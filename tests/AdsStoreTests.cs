@@ -4,204 +4,207 @@ using System.IO;
 using System.Linq;
 using BrataRen.Framework.Services;
 using BrataRen.Framework.Services.Advertising;
-using BrataRen.Framework.Services.DataPolicy;
 using BrataRen.Framework.Services.Store;
 using Billing;
 using GooglePlayGames;
-using GooglePlayGames.BasicApi;
 using Newtonsoft.Json.Linq;
-using UnityEngine;
-using ConsentStatus = BrataRen.Framework.Services.DataPolicy.ConsentStatus;
 using StandIns;
+using StandIns.Server;
+using UnityEngine;
 using Xunit;
 using Assert = Xunit.Assert;
+using Theme = BrataRen.Framework.Services.Theme.Theme;
 
+// J10 (remove ads and the store), J16 (ads) and J21 (leaderboard and achievements), each from the
+// start as the host runs the game, against the stand-in servers and SDKs.
 [Collection("Engine")]
-public class AdsStoreTests
+public class AdsStoreTests : IDisposable
 {
-    class ConsentGiven : IGDPRClientService
+    readonly string folder = GameRunner.NewDataFolder();
+    readonly StandInServer server;
+    readonly List<AdEvent> adEvents = new List<AdEvent>();
+
+    public AdsStoreTests()
     {
-        public ConsentStatus GetConsentStatus() { return ConsentStatus.ACCEPT; }
-        public void Awake() { }
-        public void Start() { }
-        public void Destroy() { }
+        server = StandInServer.Start(folder + "-server");
+        Environment.SetEnvironmentVariable(StandInServer.Setting, server.BaseUrl);
     }
 
-    static void FreshStart()
+    public void Dispose()
     {
-        Engine.Reset(Path.Combine(Path.GetTempPath(), "ads-store-tests", Guid.NewGuid().ToString("N")));
+        Environment.SetEnvironmentVariable(StandInServer.Setting, null);
+        Device.Locale = null;
+        server.Dispose();
     }
 
-    // The ad service as GameServices builds it, started, with its SDK initialised.
-    static MoPubAdapter StartAds()
+    void Start(bool again = false)
     {
-        FreshStart();
-        if (!ServiceLocator.Instance.HasService<IGDPRClientService>())
-            ServiceLocator.Instance.LoadServices(new Dictionary<Type, IService> { { typeof(IGDPRClientService), new ConsentGiven() } });
-        var ads = new MoPubAdapter(MoPubAdConfig.IDs, "BANNER", true, new[] { "INTERSTITIAL" }, null, MoPubAdConfig.TestMode, null, false);
-        ads.Awake();
-        ads.Start();
-        bool initialized = false;
-        ads.AddListener(AdEvent.INITIALIZED, (e, d) => initialized = true);
-        Assert.True(Engine.Until(() => initialized, 1f));
-        return ads;
+        if (again) GameRunner.Restart(folder); else GameRunner.Start(folder);
+        adEvents.Clear();
+        foreach (AdEvent e in new[] { AdEvent.BANNER_SHOWN, AdEvent.INTERSTITIAL_SHOWN, AdEvent.INTERSTITIAL_DISMISSED,
+                                      AdEvent.REWARDED_SHOWN, AdEvent.REWARDED_REWARD_RECEIVED, AdEvent.REWARDED_DISMISSED })
+            GameServices.GetAdvertising().AddListener(e, (ev, data) => adEvents.Add(ev));
+    }
+
+    static bool Banner { get { return GameServices.GetAdvertising().IsBannerShown(); } }
+
+    static bool AdsEnabled { get { return GameServices.GetSettings().GetSettingBool(SettingsType.ADS_ENABLED); } }
+
+    static string Loc(Dict key) { return GameServices.GetLocalization().GetString(key); }
+
+    static string Text(string name) { string t; return Engine.Texts().TryGetValue(name, out t) ? t : null; }
+
+    static bool HasButton(string name) { return Engine.Dump().Contains("button " + name + "\n"); }
+
+    static void Tap(string name) { Assert.True(Engine.Tap(name), "no button " + name); Engine.Seconds(1); }
+
+    // A game from the menu, left through the pause menu's home button: the game's end.
+    void PlayAndLeave(Action duringTheGame)
+    {
+        Tap("PlayButton");
+        duringTheGame();
+        Tap("PauseButton");
+        Tap("HomeButton");
+        Engine.Seconds(1);
+        Assert.True(HasButton("PlayButton"));
+    }
+
+    int Count(AdEvent e) { return adEvents.Count(x => x == e); }
+
+    [Fact]
+    public void J10_TheRemoveAdsPopupListsThePriceAndAnUnpaidPurchaseFails()
+    {
+        Start();
+        Tap("RemoveAdsButton");
+        Assert.Equal(Loc(Dict.REMOVE_ADS_PANEL_TITLE), Text("Title"));
+        Assert.Equal("€1.99", Text("PriceLabel"));
+        Assert.True(HasButton("ConfirmButton"));
+
+        Assert.True(Engine.Tap("ConfirmButton"));
+        Engine.Frames(2);
+        Assert.Equal(Loc(Dict.STORE_PURCHASE_FAILED_ERROR), Text("PriceLabel"));
+        Assert.Contains("button ConfirmButton (not interactable)", Engine.Dump());
+        Engine.Seconds(1);
+        Assert.Equal("€1.99", Text("PriceLabel"));
+        Assert.True(HasButton("ConfirmButton"));
+
+        // Nothing was bought: restoring grants nothing, and the ads stay.
+        bool restored = false;
+        GameServices.GetStore().RestorePurchases(() => restored = true, () => { });
+        Assert.True(restored);
+        Tap("BackButton");
+        Assert.True(AdsEnabled);
+        Assert.True(HasButton("RemoveAdsButton"));
+        PlayAndLeave(() => Assert.True(Banner));
+        Assert.Equal(1, Count(AdEvent.INTERSTITIAL_SHOWN));
+
+        // Opened and closed again: the same price, one purchase attempt per tap.
+        Tap("RemoveAdsButton");
+        Assert.Equal("€1.99", Text("PriceLabel"));
+        Assert.Empty(Engine.Errors);
     }
 
     [Fact]
-    public void RewardedVideoDeliversItsReward()
+    public void J10_APaidPurchaseRemovesTheAdsForGoodAndReportsTheRevenue()
     {
-        var ads = StartAds();
-        var seen = new List<AdEvent>();
+        Start();
+        BillingClient.SetPaidForTests(true);
+        Tap("PlayButton");
+        Assert.True(Banner);
+        Tap("PauseButton");
+        Tap("HomeButton");
+        int interstitials = Count(AdEvent.INTERSTITIAL_SHOWN);
+
+        Tap("RemoveAdsButton");
+        Tap("ConfirmButton");
+        Assert.False(AdsEnabled);
+        Assert.False(Banner);
+        Assert.True(HasButton("PlayButton"));
+        Assert.False(HasButton("RemoveAdsButton"));
+        Assert.True(Engine.Until(() => AnalyticsBackend.Received(server).Any(e => (string)e["type"] == "REVENUE" && (int)e["amount"] == 199)));
+
+        // A theme's product unlocks its theme.
+        Assert.False(GameServices.GetThemeService().IsThemeAvailable(Theme.ICE));
+        bool bought = false;
+        GameServices.GetStore().PurchaseItem(StoreItemType.THEME_ICE, () => bought = true, () => { });
+        Assert.True(bought);
+        Assert.True(GameServices.GetThemeService().IsThemeAvailable(Theme.ICE));
+
+        // No banner during a game and no interstitial after it, in this run and the next (which
+        // goes on with the game left).
+        PlayAndLeave(() => Assert.False(Banner));
+        Assert.Equal(interstitials, Count(AdEvent.INTERSTITIAL_SHOWN));
+        Start(again: true);
+        Tap("PauseButton");
+        Tap("HomeButton");
+        Assert.False(HasButton("RemoveAdsButton"));
+        PlayAndLeave(() => Assert.False(Banner));
+        Assert.Equal(0, Count(AdEvent.INTERSTITIAL_SHOWN));
+        Assert.Equal(0, Count(AdEvent.BANNER_SHOWN));
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void J16_ABannerDuringEachGameAnInterstitialAfterItAndARewardedVideoRewards()
+    {
+        Start();
+        for (int game = 1; game <= 2; game++)
+        {
+            PlayAndLeave(() => Assert.True(Banner));
+            Assert.False(Banner);
+            Assert.Equal(game, Count(AdEvent.INTERSTITIAL_SHOWN));
+            Assert.Equal(game, Count(AdEvent.INTERSTITIAL_DISMISSED));
+        }
+
+        // A rewarded video is asked for, played to its end and rewards through the adapter's listeners.
+        var ads = GameServices.GetAdvertising();
         float reward = 0;
-        ads.AddListener(AdEvent.REWARDED_SHOWN, (e, d) => seen.Add(e));
-        ads.AddListener(AdEvent.REWARDED_DISMISSED, (e, d) => seen.Add(e));
-        ads.AddListener(AdEvent.REWARDED_REWARD_RECEIVED, (e, d) => { seen.Add(e); reward += ((RewardReceivedEventData)d).amount; });
-
-        // Not loaded yet: showing asks for a video instead.
-        ads.ShowRewardedVideo("REWARDED_VID");
-        Assert.True(Engine.Until(() => ads.IsRewardedVideoLoaded("REWARDED_VID"), 1f));
-        Assert.Empty(seen);
-        Assert.True(ads.CanShowRewardedVideo("REWARDED_VID"));
-
-        ads.ShowRewardedVideo("REWARDED_VID");
+        ads.AddListener(AdEvent.REWARDED_REWARD_RECEIVED, (e, d) => reward += ((RewardReceivedEventData)d).amount);
+        ads.PrepareRewardedVideo("REWARDED_VID");
         Engine.Frames(2);
-        Assert.Equal(new[] { AdEvent.REWARDED_SHOWN, AdEvent.REWARDED_REWARD_RECEIVED, AdEvent.REWARDED_DISMISSED }, seen);
+        Assert.True(ads.CanShowRewardedVideo("REWARDED_VID"));
+        ads.ShowRewardedVideo("REWARDED_VID");
+        Engine.Frames(3);
+        Assert.Equal(new[] { AdEvent.REWARDED_SHOWN, AdEvent.REWARDED_REWARD_RECEIVED, AdEvent.REWARDED_DISMISSED },
+                     adEvents.Where(e => e.ToString().StartsWith("REWARDED")));
         Assert.True(reward > 0);
         Assert.False(ads.CanShowRewardedVideo("REWARDED_VID"));
-        ads.Destroy();
+        Assert.Empty(Engine.Errors);
+    }
+
+    // The banner waits for a consent answer from a player in the EEA; elsewhere it needs none.
+    [Fact]
+    public void J16_NoBannerForAPlayerInTheEEAWhoHasNotAnsweredTheConsent()
+    {
+        Device.Locale = "de-DE";
+        Start();
+        Assert.True(GameServices.GetGdprClientService().IsEEAUser());
+        PlayAndLeave(() => Assert.False(Banner));
+        Assert.Equal(0, Count(AdEvent.BANNER_SHOWN));
     }
 
     [Fact]
-    public void BannerAndInterstitialRunUntilAdsAreRemoved()
+    public void J21_SignInTakesTheLeaderboardsBetterScoreAndEachBestScoreUnlocksTheAchievementsItReaches()
     {
-        var ads = StartAds();
-        int bannersShown = 0, interstitialsShown = 0, dismissed = 0;
-        ads.AddListener(AdEvent.BANNER_SHOWN, (e, d) => bannersShown++);
-        ads.AddListener(AdEvent.INTERSTITIAL_SHOWN, (e, d) => interstitialsShown++);
-        ads.AddListener(AdEvent.INTERSTITIAL_DISMISSED, (e, d) => dismissed++);
+        // The player's account already holds 9000 points, from another device.
+        Directory.CreateDirectory(folder);
+        File.WriteAllText(Path.Combine(folder, "playgames.json"), "{ \"scores\": { \"YOUR_LEADERBOARD_ID\": 9000 } }");
+        Start();
 
-        ads.ShowBanner();
-        Engine.Frames(2);
-        Assert.Equal(1, bannersShown);
-        Assert.True(ads.IsBannerShown());
-
-        // The interstitial was preloaded at start; shown, closed and loaded again.
-        Assert.True(Engine.Until(() => ads.CanShowInterstitial("INTERSTITIAL"), 1f));
-        ads.ShowInterstitial("INTERSTITIAL", true);
-        Engine.Frames(2);
-        Assert.Equal(1, interstitialsShown);
-        Assert.Equal(1, dismissed);
-        Assert.True(Engine.Until(() => ads.IsInterstitialLoaded("INTERSTITIAL"), 1f));
-
-        // Ads removed (ADS_ENABLED off, as Config hands it on) after the purchase hid the banner.
-        ads.HideBanner();
-        ads.AdsEnabled = false;
-        Assert.False(ads.IsBannerShown());
-        ads.ShowBanner();
-        Assert.False(ads.CanShowInterstitial("INTERSTITIAL"));
-        ads.ShowInterstitial("INTERSTITIAL");
-        Engine.Frames(3);
-        Assert.False(ads.IsBannerShown());
-        Assert.Equal(1, bannersShown);
-        Assert.Equal(1, interstitialsShown);
-        ads.Destroy();
-    }
-
-    // ---- store (J10) ----
-
-    // The game's services, booted once as the game boots them.
-    static void Boot()
-    {
-        if (ServiceLocator.Instance.HasService<IStore>()) return;
-        FreshStart();
-        bool started = false;
-        GameServices.Initialize(() => started = true);
-        Assert.True(Engine.Until(() => started, 10f));
-    }
-
-    static bool Purchase(StoreItemType itemType)
-    {
-        bool? result = null;
-        GameServices.GetStore().PurchaseItem(itemType, () => result = true, () => result = false);
-        Assert.True(Engine.Until(() => result.HasValue, 1f));
-        return result.Value;
-    }
-
-    [Fact]
-    public void StoreListsPricesAndAnUnpaidPurchaseFails()
-    {
-        Boot();
-        BillingClient.SetPaidForTests(false);
-        GameServices.GetSettings().SetSetting(SettingsType.ADS_ENABLED, true);
-        var store = GameServices.GetStore();
-        bool? fetched = null;
-        store.Start();
-        store.FetchProducts(ok => fetched = ok);
-        Assert.True(Engine.Until(() => fetched.HasValue, 1f));
-        Assert.True(fetched.Value);
-        var removeAds = store.GetStoreItems().Find(i => i.Type == StoreItemType.REMOVE_ADS);
-        Assert.False(string.IsNullOrEmpty(removeAds.Price));
-        Assert.Equal(StoreItemType.REMOVE_ADS, store.GetStoreItems()[0].Type);
-
-        Assert.False(Purchase(StoreItemType.REMOVE_ADS));
-        Assert.True(GameServices.GetSettings().GetSettingBool(SettingsType.ADS_ENABLED));
-
-        bool restored = false;
-        store.RestorePurchases(() => restored = true, () => { });
-        Assert.True(restored);
-        Assert.True(GameServices.GetSettings().GetSettingBool(SettingsType.ADS_ENABLED));
-    }
-
-    [Fact]
-    public void PaidRemoveAdsTurnsAdsOffAndReportsTheSale()
-    {
-        Boot();
-        GameServices.GetSettings().SetSetting(SettingsType.ADS_ENABLED, true);
-        GameServices.GetStore().Start();
-        BillingClient.SetPaidForTests(true);
-        try
-        {
-            Assert.True(Purchase(StoreItemType.REMOVE_ADS));
-            Assert.False(GameServices.GetSettings().GetSettingBool(SettingsType.ADS_ENABLED));
-            // The sale went to analytics (the revenue report marks the first purchase).
-            Assert.True(GameServices.GetDB().GetBool("purchase_is_first_purchase", false));
-            // Bought once: a second purchase of the same product is refused.
-            Assert.False(Purchase(StoreItemType.REMOVE_ADS));
-        }
-        finally
-        {
-            BillingClient.SetPaidForTests(false);
-        }
-    }
-
-    // ---- games service (J21) ----
-
-    static JObject PlayGamesAccount()
-    {
-        return JObject.Parse(File.ReadAllText(Path.Combine(Application.persistentDataPath, "playgames.json")));
-    }
-
-    [Fact]
-    public void GamesServiceSignsInPostsTheBestScoreAndUnlocksReachedAchievements()
-    {
-        Boot();
-        var games = GameServices.GetGameService();
         Assert.True(Social.localUser.authenticated);
+        Assert.Equal("9000", Text("ScoreLabel"));
+        Assert.Equal(new[] { 1, 2, 3 }, Achievements());
 
-        games.postScore(5200);
-        games.postScore(3000);
-        long best = 0;
-        PlayGamesPlatform.Instance.LoadScores("YOUR_LEADERBOARD_ID", LeaderboardStart.PlayerCentered, 1,
-            LeaderboardCollection.Public, LeaderboardTimeSpan.AllTime, data => best = data.PlayerScore.value);
-        Assert.Equal(5200, best);
+        // A better game here goes to the leaderboard and reaches 10000.
+        GameServices.GetHighScore().NewScore(12000);
+        Assert.Equal(12000, (long)Account()["scores"]["YOUR_LEADERBOARD_ID"]);
+        Assert.Equal(new[] { 1, 2, 3, 4 }, Achievements());
+    }
 
-        // 800, 2000 and 5000 reached; 10000 and above not.
-        var achievements = (JObject)PlayGamesAccount()["achievements"];
-        Assert.Equal(new[] { "YOUR_ACHIEVEMENT_ID_1", "YOUR_ACHIEVEMENT_ID_2", "YOUR_ACHIEVEMENT_ID_3" },
-            achievements.Properties().Select(p => p.Name).OrderBy(n => n).ToArray());
+    JObject Account() { return JObject.Parse(File.ReadAllText(Path.Combine(folder, "playgames.json"))); }
 
-        ((GooglePlayServicesProvider)games).signOut();
-        Assert.False(GooglePlayServicesProvider._isAuthenticated);
-        Assert.False(Social.localUser.authenticated);
+    int[] Achievements()
+    {
+        return ((JObject)Account()["achievements"]).Properties().Select(p => int.Parse(p.Name.Replace("YOUR_ACHIEVEMENT_ID_", ""))).OrderBy(n => n).ToArray();
     }
 }
