@@ -34,6 +34,7 @@ public class AdsStoreTests : IDisposable
     {
         Environment.SetEnvironmentVariable(StandInServer.Setting, null);
         Device.Locale = null;
+        Device.Online = true;
         server.Dispose();
     }
 
@@ -75,6 +76,14 @@ public class AdsStoreTests : IDisposable
     public void J10_TheRemoveAdsPopupListsThePriceAndAnUnpaidPurchaseFails()
     {
         Start();
+        // Without a network the store cannot list its products.
+        Device.Online = false;
+        Tap("RemoveAdsButton");
+        Assert.Equal(Loc(Dict.STORE_NOT_CONNECTED_ERROR), Text("PriceLabel"));
+        Assert.Contains("button ConfirmButton (not interactable)", Engine.Dump());
+        Tap("BackButton");
+        Device.Online = true;
+
         Tap("RemoveAdsButton");
         Assert.Equal(Loc(Dict.REMOVE_ADS_PANEL_TITLE), Text("Title"));
         Assert.Equal("€1.99", Text("PriceLabel"));
@@ -97,10 +106,6 @@ public class AdsStoreTests : IDisposable
         Assert.True(HasButton("RemoveAdsButton"));
         PlayAndLeave(() => Assert.True(Banner));
         Assert.Equal(1, Count(AdEvent.INTERSTITIAL_SHOWN));
-
-        // Opened and closed again: the same price, one purchase attempt per tap.
-        Tap("RemoveAdsButton");
-        Assert.Equal("€1.99", Text("PriceLabel"));
         Assert.Empty(Engine.Errors);
     }
 
@@ -109,10 +114,7 @@ public class AdsStoreTests : IDisposable
     {
         Start();
         BillingClient.SetPaidForTests(true);
-        Tap("PlayButton");
-        Assert.True(Banner);
-        Tap("PauseButton");
-        Tap("HomeButton");
+        PlayAndLeave(() => Assert.True(Banner));
         int interstitials = Count(AdEvent.INTERSTITIAL_SHOWN);
 
         Tap("RemoveAdsButton");

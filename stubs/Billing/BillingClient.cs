@@ -11,7 +11,7 @@ using System.Runtime.CompilerServices;
 
 namespace Billing
 {
-    public enum BillingResponse { OK, SERVICE_DISCONNECTED, USER_CANCELED, ITEM_UNAVAILABLE, ITEM_ALREADY_OWNED, UNPAID, DEVELOPER_ERROR }
+    public enum BillingResponse { OK, SERVICE_DISCONNECTED, SERVICE_UNAVAILABLE, USER_CANCELED, ITEM_UNAVAILABLE, ITEM_ALREADY_OWNED, UNPAID, DEVELOPER_ERROR }
 
     public class ProductDetails
     {
@@ -83,6 +83,12 @@ namespace Billing
                 onResult(BillingResponse.SERVICE_DISCONNECTED, found);
                 return;
             }
+            // The products come from the store's servers: none without a network.
+            if (!StandIns.Device.Online)
+            {
+                onResult(BillingResponse.SERVICE_UNAVAILABLE, found);
+                return;
+            }
             var wanted = new HashSet<string>(productIds);
             foreach (var p in catalogue)
             {
@@ -101,6 +107,7 @@ namespace Billing
         public static void LaunchPurchaseFlow(string productId, Action<BillingResponse, Purchase> onResult)
         {
             if (!IsReady) { onResult(BillingResponse.SERVICE_DISCONNECTED, null); return; }
+            if (!StandIns.Device.Online) { onResult(BillingResponse.SERVICE_UNAVAILABLE, null); return; }
             if (Array.FindIndex(catalogue, p => p.id == productId) < 0) { onResult(BillingResponse.ITEM_UNAVAILABLE, null); return; }
             if (owned.Exists(p => p.ProductId == productId)) { onResult(BillingResponse.ITEM_ALREADY_OWNED, null); return; }
             if (!paid) { onResult(BillingResponse.UNPAID, null); return; }
