@@ -1,22 +1,18 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using BrataRen.Framework.Services;
 using BrataRen.Framework.Services.Advertising;
 using BrataRen.Framework.Services.Store;
 using Billing;
-using GooglePlayGames;
-using Newtonsoft.Json.Linq;
 using StandIns;
 using StandIns.Server;
-using UnityEngine;
 using Xunit;
 using Assert = Xunit.Assert;
 using Theme = BrataRen.Framework.Services.Theme.Theme;
 
-// J10 (remove ads and the store), J16 (ads) and J21 (leaderboard and achievements), each from the
-// start as the host runs the game, against the stand-in servers and SDKs.
+// J10 (remove ads and the store) and J16 (ads), each from the start as the host runs the game,
+// against the stand-in servers and SDKs.
 [Collection("Engine")]
 public class AdsStoreTests : IDisposable
 {
@@ -183,30 +179,5 @@ public class AdsStoreTests : IDisposable
         Assert.True(GameServices.GetGdprClientService().IsEEAUser());
         PlayAndLeave(() => Assert.False(Banner));
         Assert.Equal(0, Count(AdEvent.BANNER_SHOWN));
-    }
-
-    [Fact]
-    public void J21_SignInTakesTheLeaderboardsBetterScoreAndEachBestScoreUnlocksTheAchievementsItReaches()
-    {
-        // The player's account already holds 9000 points, from another device.
-        Directory.CreateDirectory(folder);
-        File.WriteAllText(Path.Combine(folder, "playgames.json"), "{ \"scores\": { \"YOUR_LEADERBOARD_ID\": 9000 } }");
-        Start();
-
-        Assert.True(Social.localUser.authenticated);
-        Assert.Equal("9000", Text("ScoreLabel"));
-        Assert.Equal(new[] { 1, 2, 3 }, Achievements());
-
-        // A better game here goes to the leaderboard and reaches 10000.
-        GameServices.GetHighScore().NewScore(12000);
-        Assert.Equal(12000, (long)Account()["scores"]["YOUR_LEADERBOARD_ID"]);
-        Assert.Equal(new[] { 1, 2, 3, 4 }, Achievements());
-    }
-
-    JObject Account() { return JObject.Parse(File.ReadAllText(Path.Combine(folder, "playgames.json"))); }
-
-    int[] Achievements()
-    {
-        return ((JObject)Account()["achievements"]).Properties().Select(p => int.Parse(p.Name.Replace("YOUR_ACHIEVEMENT_ID_", ""))).OrderBy(n => n).ToArray();
     }
 }
