@@ -180,4 +180,20 @@ public class AdsStoreTests : IDisposable
         PlayAndLeave(() => Assert.False(Banner));
         Assert.Equal(0, Count(AdEvent.BANNER_SHOWN));
     }
+
+    // A banner that could not load (the device offline) is asked for again 15 seconds later.
+    [Fact]
+    public void J16_ABannerThatFailedIsAskedForAgainLater()
+    {
+        Start();
+        Device.Online = false;
+        Tap("PlayButton");
+        Assert.False(Banner);
+        Device.Online = true;
+        Engine.Seconds(13);
+        Assert.False(Banner);
+        Engine.Seconds(2);
+        Assert.True(Banner);
+        Assert.Empty(Engine.Errors);
+    }
 }

@@ -1,7 +1,8 @@
 // Stand-in for the MoPub ad SDK's Android plugin (MoPubAndroid, MoPubBase) as the game's adapter
 // calls it. No ad server is asked: every ad unit whose plugin was loaded gets an ad at once, a
 // shown interstitial is closed at once, a shown rewarded video plays to its end and grants its
-// reward. The SDK's answers arrive as MoPubManager events on a later frame, as on a device.
+// reward. Without a network (the device offline) no ad loads. The SDK's answers arrive as
+// MoPubManager events on a later frame, as on a device.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -71,7 +72,7 @@ public class MoPubAndroid : MoPubBase
 
     public static void CreateBanner(string adUnitId, AdPosition position)
     {
-        if (!IsSdkInitialized || !bannerUnits.Contains(adUnitId))
+        if (!IsSdkInitialized || !bannerUnits.Contains(adUnitId) || !StandIns.Device.Online)
         {
             MoPubManager.Post(() => MoPubManager.Raise(MoPubManager.OnAdFailedEvent, adUnitId, NetworkName, NetworkData()));
             return;
@@ -107,9 +108,9 @@ public class MoPubAndroid : MoPubBase
 
     public static void RequestInterstitialAd(string adUnitId, string keywords = "", string userDataKeywords = "")
     {
-        if (!IsSdkInitialized || !interstitialUnits.Contains(adUnitId))
+        if (!IsSdkInitialized || !interstitialUnits.Contains(adUnitId) || !StandIns.Device.Online)
         {
-            MoPubManager.Post(() => MoPubManager.Raise(MoPubManager.OnInterstitialFailedEvent, adUnitId, "ad unit not loaded", NetworkName, NetworkData()));
+            MoPubManager.Post(() => MoPubManager.Raise(MoPubManager.OnInterstitialFailedEvent, adUnitId, StandIns.Device.Online ? "ad unit not loaded" : "no connection", NetworkName, NetworkData()));
             return;
         }
         MoPubManager.Post(() =>
@@ -138,9 +139,9 @@ public class MoPubAndroid : MoPubBase
 
     public static void RequestRewardedVideo(string adUnitId, object mediationSettings = null, string keywords = null, string userDataKeywords = null)
     {
-        if (!IsSdkInitialized || !rewardedUnits.Contains(adUnitId))
+        if (!IsSdkInitialized || !rewardedUnits.Contains(adUnitId) || !StandIns.Device.Online)
         {
-            MoPubManager.Post(() => MoPubManager.Raise(MoPubManager.OnRewardedVideoFailedEvent, adUnitId, "ad unit not loaded", NetworkName, NetworkData()));
+            MoPubManager.Post(() => MoPubManager.Raise(MoPubManager.OnRewardedVideoFailedEvent, adUnitId, StandIns.Device.Online ? "ad unit not loaded" : "no connection", NetworkName, NetworkData()));
             return;
         }
         MoPubManager.Post(() =>
