@@ -170,15 +170,22 @@ public class AdsStoreTests : IDisposable
         Assert.Empty(Engine.Errors);
     }
 
-    // The banner waits for a consent answer from a player in the EEA; elsewhere it needs none.
+    // In the EEA the banner waits for the player's consent answer; a refusal still lets it show,
+    // without personal data.
     [Fact]
-    public void J16_NoBannerForAPlayerInTheEEAWhoHasNotAnsweredTheConsent()
+    public void J16_InTheEEATheBannerWaitsForTheConsentAnswer()
     {
         Device.Locale = "de-DE";
         Start();
         Assert.True(GameServices.GetGdprClientService().IsEEAUser());
+        Assert.NotNull(Engine.Find("NoticeDialog"));
         PlayAndLeave(() => Assert.False(Banner));
-        Assert.Equal(0, Count(AdEvent.BANNER_SHOWN));
+
+        Tap("NoticeAcceptButton");
+        Tap("ConsentDenyButton");
+        PlayAndLeave(() => Assert.True(Banner));
+        Assert.False(MoPubAndroid.CanCollectPersonalInfo);
+        Assert.Empty(Engine.Errors);
     }
 
     // A banner that could not load (the device offline) is asked for again 15 seconds later.
