@@ -23,7 +23,8 @@ namespace BrataRen.Framework.Http
                 ServicePointManager.ServerCertificateValidationCallback = SHA256CertificateManualValidation;
 
             // Assigning Http Client..
-            client = new HttpClient() {
+            // (over the device's network: with GAME_SERVER set, the game's hosts are the stand-in server)
+            client = new HttpClient(new StandIns.Server.StandInHttpHandler()) {
                 Timeout = TimeSpan.FromSeconds(i_timeoutSeconds)
             };
         }
