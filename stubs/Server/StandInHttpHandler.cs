@@ -14,7 +14,7 @@ namespace StandIns.Server
         protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
         {
             if (!Device.Online) throw new HttpRequestException("Cannot resolve destination host");
-            request.RequestUri = new System.Uri(StandInServer.MapUrl(request.RequestUri.ToString()));
+            request.RequestUri = new System.Uri(StandInServer.MapUrl(request.RequestUri.AbsoluteUri));
             return base.SendAsync(request, cancellationToken);
         }
     }
