@@ -121,7 +121,8 @@ public class OfacTests : IDisposable
         Listed("reject");
         var ofac = Boot();
         // The boot's signed request was taken (the check is logged once the signature holds).
-        Assert.True(Engine.Until(() => Checks() == 1, 15));
+        Assert.True(Engine.Until(() => StatusEvents().Count == 1, 15));
+        Assert.Equal(1, Checks());
         string secret = SanctionsBackend.Clients["CLIENT_ID_PLACEHOLDER"];
         try
         {
@@ -137,14 +138,17 @@ public class OfacTests : IDisposable
     {
         Listed("error");
         var ofac = Boot();
-        Assert.True(Engine.Until(() => Checks() == 1, 15));
+        // The boot's check has come back (its status is tracked).
+        Assert.True(Engine.Until(() => StatusEvents().Count == 1, 15));
 
         Listed("screen");
+        float asked = UnityEngine.Time.realtimeSinceStartup;
         Assert.Equal("enabled", Answer(ofac.CheckStatusForClient));
         Assert.Equal(2, Checks());
 
+        // Frames ran while the answer came: go on to 599 seconds after the call.
         Listed("reject");
-        Engine.Frame(599f);
+        Engine.Frame(asked + 599f - UnityEngine.Time.realtimeSinceStartup);
         Assert.Equal("enabled", Answer(ofac.CheckStatusForClient));
         Assert.Equal(2, Checks());
 
