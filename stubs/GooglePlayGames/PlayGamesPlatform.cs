@@ -1,7 +1,7 @@
 // Stand-in for the Google Play Games plugin (GooglePlayGames, GooglePlayGames.BasicApi). The
 // player signs in to a local account; the account's leaderboard scores and achievement progress
 // are kept in playgames.json in the data folder, as the games service keeps them for the player.
-// The leaderboard "UI" is the account's rows written to the log.
+// Each score and progress report, and the leaderboard "UI" (the account's rows), is written to the log.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -115,6 +115,7 @@ namespace GooglePlayGames
         public void ReportScore(long score, string board, Action<bool> callback)
         {
             if (!signedIn) { callback(false); return; }
+            Debug.Log("[PlayGames] score " + board + " " + score);
             var account = Load();
             long best;
             if (!account.scores.TryGetValue(board, out best) || score > best)
@@ -129,6 +130,7 @@ namespace GooglePlayGames
         public void ReportProgress(string achievementID, double progress, Action<bool> callback)
         {
             if (!signedIn) { callback(false); return; }
+            Debug.Log("[PlayGames] progress " + achievementID + " " + progress.ToString(System.Globalization.CultureInfo.InvariantCulture));
             var account = Load();
             double current;
             if (!account.achievements.TryGetValue(achievementID, out current) || progress > current)

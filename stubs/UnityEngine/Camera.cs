@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Camera: an orthographic camera mapping screen pixels to world units
 // (orthographicSize is half the view's height), with no rendering: Render() draws nothing into its
-// target texture, which keeps what its stand-in holds.
+// target texture, which keeps what its stand-in holds; the onPostRender callback sees the scene as
+// it was drawn.
 using System.Linq;
 using StandIns;
 
@@ -71,7 +72,10 @@ namespace UnityEngine
             return new Ray(ScreenToWorldPoint(new Vector3(p.x, p.y, nearClipPlane)), transform.forward);
         }
 
-        public void Render() { renders++; }
+        public delegate void CameraCallback(Camera cam);
+        public static CameraCallback onPostRender;
+
+        public void Render() { renders++; onPostRender?.Invoke(this); }
 
         public void CopyFrom(Camera other)
         {

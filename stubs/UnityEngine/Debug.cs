@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine's Debug class: the engine's log goes to this machine's console.
+// Stand-in for the Unity engine's Debug class: the engine's log goes to this machine's console, and
+// to Application.logMessageReceived as in the engine.
 using System;
 
 namespace UnityEngine
@@ -19,6 +20,7 @@ namespace UnityEngine
         {
             string line = type == LogType.Log ? "" + message : type + ": " + message;
             if (type == LogType.Log) Console.Out.WriteLine(line); else Console.Error.WriteLine(line);
+            Application.LogMessage("" + message, "", type);
         }
     }
 }
