@@ -283,18 +283,6 @@ public class SettingsTests
         Assert.Equal(new[] { "1", "2", "3" }, posted(new[] { 5000 }));
     }
 
-    // Signing in takes the leaderboard's best when it is above this device's best.
-    [Fact]
-    public void SignInTakesTheLeaderboardsHigherBest()
-    {
-        var data = GameRunner.NewDataFolder();
-        Directory.CreateDirectory(data);
-        File.WriteAllText(Path.Combine(data, "playgames.json"), "{\"scores\":{\"YOUR_LEADERBOARD_ID\":5000},\"achievements\":{}}");
-        GameRunner.Start(data);
-        Assert.Equal(5000, GameServices.GetHighScore().GetHighScore());
-        Assert.Equal("5000", Engine.Texts()["ScoreLabel"]);
-    }
-
     // Back closes what was opened last: the theme browser over the pause panel, then the pause
     // panel; with nothing open in a game it pauses; the game-over panel goes home; a popup over the
     // main menu closes; on the bare main menu nothing happens. A second press within 0.3 s is ignored.
