@@ -139,6 +139,11 @@ public class SettingsTests
         var log = Log(() => Assert.True(Engine.Tap("LeaderboardButton")));
         Assert.Contains("[PlayGames] leaderboard YOUR_LEADERBOARD_ID: you 0", log);
 
+        // Privacy settings: the data-policy service shows its dialog (J18).
+        Assert.True(Engine.Tap("PrivacySettingsButton"));
+        Engine.Seconds(0.5f);
+        Assert.NotNull(Engine.Find("PrivacySettingsDialog"));
+
         Assert.Empty(Engine.Errors);
     }
 
