@@ -81,7 +81,6 @@ public class ContinueGamePanel : PopupRoot {
         _board.GameOver(false, true, false);
         UIManager.Instance.OnButtonClick();
         Hide();
-        GameOverPanel.Instance.Show(GameOverPanel.GameOverPanelType.OVER, -1);
         Dictionary<string, string> parameters = new Dictionary<string, string>();
         parameters.Add("step", "close");
         _board.SendGameEvent("rewarded_funnel", _board.durationManager.GetTotalGameDuration(), parameters);

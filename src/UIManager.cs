@@ -496,11 +496,11 @@ public class UIManager : MonoBehaviour {
             // over panel's star label.
             GameServices.GetStarService().AddStar(GameServices.GetGameConfig().GetInt("StarRewardPerAdVideo"));
             GameObject starAnim = Instantiate(StarAnimationPrefab, Vector3.zero, Quaternion.identity);
-            starAnim.GetComponent<StarAnimation>().StartAnimation(0, MainMenuPanel.Instance.RewardedVideoButton.transform.position, GameOverPanel.Instance.GameoverStarIcon.gameObject, GameOverPanel.Instance.GameoverStar.gameObject, 1.0f);
+            starAnim.GetComponent<StarAnimation>().StartAnimation(0, GameOverPanel.Instance.RewardedVideoButton.transform.position, GameOverPanel.Instance.GameoverStarIcon.gameObject, GameOverPanel.Instance.GameoverStar.gameObject, 1.0f);
             GameObject starAnim2 = Instantiate(StarAnimationPrefab, Vector3.zero, Quaternion.identity);
-            starAnim2.GetComponent<StarAnimation>().StartAnimation(0.35f, MainMenuPanel.Instance.RewardedVideoButton.transform.position, GameOverPanel.Instance.GameoverStarIcon.gameObject, GameOverPanel.Instance.GameoverStar.gameObject, 1.0f);
+            starAnim2.GetComponent<StarAnimation>().StartAnimation(0.35f, GameOverPanel.Instance.RewardedVideoButton.transform.position, GameOverPanel.Instance.GameoverStarIcon.gameObject, GameOverPanel.Instance.GameoverStar.gameObject, 1.0f);
             GameObject starAnim3 = Instantiate(StarAnimationPrefab, Vector3.zero, Quaternion.identity);
-            starAnim3.GetComponent<StarAnimation>().StartAnimation(0.7f, MainMenuPanel.Instance.RewardedVideoButton.transform.position, GameOverPanel.Instance.GameoverStarIcon.gameObject, GameOverPanel.Instance.GameoverStar.gameObject, 1.0f);
+            starAnim3.GetComponent<StarAnimation>().StartAnimation(0.7f, GameOverPanel.Instance.RewardedVideoButton.transform.position, GameOverPanel.Instance.GameoverStarIcon.gameObject, GameOverPanel.Instance.GameoverStar.gameObject, 1.0f);
 
             UIManager.Instance.SendEconomyAnalytics("economy_earn", "end_rewarded", GameServices.GetStarService().GetStarEarnPerSession());
             GameServices.GetStarService().ResetStarEarnPerSession();
