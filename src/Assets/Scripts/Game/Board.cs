@@ -399,7 +399,10 @@ namespace Assets.Scripts.Game
             }
             var activateRewardedPlayButton = GameServices.GetGameConfig().GetString("RewardedContinue_key");
 
-            return p / n >= 0.5 && _scoreController.GetScore() >= 300 &&
+            // The continue is part of the star system: only there does the panel get this board and
+            // the rewarded video's reward reach it (InitComponents, UIManager.Init).
+            return GameServices.GetGameConfig().GetInt("StarSystemEnabled") == 1 &&
+                   p / n >= 0.5 && _scoreController.GetScore() >= 300 &&
                    GameServices.GetAdvertising().CanShowRewardedVideo("REWARDED_VID") &&
                    !usedRvContinue && (activateRewardedPlayButton == "rewardedCheckmark" || activateRewardedPlayButton == "rewardedPlaybutton");
         }
@@ -679,11 +682,12 @@ namespace Assets.Scripts.Game
         public void FlipAnimationEnd()
         {
             isFlipAnimationPlaying = false;
-            UpdateBoard();
 
             // raise game continue event for acheivements 'not to die'
             _messageBus.Publish(new Event(Topic.GameContinue, this));
             _pieceTray.Reset(true, _grid); // reset all pieces and disable drag until everything stopped
+            // After the new pieces: checked with the old ones, the game would end again right away.
+            UpdateBoard();
         }
 
         public void FlipAnimation()
