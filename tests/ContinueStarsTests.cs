@@ -1,0 +1,207 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Assets.Scripts.Game;
+using Assets.Scripts.Game.Component.Grid;
+using Assets.Scripts.Game.Component.Pieces;
+using Assets.Scripts.Game.Data;
+using BrataRen.Framework.Services;
+using BrataRen.Framework.Services.Advertising;
+using StandIns;
+using StandIns.Server;
+using UnityEngine;
+using Xunit;
+using GameGrid = Assets.Scripts.Game.Component.Grid.Grid;
+using Type = Assets.Scripts.Game.Component.Blocks.Type;
+
+// J7 (continue after a loss) and J8 (stars), from the start as the host runs the game, with the star
+// system and the rewarded continue switched on as the game does it: an A/B test from the backend.
+[Collection("Engine")]
+public class ContinueStarsTests : IDisposable
+{
+    readonly StandInServer server;
+
+    public ContinueStarsTests()
+    {
+        server = StandInServer.Start(GameRunner.NewDataFolder() + "-server");
+        Environment.SetEnvironmentVariable(StandInServer.Setting, server.BaseUrl);
+    }
+
+    public void Dispose()
+    {
+        Environment.SetEnvironmentVariable(StandInServer.Setting, null);
+        server.Dispose();
+    }
+
+    // ---- helpers ----
+
+    const string Stars = "{ \"StarSystemEnabled\": 1, \"RewardedContinue_key\": \"rewardedCheckmark\" }";
+
+    // A player on a fresh device joins the backend's test on a first start; its values count from
+    // the next start.
+    string Join(string variant)
+    {
+        File.WriteAllText(server.DataFile(ABTestBackend.TestFile), "{ \"testKey\": \"continue\", \"variants\": { \"v\": " + variant + " } }");
+        string folder = GameRunner.NewDataFolder();
+        GameRunner.Start(folder);
+        Assert.True(Engine.Until(() => GameServices.GetABTest().IsInABTest(), 10));
+        return folder;
+    }
+
+    // The next start goes on with this game, as with a game left by quitting.
+    static void RestartWithSave(string folder, InitialBlock[] blocks, Type[][][] pieces, int score, bool usedContinue = false)
+    {
+        var save = GameServices.GetGameSettings().GetDefaultGameData();
+        save.InitialBlocks = blocks;
+        save.CurrentPieces = pieces;
+        save.StartingScore = score;
+        save.UsedRvContinue = usedContinue;
+        GameServices.GetGameSettings().SaveGame(save, true);
+        GameRunner.Restart(folder);
+        Assert.NotNull(TheBoard());
+    }
+
+    static Board TheBoard() { var go = Engine.Find("Board"); return go == null ? null : go.GetComponent<Board>(); }
+    static GridBlock[][] Cells() { return Engine.Find("Base Container").GetComponent<GameGrid>().GetGridBlocks(); }
+    static Piece[] Pieces() { return Engine.Find("Piece Tray").GetComponent<PieceTray>().GetCurrentPieceObjects().Where(p => p != null).ToArray(); }
+    static bool Shown(string button) { return Engine.Dump().Split('\n').Contains("button " + button); }
+    static bool[] Filled() { return Cells().SelectMany(row => row.Select(c => c.HasBlock())).ToArray(); }
+    static string Text(string name) { string t; return Engine.Texts().TryGetValue(name, out t) ? t : null; }
+    static string Screen() { return GameServices.GetGameScreenDataProvider().GetCurrentScreenName(); }
+
+    static bool Fits(Piece piece)
+    {
+        var cells = Cells();
+        return Enumerable.Range(0, 100).Any(i => piece.CheckAvailableByPos(cells, i % 10, i / 10));
+    }
+
+    static Type[][] Piece(Type type, params string[] rows)
+    {
+        var piece = new Type[5][];
+        for (int y = 0; y < 5; y++)
+        {
+            piece[y] = new Type[5];
+            for (int x = 0; y < rows.Length && x < rows[y].Length; x++)
+                piece[y][x] = rows[y][x] == '1' ? type : Type.Empty;
+        }
+        return piece;
+    }
+
+    static InitialBlock[] Blocks(Func<int, int, bool> filled)
+    {
+        var blocks = new List<InitialBlock>();
+        for (int y = 0; y < 10; y++) for (int x = 0; x < 10; x++) if (filled(x, y)) blocks.Add(new InitialBlock(Type.Piece_2x2, x, y));
+        return blocks.ToArray();
+    }
+
+    // Two holes apart in every row and column (80 cells): the single fits, the 5-long nowhere.
+    static readonly InitialBlock[] TwoHolesARow = Blocks((x, y) => x != y && x != (y + 5) % 10);
+    static Type[][][] SingleAndLine() { return new[] { Piece(Type.Piece_1x1, "1"), Piece(Type.Piece_5x1, "11111"), null }; }
+
+    static void Tap(string button)
+    {
+        Assert.True(Engine.Tap(button), button + " is not on the screen");
+        Engine.Seconds(1);
+    }
+
+    // What the controller does when a held piece is let go over cell (x, y) and fits there.
+    static void Drop(Piece piece, int x, int y)
+    {
+        Assert.True(piece.CheckAvailableByPos(Cells(), x, y, true));
+        piece.Place();
+        TheBoard().OnPiecePlaced();
+        Engine.Seconds(1);
+    }
+
+    static int rewards;
+
+    static void CountRewards()
+    {
+        rewards = 0;
+        GameServices.GetAdvertising().AddListener(AdEvent.REWARDED_REWARD_RECEIVED, (e, d) => rewards++);
+    }
+
+    // ---- the jobs, from the start ----
+
+    [Fact]
+    public void J7_ALostGameOffersTheContinueWhichFlipsTheBoardAndDealsPiecesThatFit()
+    {
+        string folder = Join(Stars);
+        RestartWithSave(folder, TwoHolesARow, SingleAndLine(), 300);
+        CountRewards();
+        Drop(Pieces()[0], 0, 0);
+
+        // Lost with 81 cells filled and 301 points: the continue is offered, not the game over.
+        bool[] lost = Filled();
+        Assert.Equal(81, lost.Count(f => f));
+        Assert.True(Shown("ConfirmButton") && Shown("BackButton"));
+        Assert.Equal("Continue?", Text("TextShort"));
+        Assert.False(Shown("RestartButton"));
+
+        // Accepted: the video plays, every cell flips, three new pieces that fit, the game goes on.
+        Tap("ConfirmButton");
+        Engine.Seconds(3);
+        Assert.Equal(1, rewards);
+        Assert.Equal(lost.Select(f => !f), Filled());
+        Assert.Equal(3, Pieces().Length);
+        Assert.All(Pieces(), p => Assert.True(Fits(p)));
+        Assert.True(TheBoard().InProgress());
+        Assert.False(Shown("ConfirmButton") || Shown("RestartButton"));
+        Assert.Equal("301", Text("Score"));
+        Assert.Empty(Engine.Errors);
+
+        // Declined (another game): the game over shows, once.
+        folder = Join(Stars);
+        RestartWithSave(folder, TwoHolesARow, SingleAndLine(), 300);
+        Drop(Pieces()[0], 0, 0);
+        Tap("BackButton");
+        Assert.False(Shown("ConfirmButton"));
+        Assert.True(Shown("RestartButton") && Shown("HomeButton"));
+        Assert.Contains("301", Engine.Texts().Values);
+        Assert.False(TheBoard().InProgress());
+        Assert.False(GameServices.GetGameSettings().HasSavedGame());
+        Assert.Equal("game_over_popup", Screen());
+        Tap("RestartButton");
+        Assert.False(Shown("RestartButton"));
+        Assert.Equal("game_screen", Screen());
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void J8_StarsGrowWithScoreAndWithARewardedVideoFromTheMenuAndFromGameOverAndAreKept()
+    {
+        string folder = Join(Stars);
+        GameRunner.Restart(folder);
+        Assert.Equal("0", Text("StarLabel"));
+
+        // A rewarded video from the menu: the configured reward.
+        Tap("RewardedVideoButton");
+        Assert.Equal("15", Text("StarLabel"));
+
+        // A hundred points passed in a game: one star.
+        RestartWithSave(folder, TwoHolesARow, SingleAndLine(), 99);
+        Assert.Equal("15", Text("StarLabel"));
+        Drop(Pieces()[0], 0, 0);
+        Assert.Equal("16", Text("StarLabel"));
+
+        // Lost under 300 points: the game over, where a rewarded video gives the reward again; its
+        // stars fly from the game over's video button.
+        Assert.True(Shown("RestartButton"));
+        Assert.Equal("16", Text("GameoverStar"));
+        Engine.Seconds(2);    // the score's star has landed
+        var button = GameOverPanel.Instance.RewardedVideoButton.transform.position;
+        Assert.True(Engine.Tap("RewardedVideoButton"));
+        Engine.Frames(3);
+        var stars = Engine.FindAll("StarAnimation(Clone)").Select(a => a.transform.Find("Star")).ToArray();
+        Assert.Equal(3, stars.Length);
+        Assert.All(stars, star => Assert.Equal(button, star.position));
+        Engine.Seconds(2);
+        Assert.Equal("31", Text("GameoverStar"));
+
+        // Kept across starts.
+        GameRunner.Restart(folder);
+        Assert.Equal("31", Text("StarLabel"));
+        Assert.Empty(Engine.Errors);
+    }
+}
