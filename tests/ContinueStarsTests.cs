@@ -204,4 +204,99 @@ public class ContinueStarsTests : IDisposable
         Assert.Equal("31", Text("StarLabel"));
         Assert.Empty(Engine.Errors);
     }
+
+    // ---- the rules the jobs rest on ----
+
+    // Every other cell filled (50%), but for the corner: a single fills it, then no two free cells touch.
+    static readonly InitialBlock[] Checkerboard = Blocks((x, y) => (x + y) % 2 == 0 && (x, y) != (0, 0));
+    static Type[][][] SingleAndTwos() { return new[] { Piece(Type.Piece_1x1, "1"), Piece(Type.Piece_2x1, "11"), Piece(Type.Piece_2x1, "1", "1") }; }
+
+    // Whether a loss with this game (a single into the corner, then nothing fits) brings the continue.
+    static bool ContinueOffered(string folder, InitialBlock[] blocks, Type[][][] pieces, int score, bool usedContinue = false)
+    {
+        RestartWithSave(folder, blocks, pieces, score, usedContinue);
+        Drop(Pieces()[0], 0, 0);
+        Assert.NotEqual(Shown("ConfirmButton"), Shown("RestartButton"));
+        return Shown("ConfirmButton");
+    }
+
+    [Fact]
+    public void TheContinueNeedsAHalfFullBoardAnd300PointsOncePerGame()
+    {
+        string folder = Join(Stars);
+        // 49% filled: a free run of three in the top row, too short for the 5-longs.
+        var fewer = Blocks((x, y) => (x + y) % 2 == 0 && (x, y) != (0, 0) && (x, y) != (2, 0));
+        Assert.False(ContinueOffered(folder, fewer, new[] { Piece(Type.Piece_1x1, "1"), Piece(Type.Piece_5x1, "11111"), Piece(Type.Piece_5x1, "1", "1", "1", "1", "1") }, 299));
+        Assert.False(ContinueOffered(folder, Checkerboard, SingleAndTwos(), 298));
+        // The continue used earlier in this game is kept in its save.
+        Assert.False(ContinueOffered(folder, Checkerboard, SingleAndTwos(), 299, usedContinue: true));
+
+        // Just enough: half the board, 300 points. After the flip the old pieces still fit nowhere;
+        // the new ones do, and the game goes on.
+        Assert.True(ContinueOffered(folder, Checkerboard, SingleAndTwos(), 299));
+        Tap("ConfirmButton");
+        Engine.Seconds(3);
+        Assert.Equal(Enumerable.Range(0, 100).Select(i => (i % 10 + i / 10) % 2 == 1), Filled());
+        Assert.Equal(3, Pieces().Length);
+        Assert.All(Pieces(), p => Assert.True(Fits(p)));
+        Assert.True(TheBoard().InProgress());
+        Assert.False(Shown("RestartButton"));
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void TheContinueComesWithTheStarSystemAndItsTestsVariant()
+    {
+        // The play-button variant: the longer text and the video icon.
+        string folder = Join("{ \"StarSystemEnabled\": 1, \"RewardedContinue_key\": \"rewardedPlaybutton\" }");
+        Assert.True(ContinueOffered(folder, Checkerboard, SingleAndTwos(), 299));
+        Assert.NotNull(Text("TextLong"));
+        Assert.Null(Text("TextShort"));
+        Assert.Contains("image  VideoIcon", Engine.Dump());
+
+        // Without the star system the panel never gets the board nor the video's reward: a loss
+        // that meets every other condition, with a video ready, ends the game.
+        folder = Join("{ \"StarSystemEnabled\": 0, \"RewardedContinue_key\": \"rewardedCheckmark\" }");
+        GameRunner.Restart(folder);
+        Assert.True(GameServices.GetAdvertising().CanShowRewardedVideo("REWARDED_VID"));
+        var game = GameServices.GetGameSettings().GetDefaultGameData();
+        game.InitialBlocks = Checkerboard;
+        game.CurrentPieces = SingleAndTwos();
+        game.StartingScore = 299;
+        Game.GetInstance().StartGame(null, game, false);
+        Engine.Seconds(1);
+        Drop(Pieces()[0], 0, 0);
+        Assert.False(Shown("ConfirmButton"));
+        Assert.True(Shown("RestartButton"));
+        Assert.False(TheBoard().InProgress());
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void AStarForEachHundredPointsPassedNoneForALoadedScore()
+    {
+        string folder = Join(Stars);
+        // Rows 0-2 and columns 0-2 full but for the 3x3 corner: six lines at once.
+        RestartWithSave(folder, Blocks((x, y) => (x < 3) != (y < 3)),
+                        new[] { Piece(Type.Piece_3x3, "111", "111", "111"), Piece(Type.Piece_1x1, "1"), null }, 195);
+        Assert.Equal("0", Text("StarLabel"));
+        Drop(Pieces()[0], 0, 0);
+        // 195 + 9 + 60 + 150 = 414: past 200, 300 and 400.
+        Assert.Equal("414", Text("Score"));
+        Assert.Equal("3", Text("StarLabel"));
+
+        // A game left for the menu and resumed goes on counting its stars (the per-game count the
+        // game's end reports stays in the database for the resume).
+        for (int left = 1; left <= 2; left++)
+        {
+            Tap("PauseButton");
+            Tap("HomeButton");
+            Tap("PlayButton");
+        }
+        Assert.Equal("414", Text("Score"));
+        Assert.True(Engine.Until(() => AnalyticsBackend.Received(server).Count(e => (string)e["name"] == "backtomenu") == 2, 10));
+        Assert.All(AnalyticsBackend.Received(server).Where(e => (string)e["name"] == "backtomenu"),
+                   e => Assert.Equal("3", (string)e["params"]["star_earn"]));
+        Assert.Empty(Engine.Errors);
+    }
 }
