@@ -19,7 +19,7 @@ namespace StandIns
         internal static readonly List<Coroutine> Coroutines = new List<Coroutine>();
         static readonly List<Timer> timers = new List<Timer>();
         static readonly List<Object> destroyQueue = new List<Object>();
-        static readonly MainThreadContext context = new MainThreadContext();
+        static MainThreadContext context = new MainThreadContext();
 
         // Exceptions the game threw inside messages, coroutines and async continuations (logged, as the engine does).
         public static readonly List<Exception> Errors = new List<Exception>();
@@ -37,7 +37,8 @@ namespace StandIns
         {
             foreach (var go in Objects.ToArray()) Forget(go);
             Objects.Clear(); Roots.Clear(); Coroutines.Clear(); timers.Clear(); destroyQueue.Clear(); Errors.Clear();
-            context.Clear();
+            // A new process: what the last one's background work posts back to its main thread is lost with it.
+            context = new MainThreadContext();
             Sounds.Clear();
             context.Install();
             Time.Reset();
@@ -58,6 +59,8 @@ namespace StandIns
 
         public static void Frame(float seconds)
         {
+            // A device's frames take real time: while an answer is awaited, game time does not run ahead of it.
+            if (HttpResult.InFlight > 0) System.Threading.Thread.Sleep((int)(seconds * 1000));
             context.Install();
             Time.Advance(seconds);
             Input.BeginFrame();

@@ -54,8 +54,6 @@ namespace StandIns
             SetSynchronizationContext(this);
         }
 
-        internal void Clear() { KeyValuePair<SendOrPostCallback, object> item; while (queue.TryDequeue(out item)) { } }
-
         public override void Post(SendOrPostCallback d, object state) { queue.Enqueue(new KeyValuePair<SendOrPostCallback, object>(d, state)); }
 
         public override void Send(SendOrPostCallback d, object state)

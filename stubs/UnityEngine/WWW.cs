@@ -24,10 +24,14 @@ namespace UnityEngine
 
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 
+        // Requests on the wire: while there are any, the engine's frames keep pace with real time.
+        internal static int InFlight;
+
         internal static Task<HttpResult> Send(string url, string method, byte[] payload, IDictionary<string, string> headers, int timeoutSeconds)
         {
             if (url.StartsWith("file://", StringComparison.OrdinalIgnoreCase)) return Task.FromResult(ReadFile(url));
             if (!Device.Online) return Task.FromResult(new HttpResult { error = "Cannot resolve destination host" });
+            System.Threading.Interlocked.Increment(ref InFlight);
             return Task.Run(async () =>
             {
                 var result = new HttpResult();
@@ -58,6 +62,7 @@ namespace UnityEngine
                 }
                 catch (TaskCanceledException) { result.error = "Request timeout"; }
                 catch (Exception e) { result.error = e.InnerException != null ? e.InnerException.Message : e.Message; }
+                finally { System.Threading.Interlocked.Decrement(ref InFlight); }
                 return result;
             });
         }
