@@ -33,7 +33,7 @@ namespace Assets.Scripts.Game
 
         /// <summary>
         /// Maps the old save's color names to piece types; any unknown name, including a hex string
-        /// left unmatched by the red-channel table in CheckMigration, falls back to Piece_1x1.
+        /// left unmatched by the red-channel table in OldColorName, falls back to Piece_1x1.
         /// </summary>
         private static Type OldColorToType(string cubeColor)
         {
@@ -62,6 +62,57 @@ namespace Assets.Scripts.Game
             }
         }
         
+        /// <summary>
+        /// The old color name of one saved color, as board cells and tray pieces both hold it.
+        /// </summary>
+        private static string OldColorName(string cell)
+        {
+            string blockColor;
+            // A cell holds either an old color name or a hex color.
+            // Substring(0, 5) throws on a non-empty cell shorter than five
+            // characters, which ends the load through the catch.
+            if (cell.Substring(0, 5) == "COLOR")
+            {
+                blockColor = cell;
+            }
+            else
+            {
+                // Hex colors are matched only by their red channel rounded
+                // to three places; white, or a red value not in the table,
+                // keeps the raw string, which OldColorToType then turns
+                // into Piece_1x1.
+                var parseColor = Util.HexToColor(cell);
+                if (parseColor != Color.white)
+                {
+                    if (Math.Round(parseColor.r, 3) == 0.361)
+                        blockColor = "COLOR8";
+                    else if (Math.Round(parseColor.r, 3)==0.302)
+                        blockColor = "COLOR7";
+                    else if (Math.Round(parseColor.r, 3)==0.929)
+                        blockColor = "COLOR2";
+                    else if (Math.Round(parseColor.r, 3)==0.596)
+                        blockColor = "COLOR6";
+                    else if (Math.Round(parseColor.r, 3)==0.863)
+                        blockColor = "COLOR0";
+                    else if (Math.Round(parseColor.r, 3)==1)
+                        blockColor = "COLOR3";
+                    else if (Math.Round(parseColor.r, 3)==0.906)
+                        blockColor = "COLOR1";
+                    else if (Math.Round(parseColor.r, 3)==0.349)
+                        blockColor = "COLOR4";
+                    else if (Math.Round(parseColor.r, 3)==0.494)
+                        blockColor = "COLOR5";
+                    else
+                        blockColor = cell;
+                }
+                else
+                {
+                    blockColor = cell;
+                }
+            }
+            return blockColor;
+        }
+
         /// <summary>
         /// Reads the pattern five characters per row, '1' meaning a filled cell, and fills rows
         /// from index 4 down to 0, so the first five characters become map[4]. Example: "11000"
@@ -177,51 +228,7 @@ namespace Assets.Scripts.Game
                             {
                                 if (!blocks[k].Equals(string.Empty))
                                 {
-                                    string blockColor;
-                                    // A cell holds either an old color name or a hex color.
-                                    // Substring(0, 5) throws on a non-empty cell shorter than five
-                                    // characters, which ends the load through the catch.
-                                    if (blocks[k].Substring(0, 5) == "COLOR")
-                                    {
-                                        blockColor = blocks[k];
-                                    }
-                                    else
-                                    {
-                                        // Hex colors are matched only by their red channel rounded
-                                        // to three places; white, or a red value not in the table,
-                                        // keeps the raw string, which OldColorToType then turns
-                                        // into Piece_1x1.
-                                        var parseColor = Util.HexToColor(blocks[k]);
-                                        if (parseColor != Color.white)
-                                        {
-                                            if (Math.Round(parseColor.r, 3) == 0.361)
-                                                blockColor = "COLOR8";
-                                            else if (Math.Round(parseColor.r, 3)==0.302)
-                                                blockColor = "COLOR7";
-                                            else if (Math.Round(parseColor.r, 3)==0.929)
-                                                blockColor = "COLOR2";
-                                            else if (Math.Round(parseColor.r, 3)==0.596)
-                                                blockColor = "COLOR6";
-                                            else if (Math.Round(parseColor.r, 3)==0.863)
-                                                blockColor = "COLOR0";
-                                            else if (Math.Round(parseColor.r, 3)==1)
-                                                blockColor = "COLOR3";
-                                            else if (Math.Round(parseColor.r, 3)==0.906)
-                                                blockColor = "COLOR1";
-                                            else if (Math.Round(parseColor.r, 3)==0.349)
-                                                blockColor = "COLOR4";
-                                            else if (Math.Round(parseColor.r, 3)==0.494)
-                                                blockColor = "COLOR5";
-                                            else
-                                                blockColor = blocks[k];
-                                        }
-                                        else
-                                        {
-                                            blockColor = blocks[k];
-                                        }
-                                    }
-                                        
-                                    initialBlocks.Add(new InitialBlock(OldColorToType(blockColor),i,j));
+                                    initialBlocks.Add(new InitialBlock(OldColorToType(OldColorName(blocks[k])),i,j));
                                 }
 
                                 k++;
@@ -235,7 +242,7 @@ namespace Assets.Scripts.Game
                             // an old color name.
                             var piece = array[i].Split(':');
                             var ct = piece[0].Split('&');
-                            var type = OldColorToType(ct[1]);
+                            var type = OldColorToType(OldColorName(ct[1]));
                             var blockMaps = ct[0].Split(',');
 
                             // Uses the pattern at position piece[1] when it is in range, otherwise
