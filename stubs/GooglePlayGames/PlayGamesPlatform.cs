@@ -1,7 +1,7 @@
 // Stand-in for the Google Play Games plugin (GooglePlayGames, GooglePlayGames.BasicApi). The
 // player signs in to a local account; the account's leaderboard scores and achievement progress
 // are kept in playgames.json in the data folder, as the games service keeps them for the player.
-// The leaderboard "UI" is the account's rows written to the log.
+// Each score and progress report, and the leaderboard "UI" (the account's rows), is written to the log.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -115,6 +115,7 @@ namespace GooglePlayGames
         public void ReportScore(long score, string board, Action<bool> callback)
         {
             if (!signedIn) { callback(false); return; }
+            Debug.Log("[PlayGames] score " + board + " " + score);
             var account = Load();
             long best;
             if (!account.scores.TryGetValue(board, out best) || score > best)
@@ -129,6 +130,7 @@ namespace GooglePlayGames
         public void ReportProgress(string achievementID, double progress, Action<bool> callback)
         {
             if (!signedIn) { callback(false); return; }
+            Debug.Log("[PlayGames] progress " + achievementID + " " + progress.ToString(System.Globalization.CultureInfo.InvariantCulture));
             var account = Load();
             double current;
             if (!account.achievements.TryGetValue(achievementID, out current) || progress > current)
@@ -144,7 +146,9 @@ namespace GooglePlayGames
         {
             long best = 0;
             if (signedIn) Load().scores.TryGetValue(leaderboardId, out best);
-            callback(new LeaderboardScoreData { Id = leaderboardId, PlayerScore = new PlayGamesScore(best) });
+            // The scores come over the network: the answer reaches the game on a later frame.
+            var data = new LeaderboardScoreData { Id = leaderboardId, PlayerScore = new PlayGamesScore(best) };
+            System.Threading.SynchronizationContext.Current.Post(_ => callback(data), null);
         }
 
         public void ShowLeaderboardUI()

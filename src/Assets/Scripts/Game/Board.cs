@@ -399,7 +399,10 @@ namespace Assets.Scripts.Game
             }
             var activateRewardedPlayButton = GameServices.GetGameConfig().GetString("RewardedContinue_key");
 
-            return p / n >= 0.5 && _scoreController.GetScore() >= 300 &&
+            // The continue is part of the star system: only there does the panel get this board and
+            // the rewarded video's reward reach it (InitComponents, UIManager.Init).
+            return GameServices.GetGameConfig().GetInt("StarSystemEnabled") == 1 &&
+                   p / n >= 0.5 && _scoreController.GetScore() >= 300 &&
                    GameServices.GetAdvertising().CanShowRewardedVideo("REWARDED_VID") &&
                    !usedRvContinue && (activateRewardedPlayButton == "rewardedCheckmark" || activateRewardedPlayButton == "rewardedPlaybutton");
         }
@@ -585,6 +588,10 @@ namespace Assets.Scripts.Game
             GameServices.GetAdvertising().RemoveListener(AdEvent.BANNER_SHOWN, HandleBannerShown);
             GameServices.GetAdvertising().RemoveListener(AdEvent.BANNER_FAILED, HandleBannerFailed);
             GameServices.GetAdvertising().RemoveListener(AdEvent.BANNER_CLICKED, HandleBannerFailed);
+            // A board left for the menu must stop timing the next game's pauses.
+            UIBridge.RemoveListener(UIEvent.BackClicked, UpdateScoreDBWhenBackClicked);
+            UIBridge.RemoveListener(UIEvent.PauseClicked, OnPauseClicked);
+            UIBridge.RemoveListener(UIEvent.PauseMenuDismissed, OnPauseMenuDismissed);
 
             GetMessageBus().Unsubscribe(Topic.BlocksPlace, this);
             GetMessageBus().Unsubscribe(Topic.DestroyLine, this);
@@ -679,11 +686,12 @@ namespace Assets.Scripts.Game
         public void FlipAnimationEnd()
         {
             isFlipAnimationPlaying = false;
-            UpdateBoard();
 
             // raise game continue event for acheivements 'not to die'
             _messageBus.Publish(new Event(Topic.GameContinue, this));
             _pieceTray.Reset(true, _grid); // reset all pieces and disable drag until everything stopped
+            // After the new pieces: checked with the old ones, the game would end again right away.
+            UpdateBoard();
         }
 
         public void FlipAnimation()
