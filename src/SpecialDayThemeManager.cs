@@ -88,5 +88,7 @@ public class SpecialDayThemeManager : UnityEngine.MonoBehaviour
 		}
 		isSpecialDayThemeActivated = false;
 		specialDayTheme = Theme.EMPTY;
+		// Cleared, so the same special day can be activated again later.
+		GameServices.GetDB().SetInt("activeSpecialTheme", -1, save: true);
 	}
 }

@@ -60,7 +60,8 @@ public class ThemeBrowser : PopupRoot {
 
 	void UpdateStoreItems() {
 		StoreItems = new Dictionary<Theme, StoreItem>();
-		List<StoreItem> items = GameServices.GetStore().GetStoreItems();
+		// A copy: the items of the other price variant are dropped here, not from the store's catalogue.
+		List<StoreItem> items = new List<StoreItem>(GameServices.GetStore().GetStoreItems());
 
 		string[] ABTestItems;
 		if (GameServices.GetGameConfig().GetInt("ThemePriceVariant") == 0) {
@@ -90,7 +91,8 @@ public class ThemeBrowser : PopupRoot {
 	void CheckIsAvailable() {
 		List<StoreItem> items = GameServices.GetStore().GetStoreItems();
 		for(int i = 0; i < items.Count; i++) {
-			if(items[i].Type == StoreItemType.NONE) {
+			// A product the game knows, listed with its price, shows the store answered (NONE is an unknown id).
+			if(items[i].Type != StoreItemType.NONE) {
 				if (items[i].Price.Length > 0) {
 					_isStoreAvailable = true;
 					Debug.Log("***** CheckIsAvailable successful");
