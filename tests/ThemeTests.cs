@@ -1,0 +1,284 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using BrataRen.Framework.Services;
+using BrataRen.Framework.Services.Theme;
+using Newtonsoft.Json.Linq;
+using StandIns;
+using StandIns.Server;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// J9 (themes): the theme browser, switching, buying with the store or with stars, the limited-time
+// offers, the special day and the day/night test, from the start as the host runs the game; the game
+// config comes from the A/B-test backend stand-in, as the game takes it (persisted for the next start).
+[Collection("Engine")]
+public class ThemeTests : IDisposable
+{
+    readonly string folder = GameRunner.NewDataFolder();
+    readonly StandInServer server;
+
+    public ThemeTests()
+    {
+        server = StandInServer.Start(Path.Combine(folder, "server"));
+        Environment.SetEnvironmentVariable(StandInServer.Setting, server.BaseUrl);
+    }
+
+    public void Dispose()
+    {
+        server.Dispose();
+        Environment.SetEnvironmentVariable(StandInServer.Setting, null);
+    }
+
+    // A player of a test whose one variant sets these config values; the game applies them from the
+    // start after the one that registered it.
+    string StartWithConfig(string device, string values)
+    {
+        File.WriteAllText(server.DataFile(ABTestBackend.TestFile), "{ \"testKey\": \"themes\", \"variants\": { \"on\": " + values + " } }");
+        var data = Path.Combine(folder, device);
+        GameRunner.Start(data);
+        Assert.True(Engine.Until(() => { lock (server.Log) return server.Log.Any(l => l.Contains("themes flow ended")); }, 30));
+        GameRunner.Restart(data);
+        return data;
+    }
+
+    static IThemeService Themes { get { return GameServices.GetThemeService(); } }
+
+    static ThemeSelector Card(Theme theme) { return ThemeBrowser.Instance.ThemeSelectors.First(s => s.Theme == theme); }
+
+    static bool Shown(Component c) { return c.gameObject.activeInHierarchy; }
+
+    static void OpenBrowser()
+    {
+        Assert.True(Engine.Tap("ThemeButton"));
+        Engine.Seconds(1);
+        Assert.True(ThemeBrowser.Instance.isShown, string.Join("\n", Engine.Errors));
+    }
+
+    static void CloseBrowser()
+    {
+        Assert.True(Engine.Tap("CloseButton"));
+        Engine.Seconds(1);
+    }
+
+    // A finger on the card's buy/use button.
+    static void TapCard(Theme theme)
+    {
+        var at = Engine.ScreenCenter(Card(theme).Button.gameObject);
+        Engine.Tap(at.x, at.y);
+        Engine.Seconds(1);
+    }
+
+    static string Sprite(string objectName)
+    {
+        var line = Engine.Dump().Split('\n').FirstOrDefault(l => l.StartsWith("image  " + objectName + " "));
+        return line == null ? null : line.Split(' ')[3];
+    }
+
+    // The limited-time offers on show, with their days-left texts.
+    static Dictionary<Theme, string> Offers()
+    {
+        return ThemeBrowser.Instance.ThemeSelectors.Where(s => Shown(s) && Shown(s.LimitedContainer.transform))
+                                  .ToDictionary(s => s.Theme, s => s.DaysLeftText.text);
+    }
+
+    [Fact]
+    public void J9_ThemesAreListedUsedKeptAndBoughtWithTheStoreOrWithStars()
+    {
+        var data = Path.Combine(folder, "player");
+        GameRunner.Start(data);
+
+        // Every theme with its state: the free ones to use, the others at their store price.
+        OpenBrowser();
+        Assert.Equal(9, ThemeBrowser.Instance.ThemeSelectors.Count(Shown));
+        foreach (var free in new[] { Theme.DAY, Theme.NIGHT, Theme.SOFT })
+            Assert.True(Shown(Card(free).UseLabel) && !Shown(Card(free).PriceLabel));
+        var prices = new Dictionary<Theme, string>
+        {
+            { Theme.AUTUMN, "€3.99" }, { Theme.BLACK, "€1.99" }, { Theme.GARRAGE, "€3.99" },
+            { Theme.ICE, "€3.99" }, { Theme.PURPLE, "€1.99" }, { Theme.SUMMER, "€3.99" }
+        };
+        foreach (var paid in prices)
+        {
+            Assert.False(Shown(Card(paid.Key).UseLabel));
+            Assert.Equal(paid.Value, Card(paid.Key).PriceLabel.text);
+            Assert.True(Card(paid.Key).Button.IsInteractable());
+        }
+
+        // Without the star system buying goes to the store, which is not paid: nothing unlocks.
+        TapCard(Theme.ICE);
+        Assert.False(Themes.IsThemeAvailable(Theme.ICE));
+        Assert.Equal(Theme.DAY, Themes.GetCurrentTheme());
+        Assert.Equal("€3.99", Card(Theme.ICE).PriceLabel.text);
+
+        // Using an owned theme closes the browser and dresses every panel and the blocks in it.
+        TapCard(Theme.NIGHT);
+        Assert.False(ThemeBrowser.Instance.isShown);
+        Assert.Equal(Theme.NIGHT, Themes.GetCurrentTheme());
+        var night = Themes.GetCurrentDictionary();
+        Assert.Equal("Night_BackgroundImageSprite", Sprite("Background"));
+        Assert.Equal("Night_Logo", Sprite("Logo"));
+        Assert.Equal(night.MainMenuPlayButtonUp, (Color32)MainMenuPanel.Instance.PlayButton.colors.normalColor);
+        Assert.Equal(night.SettingsMenuBackground, (Color32)SettingsPanel.Instance.Background.color);
+        Assert.Equal(night.popupPanelBgColor, (Color32)GameOverPanel.Instance.BackGround.color);
+        Assert.Equal((Color)night.mainBgColor, Camera.main.backgroundColor);
+        Assert.True(Engine.Tap("PlayButton"));
+        Engine.Seconds(2);
+        var sprites = Engine.Dump().Split('\n').Where(l => l.StartsWith("sprite ")).Select(l => l.Split(' ')[2]).ToList();
+        Assert.Contains("Night_GRID_BASE", sprites);
+        Assert.Contains(sprites, s => s.StartsWith("Night_BLOCK_"));
+        Assert.DoesNotContain(sprites, s => s.StartsWith("Day_"));
+
+        // The theme is kept at the next start (which brings the game back).
+        GameRunner.Restart(data);
+        Assert.Equal(Theme.NIGHT, Themes.GetCurrentTheme());
+        Assert.Equal("Night_BackgroundImageSprite", Sprite("Background"));
+        Assert.Contains("sprite GridBlock Night_GRID_BASE", Engine.Dump());
+
+        // Star system (from the pause menu): too few stars show the notice; enough stars unlock the
+        // theme and apply it.
+        StartWithConfig("player", "{ \"StarSystemEnabled\": 1 }");
+        GameServices.GetStarService().AddStar(100);
+        Assert.True(Engine.Tap("PauseButton"));
+        Engine.Seconds(1);
+        OpenBrowser();
+        Assert.Equal("250", Card(Theme.ICE).BuyLabel.text);
+        Assert.True(Shown(Card(Theme.ICE).StarIcon));
+        TapCard(Theme.ICE);
+        Assert.Equal("Not enough stars!", Engine.Texts()["Text"]);
+        Assert.False(Themes.IsThemeAvailable(Theme.ICE));
+        Assert.Equal(100, GameServices.GetStarService().GetStarCount());
+        Assert.True(Engine.Tap("NotEnoughStars"));
+        Engine.Seconds(1);
+        Assert.False(ThemeBrowser.Instance.NotEnoughStarsContainer.gameObject.activeSelf);
+
+        GameServices.GetStarService().AddStar(200);
+        TapCard(Theme.ICE);
+        Assert.True(Themes.IsThemeAvailable(Theme.ICE));
+        Assert.Equal(Theme.ICE, Themes.GetCurrentTheme());
+        Assert.Equal(50, GameServices.GetStarService().GetStarCount());
+        Assert.Equal("50", Engine.Texts()["StarLabel"]);
+        Assert.Equal("Ice_BackgroundImageSprite", Sprite("Background"));
+
+        // Two limited-time offers, a cheap and a dear one, with the days they have left.
+        OpenBrowser();
+        Assert.True(Shown(Card(Theme.ICE).UseLabel));
+        var offers = Offers();
+        Assert.Equal(2, offers.Count);
+        int left = LimitedTimeThemeManager.Instance.GetRemainingDays();
+        Assert.InRange(left, 1, 7);
+        Assert.All(offers.Values, text => Assert.Equal(left + " days left", text));
+
+        GameRunner.Restart(data);
+        Assert.Equal(Theme.ICE, Themes.GetCurrentTheme());
+        Assert.Equal("50", Engine.Texts()["StarLabel"]);
+
+        // Config Themes = 0: the theme button toggles day and night instead of opening the browser.
+        StartWithConfig("tester", "{ \"Themes\": 0 }");
+        Assert.Equal(Theme.DAY, Themes.GetCurrentTheme());
+        Assert.Same(MainMenuPanel.Instance.NightIcon, MainMenuPanel.Instance.ThemeIcon.sprite);
+        Assert.True(Engine.Tap("ThemeButton"));
+        Engine.Seconds(1);
+        Assert.False(ThemeBrowser.Instance.isShown);
+        Assert.Equal(Theme.NIGHT, Themes.GetCurrentTheme());
+        Assert.Equal("Night_BackgroundImageSprite", Sprite("Background"));
+        Assert.Same(MainMenuPanel.Instance.DayIcon, MainMenuPanel.Instance.ThemeIcon.sprite);
+        Assert.True(Engine.Tap("ThemeButton"));
+        Engine.Seconds(1);
+        Assert.Equal(Theme.DAY, Themes.GetCurrentTheme());
+        Assert.Same(MainMenuPanel.Instance.NightIcon, MainMenuPanel.Instance.ThemeIcon.sprite);
+
+        Assert.Empty(Engine.Errors);
+    }
+
+    // ---- the rules ----
+
+    [Fact]
+    public void StarPricesFollowTheTiersOfTheConfig()
+    {
+        StartWithConfig("player", "{ \"StarSystemEnabled\": 1, \"StarTier1Cost\": 11, \"StarTier2Cost\": 22, \"StarTier3Cost\": 33, \"StarTier4Cost\": 44, \"StarTier5Cost\": 55 }");
+
+        var tiers = new Dictionary<int, Theme[]>
+        {
+            { 11, new[] { Theme.ICE, Theme.SOFT, Theme.BABY } },
+            { 22, new[] { Theme.SUMMER, Theme.WINTER, Theme.FOOTBALL, Theme.WESTERN } },
+            { 33, new[] { Theme.AUTUMN, Theme.GARRAGE, Theme.CHRISTMAS, Theme.HALLOWEEN, Theme.WOOD } },
+            { 44, new[] { Theme.BLACK, Theme.PURPLE } },
+            { 55, new[] { Theme.DRAGONS, Theme.NEON } },
+            { 0, new[] { Theme.DAY, Theme.NIGHT, Theme.KITCHEN } },
+        };
+        foreach (var tier in tiers)
+            foreach (var theme in tier.Value)
+                Assert.Equal(tier.Key, ThemeBrowser.GetStarPrice(theme));
+
+        OpenBrowser();
+        foreach (var theme in new[] { Theme.ICE, Theme.SUMMER, Theme.AUTUMN, Theme.PURPLE })
+            Assert.Equal(ThemeBrowser.GetStarPrice(theme).ToString(), Card(theme).BuyLabel.text);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void LimitedOffersRotateAfterTheirPeriodAndSkipOwnedThemes()
+    {
+        var data = StartWithConfig("player", "{ \"StarSystemEnabled\": 1 }");
+        var file = JObject.Parse(Resources.Load<TextAsset>("Data/LimitedThemes").text);
+        Func<string, List<Theme>> list = name => file[name].Select(t => (Theme)(int)t["themeID"]).ToList();
+        List<Theme> cheap = list("cheapThemes"), dear = list("expensiveThemes");
+        int days = (int)file["days"];
+
+        OpenBrowser();
+        var offers = Offers().Keys.ToList();
+        Theme cheapOffer = offers.Single(cheap.Contains), dearOffer = offers.Single(dear.Contains);
+
+        // Within the period the offers stay, also over a restart.
+        CloseBrowser();
+        GameRunner.Restart(data);
+        OpenBrowser();
+        Assert.Equal(new[] { cheapOffer, dearOffer }.OrderBy(t => t), Offers().Keys.OrderBy(t => t));
+
+        // The cheap offer is bought; then the period ends (the unlock date kept by the game is today).
+        GameServices.GetStarService().AddStar(ThemeBrowser.GetStarPrice(cheapOffer));
+        TapCard(cheapOffer);
+        Assert.True(Themes.IsThemeAvailable(cheapOffer));
+        GameServices.GetDB().SetString("limitedTimeTheme_nextUnlockDate", DateTime.Today.ToString("d", System.Globalization.CultureInfo.InvariantCulture));
+        GameRunner.Restart(data);
+
+        // Each list moves on by one theme (towards its start); the owned theme is no offer but owned.
+        OpenBrowser();
+        Func<List<Theme>, Theme, Theme> before = (l, t) => l[(l.IndexOf(t) + l.Count - 1) % l.Count];
+        Assert.Equal(new[] { before(cheap, cheapOffer), before(dear, dearOffer) }.OrderBy(t => t), Offers().Keys.OrderBy(t => t));
+        Assert.All(Offers().Values, text => Assert.Equal(days + " days left", text));
+        Assert.True(Shown(Card(cheapOffer)) && Shown(Card(cheapOffer).UseLabel) && !Shown(Card(cheapOffer).LimitedContainer.transform));
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void ASpecialDaySwitchesInAndBackAndCanComeAgain()
+    {
+        StartWithConfig("player", "{ \"StarSystemEnabled\": 1 }");
+        Themes.SwitchTheme(Theme.NIGHT);
+        var special = SpecialDayThemeManager.Instance;
+
+        // As the remote config's specialDayTheme is applied: on, then off (-1).
+        special.ActivateTheme(Theme.CHRISTMAS);
+        Assert.Equal(Theme.CHRISTMAS, Themes.GetCurrentTheme());
+        Assert.Equal("Christmas_BackgroundImageSprite", Sprite("Background"));
+        OpenBrowser();
+        Assert.True(Shown(Card(Theme.CHRISTMAS)));
+        Assert.False(Themes.IsThemeAvailable(Theme.CHRISTMAS));
+        CloseBrowser();
+        special.DeactivateTheme();
+        Assert.Equal(Theme.NIGHT, Themes.GetCurrentTheme());
+        Assert.Equal("Night_BackgroundImageSprite", Sprite("Background"));
+
+        // The same day next year; the player picks another theme meanwhile, which stays.
+        special.ActivateTheme(Theme.CHRISTMAS);
+        Assert.Equal(Theme.CHRISTMAS, Themes.GetCurrentTheme());
+        Themes.SwitchTheme(Theme.SOFT);
+        special.DeactivateTheme();
+        Assert.Equal(Theme.SOFT, Themes.GetCurrentTheme());
+        Assert.Empty(Engine.Errors);
+    }
+}
