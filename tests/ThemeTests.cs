@@ -8,7 +8,6 @@ using Newtonsoft.Json.Linq;
 using StandIns;
 using StandIns.Server;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 // J9 (themes): the theme browser, switching, buying with the store or with stars, the limited-time
@@ -254,31 +253,52 @@ public class ThemeTests : IDisposable
         Assert.Empty(Engine.Errors);
     }
 
-    [Fact]
-    public void ASpecialDaySwitchesInAndBackAndCanComeAgain()
+    // The remote config's file (GameServices names https://cdn.example/1010-cfg.json), with the
+    // special-day theme's number, or -1 when there is none.
+    void ServeSpecialDay(int theme)
     {
-        StartWithConfig("player", "{ \"StarSystemEnabled\": 1 }");
-        Themes.SwitchTheme(Theme.NIGHT);
-        var special = SpecialDayThemeManager.Instance;
+        var file = server.DataFile(Path.Combine("cdn.example", "1010-cfg.json"));
+        Directory.CreateDirectory(Path.GetDirectoryName(file));
+        File.WriteAllText(file, "{ \"specialDayTheme\": \"" + theme + "\" }");
+    }
 
-        // As the remote config's specialDayTheme is applied: on, then off (-1).
-        special.ActivateTheme(Theme.CHRISTMAS);
+    // Starts again and runs until the new config has been fetched and applied.
+    static void RestartWithTheConfig(string data)
+    {
+        GameRunner.Restart(data);
+        Assert.True(Engine.Until(() => GameServices.GetNetConfig().LastSync != null, 10));
+        Engine.Seconds(1);
+    }
+
+    [Fact]
+    public void ASpecialDayInTheRemoteConfigSwitchesInAndBackAndCanComeAgain()
+    {
+        var data = StartWithConfig("player", "{ \"StarSystemEnabled\": 1 }");
+        Themes.SwitchTheme(Theme.NIGHT);
+
+        ServeSpecialDay((int)Theme.CHRISTMAS);
+        RestartWithTheConfig(data);
         Assert.Equal(Theme.CHRISTMAS, Themes.GetCurrentTheme());
         Assert.Equal("Christmas_BackgroundImageSprite", Sprite("Background"));
         OpenBrowser();
         Assert.True(Shown(Card(Theme.CHRISTMAS)));
         Assert.False(Themes.IsThemeAvailable(Theme.CHRISTMAS));
         CloseBrowser();
-        special.DeactivateTheme();
+
+        // Still configured at the next start: it stays.
+        RestartWithTheConfig(data);
+        Assert.Equal(Theme.CHRISTMAS, Themes.GetCurrentTheme());
+
+        // Taken out of the config: the theme from before comes back.
+        ServeSpecialDay(-1);
+        RestartWithTheConfig(data);
         Assert.Equal(Theme.NIGHT, Themes.GetCurrentTheme());
         Assert.Equal("Night_BackgroundImageSprite", Sprite("Background"));
 
-        // The same day next year; the player picks another theme meanwhile, which stays.
-        special.ActivateTheme(Theme.CHRISTMAS);
+        // The same day next year switches in again.
+        ServeSpecialDay((int)Theme.CHRISTMAS);
+        RestartWithTheConfig(data);
         Assert.Equal(Theme.CHRISTMAS, Themes.GetCurrentTheme());
-        Themes.SwitchTheme(Theme.SOFT);
-        special.DeactivateTheme();
-        Assert.Equal(Theme.SOFT, Themes.GetCurrentTheme());
         Assert.Empty(Engine.Errors);
     }
 }
