@@ -32,15 +32,30 @@ public class ThemeTests : IDisposable
     }
 
     // A player of a test whose one variant sets these config values; the game applies them from the
-    // start after the one that registered it.
+    // start after the one that registered it. The registration's request times out after 5 s of
+    // game time, which frames run faster than real time may reach first: then it is the next start's.
     string StartWithConfig(string device, string values)
     {
         File.WriteAllText(server.DataFile(ABTestBackend.TestFile), "{ \"testKey\": \"themes\", \"variants\": { \"on\": " + values + " } }");
         var data = Path.Combine(folder, device);
+        var config = JObject.Parse(values).Properties();
+        Func<bool> applied = () => config.All(v => GameServices.GetGameConfig().GetInt(v.Name) == (int)v.Value);
         GameRunner.Start(data);
-        Assert.True(Engine.Until(() => { lock (server.Log) return server.Log.Any(l => l.Contains("themes flow ended")); }, 30));
+        for (int start = 1; !Settle(applied) && start < 3; start++) GameRunner.Restart(data);
+        Assert.True(applied());
         GameRunner.Restart(data);
         return data;
+    }
+
+    // Frames with real time between them, for network answers.
+    static bool Settle(Func<bool> condition)
+    {
+        for (int i = 0; i < 400 && !condition(); i++)
+        {
+            Engine.Frame();
+            System.Threading.Thread.Sleep(5);
+        }
+        return condition();
     }
 
     static IThemeService Themes { get { return GameServices.GetThemeService(); } }
