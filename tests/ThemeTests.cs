@@ -40,10 +40,10 @@ public class ThemeTests : IDisposable
         var data = Path.Combine(folder, device);
         var config = JObject.Parse(values).Properties();
         Func<bool> applied = () => config.All(v => GameServices.GetGameConfig().GetInt(v.Name) == (int)v.Value);
-        GameRunner.Start(data);
-        for (int start = 1; !Settle(applied) && start < 3; start++) GameRunner.Restart(data);
+        Start(data);
+        for (int start = 1; !Settle(applied) && start < 3; start++) Restart(data);
         Assert.True(applied());
-        GameRunner.Restart(data);
+        Restart(data);
         return data;
     }
 
@@ -58,6 +58,20 @@ public class ThemeTests : IDisposable
         return condition();
     }
 
+    // A first start shows the terms notice (in the EEA the consent dialog too) over the menu: the
+    // player accepts.
+    static void Start(string data)
+    {
+        GameRunner.Start(data);
+        foreach (var button in new[] { "NoticeAcceptButton", "ConsentAcceptButton" }) Engine.Tap(button);
+    }
+
+    static void Restart(string data)
+    {
+        Engine.Quit();
+        Start(data);
+    }
+
     static IThemeService Themes { get { return GameServices.GetThemeService(); } }
 
     static ThemeSelector Card(Theme theme) { return ThemeBrowser.Instance.ThemeSelectors.First(s => s.Theme == theme); }
@@ -66,7 +80,7 @@ public class ThemeTests : IDisposable
 
     static void OpenBrowser()
     {
-        Assert.True(Engine.Tap("ThemeButton"));
+        Assert.True(Engine.Until(() => Engine.Tap("ThemeButton"), 5));
         Engine.Seconds(1);
         Assert.True(ThemeBrowser.Instance.isShown, string.Join("\n", Engine.Errors));
     }
@@ -102,7 +116,7 @@ public class ThemeTests : IDisposable
     public void J9_ThemesAreListedUsedKeptAndBoughtWithTheStoreOrWithStars()
     {
         var data = Path.Combine(folder, "player");
-        GameRunner.Start(data);
+        Start(data);
 
         // Every theme with its state: the free ones to use, the others at their store price.
         OpenBrowser();
@@ -146,7 +160,7 @@ public class ThemeTests : IDisposable
         Assert.DoesNotContain(sprites, s => s.StartsWith("Day_"));
 
         // The theme is kept at the next start (which brings the game back).
-        GameRunner.Restart(data);
+        Restart(data);
         Assert.Equal(Theme.NIGHT, Themes.GetCurrentTheme());
         Assert.Equal("Night_BackgroundImageSprite", Sprite("Background"));
         Assert.Contains("sprite GridBlock Night_GRID_BASE", Engine.Dump());
@@ -155,7 +169,7 @@ public class ThemeTests : IDisposable
         // theme and apply it.
         StartWithConfig("player", "{ \"StarSystemEnabled\": 1 }");
         GameServices.GetStarService().AddStar(100);
-        Assert.True(Engine.Tap("PauseButton"));
+        Assert.True(Engine.Until(() => Engine.Tap("PauseButton"), 5));
         Engine.Seconds(1);
         OpenBrowser();
         Assert.Equal("250", Card(Theme.ICE).BuyLabel.text);
@@ -185,7 +199,7 @@ public class ThemeTests : IDisposable
         Assert.InRange(left, 1, 7);
         Assert.All(offers.Values, text => Assert.Equal(left + " days left", text));
 
-        GameRunner.Restart(data);
+        Restart(data);
         Assert.Equal(Theme.ICE, Themes.GetCurrentTheme());
         Assert.Equal("50", Engine.Texts()["StarLabel"]);
 
@@ -248,7 +262,7 @@ public class ThemeTests : IDisposable
 
         // Within the period the offers stay, also over a restart.
         CloseBrowser();
-        GameRunner.Restart(data);
+        Restart(data);
         OpenBrowser();
         Assert.Equal(new[] { cheapOffer, dearOffer }.OrderBy(t => t), Offers().Keys.OrderBy(t => t));
 
@@ -257,7 +271,7 @@ public class ThemeTests : IDisposable
         TapCard(cheapOffer);
         Assert.True(Themes.IsThemeAvailable(cheapOffer));
         GameServices.GetDB().SetString("limitedTimeTheme_nextUnlockDate", DateTime.Today.ToString("d", System.Globalization.CultureInfo.InvariantCulture));
-        GameRunner.Restart(data);
+        Restart(data);
 
         // Each list moves on by one theme (towards its start); the owned theme is no offer but owned.
         OpenBrowser();
@@ -280,7 +294,7 @@ public class ThemeTests : IDisposable
     // Starts again and runs until the new config has been fetched and applied.
     static void RestartWithTheConfig(string data)
     {
-        GameRunner.Restart(data);
+        Restart(data);
         Assert.True(Engine.Until(() => GameServices.GetNetConfig().LastSync != null, 10));
         Engine.Seconds(1);
     }
