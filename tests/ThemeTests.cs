@@ -32,30 +32,16 @@ public class ThemeTests : IDisposable
     }
 
     // A player of a test whose one variant sets these config values; the game applies them from the
-    // start after the one that registered it. The registration's request times out after 5 s of
-    // game time, which frames run faster than real time may reach first: then it is the next start's.
+    // start after the one that registered it.
     string StartWithConfig(string device, string values)
     {
         File.WriteAllText(server.DataFile(ABTestBackend.TestFile), "{ \"testKey\": \"themes\", \"variants\": { \"on\": " + values + " } }");
         var data = Path.Combine(folder, device);
         var config = JObject.Parse(values).Properties();
-        Func<bool> applied = () => config.All(v => GameServices.GetGameConfig().GetInt(v.Name) == (int)v.Value);
         Start(data);
-        for (int start = 1; !Settle(applied) && start < 3; start++) Restart(data);
-        Assert.True(applied());
+        Assert.True(Engine.Until(() => config.All(v => GameServices.GetGameConfig().GetInt(v.Name) == (int)v.Value), 10));
         Restart(data);
         return data;
-    }
-
-    // Frames with real time between them, for network answers.
-    static bool Settle(Func<bool> condition)
-    {
-        for (int i = 0; i < 400 && !condition(); i++)
-        {
-            Engine.Frame();
-            System.Threading.Thread.Sleep(5);
-        }
-        return condition();
     }
 
     // A first start shows the terms notice (in the EEA the consent dialog too) over the menu: the
