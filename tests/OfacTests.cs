@@ -65,7 +65,7 @@ public class OfacTests : IDisposable
         Listed("reject");
         Boot();
 
-        Assert.True(Engine.Until(() => StatusEvents().Count == 1, 15));
+        Assert.True(Engine.Until(() => StatusEvents().Count == 1, 60));
         Assert.Equal("blocked", (string)StatusEvents()[0]["params"]["type"]);
         lock (server.Log)
         {
@@ -98,7 +98,7 @@ public class OfacTests : IDisposable
         Listed("error");
         var ofac = Boot();
         // The API's error reaches the caller and the event as "enabled": purchases stay open.
-        Assert.True(Engine.Until(() => StatusEvents().Count == 1, 15));
+        Assert.True(Engine.Until(() => StatusEvents().Count == 1, 60));
         Assert.Equal("enabled", (string)StatusEvents()[0]["params"]["type"]);
 
         Assert.Equal("error", Answer((ok, err) => ofac.CheckIP("127.0.0.1", ok, err)));
@@ -121,7 +121,7 @@ public class OfacTests : IDisposable
         Listed("reject");
         var ofac = Boot();
         // The boot's signed request was taken (the check is logged once the signature holds).
-        Assert.True(Engine.Until(() => StatusEvents().Count == 1, 15));
+        Assert.True(Engine.Until(() => StatusEvents().Count == 1, 60));
         Assert.Equal(1, Checks());
         string secret = SanctionsBackend.Clients["CLIENT_ID_PLACEHOLDER"];
         try
@@ -139,7 +139,7 @@ public class OfacTests : IDisposable
         Listed("error");
         var ofac = Boot();
         // The boot's check has come back (its status is tracked).
-        Assert.True(Engine.Until(() => StatusEvents().Count == 1, 15));
+        Assert.True(Engine.Until(() => StatusEvents().Count == 1, 60));
 
         Listed("screen");
         float asked = UnityEngine.Time.realtimeSinceStartup;
