@@ -31,7 +31,7 @@ public static class ContextInitializer
                         { "iap", "YOUR_ADJUST_IAP_EVENT_TOKEN" },
                         { "start", "YOUR_ADJUST_START_EVENT_TOKEN" },
                         { "gameover", "YOUR_ADJUST_GAMEOVER_EVENT_TOKEN" },
-                        { "backtoMenu", "YOUR_ADJUST_MENU_EVENT_TOKEN" },
+                        { "backtomenu", "YOUR_ADJUST_MENU_EVENT_TOKEN" },
                         { "facebookShare_gif", "YOUR_ADJUST_FACEBOOKSHARE_GIF_EVENT_TOKEN" },
                         { "facebookShare_score", "YOUR_ADJUST_FACEBOOKSHARE_SCORE_EVENT_TOKEN" },
                         { "twitterShare_gif", "YOUR_ADJUST_TWITTERSHARE_GIF_EVENT_TOKEN" },

@@ -108,7 +108,7 @@ public class ShowMyDataDialog : MonoBehaviour, IGDPRControllerAware {
         return false;
       }
 
-       System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex(@"^([\w-\.]+@([\w-]+\.)+[\w-]{2,})?$"); // any top-level domain length (was {2,4}, which refused e.g. .online)
+       System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex(@"^([\w-\.]+@([\w-]+\.)+[\w-]{2,4})?$");
        if (!regex.IsMatch(email)){
         return false;
        }

@@ -244,6 +244,25 @@ public class ContinueStarsTests : IDisposable
         Assert.Empty(Engine.Errors);
     }
 
+    // Back over the offer opens the pause panel; a restart from there leaves the offer over a new,
+    // empty board, whose flip fills every line: they are cleared before pieces are dealt.
+    [Fact]
+    public void AContinueWhoseFlipFillsLinesClearsThemBeforeDealing()
+    {
+        string folder = Join(Stars);
+        Assert.True(ContinueOffered(folder, Checkerboard, SingleAndTwos(), 299));
+        Engine.Key(KeyCode.Escape);
+        Engine.Seconds(1);
+        Tap("RestartButton");
+        Assert.All(Filled(), f => Assert.False(f));
+        Tap("ConfirmButton");
+        Engine.Seconds(3);
+        Assert.All(Filled(), f => Assert.False(f));
+        Assert.Equal(3, Pieces().Length);
+        Assert.True(TheBoard().InProgress());
+        Assert.Empty(Engine.Errors);
+    }
+
     [Fact]
     public void TheContinueComesWithTheStarSystemAndItsTestsVariant()
     {

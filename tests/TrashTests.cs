@@ -86,6 +86,11 @@ public class TrashTests
                 Drag(Pieces()[0]);
                 Assert.Equal(used, Trash.GetUsedSpace());
                 Assert.Equal(used < 3 ? used : -1, Count()); // full, its animation goes on to -1
+                // The drop gives the UI back: the pause button, and the back key, which pauses.
+                Assert.True(Shown("PauseButton"));
+                Engine.Key(KeyCode.Escape);
+                Engine.Seconds(1);
+                Tap("ResumeButton");
             }
             Assert.Equal(3, Pieces().Length);
             Assert.DoesNotContain(Pieces(), p => dealt.Contains(p));

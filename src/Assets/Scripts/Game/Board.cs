@@ -689,8 +689,10 @@ namespace Assets.Scripts.Game
 
             // raise game continue event for acheivements 'not to die'
             _messageBus.Publish(new Event(Topic.GameContinue, this));
+            // The lines the flip filled are cleared before new pieces are dealt to fit the board;
+            // the board is updated after them: checked with the old ones, the game would end again.
+            _grid.HitComplete();
             _pieceTray.Reset(true, _grid); // reset all pieces and disable drag until everything stopped
-            // After the new pieces: checked with the old ones, the game would end again right away.
             UpdateBoard();
         }
 

@@ -154,6 +154,7 @@ namespace Assets.Scripts.Game.Component.Pieces
 
         public void RemoveFromPieceTray()
         {
+            DisableUI(true);
             _pieceTray.RemovePiece(this, true);
             DestroyPiece();
         }
