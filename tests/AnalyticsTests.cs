@@ -87,7 +87,24 @@ public class AnalyticsTests : IDisposable
     static string PendingFile { get { return Path.Combine(UnityEngine.Application.persistentDataPath, "ga_pending_events.json"); } }
 
     [Fact]
-    public void J19_EventsAndRevenueReachTheCollectorAndAdjust()
+    public void J19_TheGamesEventsReachTheCollectorAndAdjustFromTheStart()
+    {
+        GameRunner.Start(Path.Combine(root, "device"));
+        Assert.True(Engine.Tap("NoticeAcceptButton"));
+        foreach (var button in new[] { "PlayButton", "PauseButton", "HomeButton" })
+        {
+            Assert.True(Engine.Tap(button), button);
+            Engine.Seconds(1);
+        }
+        Assert.True(Engine.Until(() => Names().Contains("backtomenu"), 10));
+        Assert.Equal("1", (string)Received().First(e => (string)e["name"] == "start")["params"]["game_index"]);
+        Assert.Equal("YOUR_ADJUST_APP_TOKEN", Adjust.Sessions.Single().Key);
+        Assert.Equal(new[] { "YOUR_ADJUST_START_EVENT_TOKEN", "YOUR_ADJUST_MENU_EVENT_TOKEN" }, Adjust.Events.Select(e => e.eventToken));
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void EventsAndRevenueReachTheCollectorAndAdjust()
     {
         var analytics = StartApp();
         analytics.TrackEvent("start", new Dictionary<string, string> { { "mode", "classic" } });

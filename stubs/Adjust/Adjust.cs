@@ -3,7 +3,8 @@
 // token; trackEvent() records the event with its token and revenue. As the SDK does, the results
 // come back on later frames to the GameObject named by the delegates' scene name, which calls the
 // success delegate with the device's adid (kept in the data folder) or the failure delegate.
-// Sessions and Events hold what was recorded, for the tests; Engine.Reset clears them.
+// Each session and event goes to the engine log; Sessions and Events hold them, for the tests;
+// Engine.Reset clears them.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -83,6 +84,7 @@ namespace com.adjust.sdk
                 return;
             }
             Sessions.Add(new KeyValuePair<string, AdjustEnvironment>(adjustConfig.appToken, adjustConfig.environment));
+            Debug.Log("[Adjust] session " + adjustConfig.appToken + " (" + adjustConfig.environment + ")");
             string adid = Adid();
             Post(() => { if (config.sessionSuccess != null) config.sessionSuccess(new AdjustSessionSuccess { Adid = adid, Message = "Session tracked" }); });
         }
@@ -101,6 +103,7 @@ namespace com.adjust.sdk
                 return;
             }
             Events.Add(adjustEvent);
+            Debug.Log("[Adjust] event " + adjustEvent.eventToken + (adjustEvent.revenue == null ? "" : " revenue " + adjustEvent.revenue + " " + adjustEvent.currency));
             string adid = Adid();
             Post(() => { if (config.eventSuccess != null) config.eventSuccess(new AdjustEventSuccess { Adid = adid, EventToken = adjustEvent.eventToken, Message = "Event tracked" }); });
         }
