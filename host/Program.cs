@@ -1,6 +1,7 @@
 // The host: does what the engine does when it opens the game's scene (a main camera, the Game object
 // with its splash child, then frames), over the stand-in engine, and reads commands on stdin.
-// Its answers go to stdout; the engine's log and the device's to stderr.
+// Its answers go to stdout (with the errors, the device's lines and the sounds the game played since
+// the last command); the engine's log to stderr.
 //
 //   dotnet run --project host [-- <data folder>] [--server <server folder>]
 //     data folder: the device's app data (else GAME_DATA_DIR, else ./game-data)
@@ -9,6 +10,7 @@
 //
 // Commands, one a line:
 //   tap <name> | tap <x> <y>          tap a button by its object's name, or a screen point
+//   type <name> <text>                type the text (the rest of the line) into that object's input field
 //   drag <from> <to>                  each a screen point "x,y" or an object's name
 //   frames <n> | wait <seconds>       advance the game
 //   screen                            print the screen (texts, buttons, sprites with their rects)
@@ -27,7 +29,7 @@ using UnityEngine;
 static class Host
 {
     static TextWriter answer;
-    static int errorsSeen, deviceSeen;
+    static int errorsSeen, deviceSeen, soundsSeen;
 
     static void Main(string[] args)
     {
@@ -57,7 +59,7 @@ static class Host
             var words = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
             if (words.Length == 0) continue;
             if (words[0] == "quit") break;
-            try { Run(words); }
+            try { Run(words, line); }
             catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException) { answer.WriteLine("? " + line); }
             Report();
         }
@@ -85,13 +87,17 @@ static class Host
         game.SetActive(true);
     }
 
-    static void Run(string[] w)
+    static void Run(string[] w, string line)
     {
         switch (w[0])
         {
             case "tap":
                 if (w.Length == 3) Engine.Tap(Number(w[1]), Number(w[2]));
                 else if (!Engine.Tap(w[1])) answer.WriteLine("no button " + w[1]);
+                break;
+            case "type":
+                string text = line.TrimStart().Substring(w[0].Length).TrimStart().Substring(w[1].Length).Trim();
+                if (!Engine.Type(w[1], text)) answer.WriteLine("no input field " + w[1]);
                 break;
             case "drag":
                 Vector2? from = Point(w[1]), to = Point(w[2]);
@@ -118,12 +124,14 @@ static class Host
         return go == null ? (Vector2?)null : Engine.ScreenCenter(go);
     }
 
-    // The errors the game threw and what it asked of the device since the last command.
+    // The errors the game threw, what it asked of the device and the sounds it played since the last command.
     static void Report()
     {
         foreach (var e in Engine.Errors.Skip(errorsSeen)) answer.WriteLine("error " + e.GetType().Name + ": " + e.Message);
         errorsSeen = Engine.Errors.Count;
         foreach (var d in Device.Log.Skip(deviceSeen)) answer.WriteLine("device " + d);
         deviceSeen = Device.Log.Count;
+        foreach (var s in Engine.Sounds.Skip(soundsSeen)) answer.WriteLine("sound " + s);
+        soundsSeen = Engine.Sounds.Count;
     }
 }

@@ -80,7 +80,7 @@ public class GdprTests : IDisposable
         Engine.Tap(point.Value.x, point.Value.y);
     }
 
-    static void Type(string field, string text) { Engine.Find(field).GetComponent<InputField>().text = text; Engine.Frame(); }
+    static void Type(string field, string text) { Assert.True(Engine.Type(field, text), field + " could not be typed into"); }
 
     static List<string> OpenedUrls { get { return Device.Intents.Select(e => e.Data).ToList(); } }
 
@@ -171,7 +171,7 @@ public class GdprTests : IDisposable
         OpenPrivacySettings();
         Tap("ShowMyDataButton");
         Assert.True(Settle(() => Shown("ShowMyDataDialog")));
-        Type("EmailInputField", "player@mail.example");
+        Type("EmailInputField", "player@mail.com");
         Tap("ShowMyDataSubmitButton");
         string code = MailedCode();
         Assert.True(Settle(() => Shown("ConfirmationDialog")));
@@ -191,7 +191,7 @@ public class GdprTests : IDisposable
         Type("CodeInputField", code);
         Tap("ConfirmationSubmitButton");
         Assert.True(Settle(() => Shown("SuccessDialog")));
-        Assert.True(ServerLogged("email player@mail.example verified"));
+        Assert.True(ServerLogged("email player@mail.com verified"));
         Tap("SuccessOkButton");
 
         // Delete my data: two confirmations, the backend forgets the player, the device's data is wiped, the app quits.
@@ -290,10 +290,14 @@ public class GdprTests : IDisposable
         Tap("ShowMyDataButton");
         Assert.True(Settle(() => Shown("ShowMyDataDialog")));
 
-        Type("EmailInputField", "not-an-address");
-        Tap("ShowMyDataSubmitButton");
-        Assert.True(Shown("ShowMyDataDialog"));
-        Assert.Equal("Please enter a valid e-mail address.", Engine.Texts()["ShowMyDataErrorMessage"]);
+        // The address's top-level domain has two to four letters.
+        foreach (var wrong in new[] { "not-an-address", "player@mail.games" })
+        {
+            Type("EmailInputField", wrong);
+            Tap("ShowMyDataSubmitButton");
+            Assert.True(Shown("ShowMyDataDialog"));
+            Assert.Equal("Please enter a valid e-mail address.", Engine.Texts()["ShowMyDataErrorMessage"]);
+        }
 
         // "I have a code" while the backend knows no address: back to the e-mail, with the error.
         Tap("EnterCodeButton");

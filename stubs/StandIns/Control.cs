@@ -1,5 +1,5 @@
 // The stand-in engine's control API, part two: input fed by the host (pointer press/move/release at a
-// screen point, keys), tapping a button by its object's name, and the screen dump that stands in for
+// screen point, keys), tapping a button or typing into a field by its object's name, and the screen dump that stands in for
 // the renderer.
 using System;
 using System.Collections.Generic;
@@ -44,6 +44,18 @@ namespace StandIns
             Frame();
             Handlers.Send<IPointerUpHandler>(button.gameObject, h => h.OnPointerUp(data));
             Handlers.Send<IPointerClickHandler>(button.gameObject, h => h.OnPointerClick(data));
+            Frame();
+            return true;
+        }
+
+        // Types the text into the input field on the named object as a player would, if it is active
+        // and interactable, then runs a frame; whether it did.
+        public static bool Type(string objectName, string text)
+        {
+            var field = Objects.Where(g => g.name == objectName && g.activeInHierarchy)
+                               .Select(g => g.GetComponent<InputField>()).FirstOrDefault(f => f != null);
+            if (field == null || !field.isActiveAndEnabled || !field.IsInteractable()) return false;
+            field.text = text;
             Frame();
             return true;
         }
