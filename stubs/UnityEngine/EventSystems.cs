@@ -4,7 +4,9 @@
 // or, through a camera's PhysicsRaycaster, the nearest collider, and sends down/up/click and, while
 // the pointer is held, enter/exit to the handlers there and in their parents, as the engine does. A
 // lifted finger leaves what it was over (exit, as the touch input module sends on touch-up) once the
-// game's scripts have seen the release in that frame: they take it at the next Process.
+// game's scripts have seen the release in that frame: they take it at the next Process. A pointer held
+// and moved past the drag threshold begins a drag on the first drag handler up from where it was
+// pressed, which then gets each move; a drag cancels the press of another object (no click).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -19,6 +21,8 @@ namespace UnityEngine.EventSystems
     public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
     public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
     public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
+    public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
+    public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
     public interface ISelectHandler : IEventSystemHandler { void OnSelect(BaseEventData eventData); }
     public interface IDeselectHandler : IEventSystemHandler { void OnDeselect(BaseEventData eventData); }
 
@@ -61,6 +65,7 @@ namespace UnityEngine.EventSystems
         public GameObject pointerEnter { get; set; }
         public GameObject pointerPress { get; set; }
         public GameObject rawPointerPress { get; set; }
+        public GameObject pointerDrag { get; set; }
         public RaycastResult pointerCurrentRaycast { get; set; }
         public RaycastResult pointerPressRaycast { get; set; }
         public Camera enterEventCamera { get { return null; } }
@@ -148,9 +153,14 @@ namespace UnityEngine.EventSystems
                 Hover(data, hit.gameObject);
                 var pressed = Handlers.SendUp<IPointerDownHandler>(hit.gameObject, h => h.OnPointerDown(data));
                 data.pointerPress = pressed ?? Handlers.Find<IPointerClickHandler>(hit.gameObject);
+                data.pointerDrag = Handlers.Find<IDragHandler>(hit.gameObject);
                 if (current != null && data.pointerPress != current.currentSelectedGameObject) current.SetSelectedGameObject(null);
             }
-            else if (held) Hover(data, hit.gameObject);
+            else if (held)
+            {
+                Hover(data, hit.gameObject);
+                Drag(data);
+            }
 
             if (up)
             {
@@ -164,6 +174,28 @@ namespace UnityEngine.EventSystems
                 lifted = data;
                 pointer = null;
             }
+        }
+
+        // A held pointer that moved: past the threshold it begins a drag, which takes the press from
+        // another object, then each move goes to the drag handler.
+        static void Drag(PointerEventData data)
+        {
+            if (data.pointerDrag == null || data.delta == Vector2.zero) return;
+            int threshold = current != null ? current.pixelDragThreshold : 10;
+            if (!data.dragging && (data.position - data.pressPosition).sqrMagnitude >= threshold * threshold)
+            {
+                Handlers.Send<IBeginDragHandler>(data.pointerDrag, h => h.OnBeginDrag(data));
+                data.dragging = true;
+            }
+            if (!data.dragging) return;
+            if (data.pointerPress != data.pointerDrag)
+            {
+                Handlers.Send<IPointerUpHandler>(data.pointerPress, h => h.OnPointerUp(data));
+                data.eligibleForClick = false;
+                data.pointerPress = null;
+                data.rawPointerPress = null;
+            }
+            Handlers.Send<IDragHandler>(data.pointerDrag, h => h.OnDrag(data));
         }
 
         // Exit from the objects no longer under the pointer, enter into the new ones, parents included.

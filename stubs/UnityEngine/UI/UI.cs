@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.UI: the UI components as plain data (nothing is drawn): graphics with their
 // colour, sprite, texture or text; Button whose click (by the event system or a tap through
-// StandIns.Engine.Tap) invokes onClick when active and interactable; ScrollRect, InputField,
+// StandIns.Engine.Tap) invokes onClick when active and interactable; ScrollRect, whose content follows
+// a drag that starts on it; GridLayoutGroup, which places its active children in a grid; InputField,
 // ContentSizeFitter and CanvasScaler, which sets its canvas's scale factor as the engine computes it.
 using System;
 using System.Collections.Generic;
@@ -194,7 +195,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class ScrollRect : UIBehaviour
+    public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler
     {
         [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
         public enum MovementType { Unrestricted, Elastic, Clamped }
@@ -215,6 +216,77 @@ namespace UnityEngine.UI
         public float horizontalNormalizedPosition { get { return position.x; } set { normalizedPosition = new Vector2(value, position.y); } }
         public float verticalNormalizedPosition { get { return position.y; } set { normalizedPosition = new Vector2(position.x, value); } }
         public void StopMovement() { velocity = Vector2.zero; }
+
+        // A drag moves the content with the finger along the axes it scrolls. Unless Unrestricted, the
+        // content is kept covering the view (a smaller one where its pivot puts it), where the engine's
+        // Elastic movement also brings it back once the finger rests; there is no inertia.
+        Vector2 dragStart, contentStart;
+
+        RectTransform ViewRect { get { return viewport != null ? viewport : (RectTransform)transform; } }
+
+        // The pointer in the view's units (the content's parent's, as in the engine).
+        Vector2 Cursor(Vector2 screen)
+        {
+            var canvas = GetComponentInParent<Canvas>();
+            var cam = canvas == null ? null : canvas.rootCanvas.CameraFor();
+            return ViewRect.InverseTransformPoint(cam == null ? (Vector3)screen : cam.ScreenToWorldPoint(screen));
+        }
+
+        public virtual void OnBeginDrag(PointerEventData eventData)
+        {
+            if (!IsActive() || content == null) return;
+            dragStart = Cursor(eventData.position);
+            contentStart = content.anchoredPosition;
+        }
+
+        public virtual void OnDrag(PointerEventData eventData)
+        {
+            if (!IsActive() || content == null) return;
+            var at = contentStart + Cursor(eventData.position) - dragStart;
+            if (!horizontal) at.x = content.anchoredPosition.x;
+            if (!vertical) at.y = content.anchoredPosition.y;
+            if (movementType != MovementType.Unrestricted)
+            {
+                var corners = new Vector3[4];
+                content.GetWorldCorners(corners);
+                Rect view = ViewRect.rect;
+                Vector2 min = ViewRect.InverseTransformPoint(corners[0]), max = ViewRect.InverseTransformPoint(corners[2]);
+                for (int axis = 0; axis < 2; axis++)
+                {
+                    float move = at[axis] - content.anchoredPosition[axis], excess = view.size[axis] - (max[axis] - min[axis]);
+                    if (excess > 0) { min[axis] -= excess * content.pivot[axis]; max[axis] += excess * (1 - content.pivot[axis]); }
+                    if (max[axis] + move < view.max[axis]) at[axis] += view.max[axis] - (max[axis] + move);
+                    else if (min[axis] + move > view.min[axis]) at[axis] += view.min[axis] - (min[axis] + move);
+                }
+            }
+            content.anchoredPosition = at;
+        }
+    }
+
+    // Places the active children in cells from the top left, in sibling order, row by row, as the
+    // engine's layout pass does before the frame is drawn.
+    [RequireComponent(typeof(RectTransform))]
+    public class GridLayoutGroup : UIBehaviour
+    {
+        public enum Constraint { Flexible, FixedColumnCount, FixedRowCount }
+
+        public Vector2 cellSize = new Vector2(100, 100);
+        public Vector2 spacing;
+        public Constraint constraint;
+        public int constraintCount = 2;
+
+        void LateUpdate()
+        {
+            var cells = transform.children.Where(c => c.gameObject.activeSelf).OfType<RectTransform>().ToArray();
+            int columns = constraint == Constraint.FixedColumnCount ? constraintCount
+                        : constraint == Constraint.FixedRowCount ? Mathf.CeilToInt(cells.Length / (float)constraintCount)
+                        : Mathf.Max(1, Mathf.FloorToInt((((RectTransform)transform).rect.width + spacing.x + 0.001f) / (cellSize.x + spacing.x)));
+            for (int i = 0; i < cells.Length; i++)
+            {
+                cells[i].SetInsetAndSizeFromParentEdge(RectTransform.Edge.Left, i % columns * (cellSize.x + spacing.x), cellSize.x);
+                cells[i].SetInsetAndSizeFromParentEdge(RectTransform.Edge.Top, i / columns * (cellSize.y + spacing.y), cellSize.y);
+            }
+        }
     }
 
     public class InputField : Selectable
