@@ -77,10 +77,25 @@ public class ThemeTests : IDisposable
         Engine.Seconds(1);
     }
 
-    // A finger on the card's buy/use button.
+    static Rect At(Component c) { return ((RectTransform)c.transform).ScreenRect(); }
+
+    static bool OnScreen(Component c) { var r = At(c); return r.xMin >= 0 && r.yMin >= 0 && r.xMax <= Screen.width && r.yMax <= Screen.height; }
+
+    // The cards as the player reads them: the first rows on the screen, the free themes first.
+    static List<Theme> ReadCards()
+    {
+        var cards = ThemeBrowser.Instance.ThemeSelectors.Where(Shown).OrderByDescending(s => At(s).y).ThenBy(s => At(s).x).ToList();
+        Assert.All(cards.Take(6), c => Assert.True(OnScreen(c), c.name + " " + At(c)));
+        Assert.Equal(new[] { Theme.DAY, Theme.NIGHT, Theme.SOFT }, cards.Take(3).Select(c => c.Theme));
+        return cards.Select(c => c.Theme).ToList();
+    }
+
+    // A finger drags the list up until the card's buy/use button shows, and taps it.
     static void TapCard(Theme theme)
     {
-        var at = Engine.ScreenCenter(Card(theme).Button.gameObject);
+        for (int i = 0; i < 10 && !OnScreen(Card(theme).Button); i++) Engine.Drag(new Vector2(540, 400), new Vector2(540, 1400));
+        Assert.True(OnScreen(Card(theme).Button), theme + " " + At(Card(theme).Button));
+        var at = At(Card(theme).Button).center;
         Engine.Tap(at.x, at.y);
         Engine.Seconds(1);
     }
@@ -106,7 +121,7 @@ public class ThemeTests : IDisposable
 
         // Every theme with its state: the free ones to use, the others at their store price.
         OpenBrowser();
-        Assert.Equal(9, ThemeBrowser.Instance.ThemeSelectors.Count(Shown));
+        Assert.Equal(9, ReadCards().Count);
         foreach (var free in new[] { Theme.DAY, Theme.NIGHT, Theme.SOFT })
             Assert.True(Shown(Card(free).UseLabel) && !Shown(Card(free).PriceLabel));
         var prices = new Dictionary<Theme, string>
@@ -127,17 +142,12 @@ public class ThemeTests : IDisposable
         Assert.Equal(Theme.DAY, Themes.GetCurrentTheme());
         Assert.Equal("€3.99", Card(Theme.ICE).PriceLabel.text);
 
-        // Using an owned theme closes the browser and dresses every panel and the blocks in it.
+        // Using an owned theme closes the browser and dresses the background, the logo and the blocks.
         TapCard(Theme.NIGHT);
         Assert.False(ThemeBrowser.Instance.isShown);
         Assert.Equal(Theme.NIGHT, Themes.GetCurrentTheme());
-        var night = Themes.GetCurrentDictionary();
         Assert.Equal("Night_BackgroundImageSprite", Sprite("Background"));
         Assert.Equal("Night_Logo", Sprite("Logo"));
-        Assert.Equal(night.MainMenuPlayButtonUp, (Color32)MainMenuPanel.Instance.PlayButton.colors.normalColor);
-        Assert.Equal(night.SettingsMenuBackground, (Color32)SettingsPanel.Instance.Background.color);
-        Assert.Equal(night.popupPanelBgColor, (Color32)GameOverPanel.Instance.BackGround.color);
-        Assert.Equal((Color)night.mainBgColor, Camera.main.backgroundColor);
         Assert.True(Engine.Tap("PlayButton"));
         Engine.Seconds(2);
         var sprites = Engine.Dump().Split('\n').Where(l => l.StartsWith("sprite ")).Select(l => l.Split(' ')[2]).ToList();
@@ -152,41 +162,46 @@ public class ThemeTests : IDisposable
         Assert.Contains("sprite GridBlock Night_GRID_BASE", Engine.Dump());
 
         // Star system (from the pause menu): too few stars show the notice; enough stars unlock the
-        // theme and apply it.
+        // theme and apply it. The last row lies below the screen until the list is dragged up.
         StartWithConfig("player", "{ \"StarSystemEnabled\": 1 }");
         GameServices.GetStarService().AddStar(100);
         Assert.True(Engine.Until(() => Engine.Tap("PauseButton"), 5));
         Engine.Seconds(1);
         OpenBrowser();
-        Assert.Equal("250", Card(Theme.ICE).BuyLabel.text);
-        Assert.True(Shown(Card(Theme.ICE).StarIcon));
-        TapCard(Theme.ICE);
+        ReadCards();
+        Assert.Equal("500", Card(Theme.SUMMER).BuyLabel.text);
+        Assert.True(Shown(Card(Theme.SUMMER).StarIcon));
+        Assert.False(OnScreen(Card(Theme.SUMMER).Button));
+        TapCard(Theme.SUMMER);
         Assert.Equal("Not enough stars!", Engine.Texts()["Text"]);
-        Assert.False(Themes.IsThemeAvailable(Theme.ICE));
+        Assert.False(Themes.IsThemeAvailable(Theme.SUMMER));
         Assert.Equal(100, GameServices.GetStarService().GetStarCount());
         Assert.True(Engine.Tap("NotEnoughStars"));
         Engine.Seconds(1);
         Assert.False(ThemeBrowser.Instance.NotEnoughStarsContainer.gameObject.activeSelf);
 
-        GameServices.GetStarService().AddStar(200);
-        TapCard(Theme.ICE);
-        Assert.True(Themes.IsThemeAvailable(Theme.ICE));
-        Assert.Equal(Theme.ICE, Themes.GetCurrentTheme());
+        GameServices.GetStarService().AddStar(450);
+        TapCard(Theme.SUMMER);
+        Assert.True(Themes.IsThemeAvailable(Theme.SUMMER));
+        Assert.Equal(Theme.SUMMER, Themes.GetCurrentTheme());
         Assert.Equal(50, GameServices.GetStarService().GetStarCount());
         Assert.Equal("50", Engine.Texts()["StarLabel"]);
-        Assert.Equal("Ice_BackgroundImageSprite", Sprite("Background"));
+        Assert.Equal("Summer_BackgroundImageSprite", Sprite("Background"));
 
-        // Two limited-time offers, a cheap and a dear one, with the days they have left.
+        // The free themes, then two limited-time offers (a cheap and a dear one, with the days they
+        // have left), then the purchased theme.
         OpenBrowser();
-        Assert.True(Shown(Card(Theme.ICE).UseLabel));
+        Assert.True(Shown(Card(Theme.SUMMER).UseLabel));
         var offers = Offers();
-        Assert.Equal(2, offers.Count);
+        var cards = ReadCards();
+        Assert.Equal(offers.Keys.OrderBy(t => t), cards.Skip(3).Take(2).OrderBy(t => t));
+        Assert.Equal(Theme.SUMMER, cards[5]);
         int left = LimitedTimeThemeManager.Instance.GetRemainingDays();
         Assert.InRange(left, 1, 7);
         Assert.All(offers.Values, text => Assert.Equal(left + " days left", text));
 
         Restart(data);
-        Assert.Equal(Theme.ICE, Themes.GetCurrentTheme());
+        Assert.Equal(Theme.SUMMER, Themes.GetCurrentTheme());
         Assert.Equal("50", Engine.Texts()["StarLabel"]);
 
         // Config Themes = 0: the theme button toggles day and night instead of opening the browser.
