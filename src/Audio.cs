@@ -65,7 +65,7 @@ public class Audio : MonoBehaviour
 
 		audio.clip = i_clip;
 		audio.dopplerLevel = 0.0f;
-		audio.panLevel = 0.0f;
+		audio.spatialBlend = 0.0f;
 		audio.spread = 360;
 		audio.minDistance = 0f;
 		audio.maxDistance = 1000f;
