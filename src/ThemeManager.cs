@@ -177,7 +177,6 @@ public class ThemeManager : MonoBehaviour {
         setButtonColor(ShareGifPanel.Instance.FacebookButton, themeDict.ShareGIFFacebookButtonUpColor, themeDict.ShareGIFFacebookButtonDownColor, themeDict.ShareGIFFacebookButtonDisabledColor);
         setButtonColor(ShareGifPanel.Instance.TwitterButton, themeDict.ShareGIFTwitterButtonUpColor, themeDict.ShareGIFTwitterButtonDownColor, themeDict.ShareGIFTwitterButtonDisabledColor);
         setButtonColor(ShareGifPanel.Instance.CloseButton, themeDict.ShareGIFCloseButtonUpColor, themeDict.ShareGIFCloseButtonDownColor);
-        // Disabled: the GIF panel's own colour (it took the share-picture one).
         setButtonColor(ShareGifPanel.Instance.NativeShareButton, themeDict.ShareGIFNativeShareButtonUpColor, themeDict.ShareGIFNativeShareButtonDownColor, themeDict.ShareGIFNativeShareButtonDisabledColor);
 
         // COLOR THEME THE SHARE PICTURE BUTTONS

@@ -122,8 +122,6 @@ public class TrashUI : MonoBehaviour
     }
 
     public void SetState(TrashUIState mode) {
-        // While the trash has room the one-time video is kept for when it fills: spending it here
-        // (it was, in each case) left it offered only in a game that started with a full trash.
         if (GameServices.GetPieceTrashService().HasFreeSpace()) {
             switch (mode) {
                 case TrashUIState.GameStarted:

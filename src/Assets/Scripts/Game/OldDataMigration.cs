@@ -4,8 +4,9 @@
  * returns false at once if the database flag is already set. Otherwise it moves best score, theme,
  * ad removal and sound, rebuilds any saved board and pending pieces into fresh game data, and
  * starts the UI (and a game when a board was restored). It then copies the promotion values, sets
- * the flag and returns true. The two private helpers turn old color names into piece types and
- * character patterns into 5x5 piece grids.
+ * the flag and returns true. The three private helpers turn a saved color (an old color name or a
+ * hex color) into an old color name, old color names into piece types, and character patterns into
+ * 5x5 piece grids.
  */
 using System;
 using System.Collections.Generic;
@@ -239,7 +240,7 @@ namespace Assets.Scripts.Game
                         {
                             // Each entry has the form "patterns&color:index:count": the part
                             // before the first ':' splits on '&' into comma-separated patterns and
-                            // an old color name.
+                            // a saved color (an old color name or a hex color).
                             var piece = array[i].Split(':');
                             var ct = piece[0].Split('&');
                             var type = OldColorToType(OldColorName(ct[1]));
