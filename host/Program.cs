@@ -31,6 +31,14 @@ static class Host
 
     static void Main(string[] args)
     {
+        // The SQLite library's example, run as a caller does: from src/ (it reads its database from
+        // there, as from the Unity project's root) over a data folder; its results go to stdout.
+        if (args.Length > 0 && args[0] == "--sqlite-example")
+        {
+            Engine.Reset(Path.GetFullPath(args.Length > 1 ? args[1] : "game-data"));
+            new BrataRen.Framework.Services.SQLite.Example.SqliteQueryExample().RunAll();
+            return;
+        }
         answer = Console.Out;
         Console.SetOut(Console.Error);
 
