@@ -7,6 +7,7 @@
 //     data folder: the device's app data (else GAME_DATA_DIR, else ./game-data)
 //     --server: starts the stand-in server over that folder and points the game's servers at it;
 //     else GAME_SERVER=<base URL of a stand-in server> does, if set
+//   dotnet run --project ../host -- --sqlite-example [<data folder>]   (from src/) the SQLite example
 //
 // Commands, one a line:
 //   tap <name> | tap <x> <y>          tap a button by its object's name, or a screen point
