@@ -68,7 +68,7 @@ static class Host
     }
 
     // What the game's scene holds: the main camera and the Game object with its splash.
-    static void OpenScene()
+    internal static void OpenScene()
     {
         // The app's build hands the framework the secret its backends sign their answers with.
         BrataRen.Framework.Context.Context.GetInstance().PutData(BrataRen.Framework.Core.CoreConsts.Context.NAME,

@@ -7,11 +7,10 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using Assets.Scripts.Game;
 using StandIns;
-using UnityEngine;
 
-// Starts the game as the host does: the engine on a data folder, the scene's main camera and Game
-// object with its splash, frames until the game has shown its UI. Each start is a new process of the
-// app, as on the device: the game's static state is first put back as it was when the tests loaded.
+// Starts the game as the host does: the engine on a data folder, the host's scene (the main camera and
+// the Game object with its splash), frames until the game has shown its UI. Each start is a new process
+// of the app, as on the device: the game's static state is first put back as it was when the tests loaded.
 public static class GameRunner
 {
     public static string NewDataFolder()
@@ -21,25 +20,8 @@ public static class GameRunner
 
     public static void Start(string dataFolder)
     {
-        Engine.Reset(dataFolder);
-        NewProcess();
-        // The app's build hands the framework the secret its backends sign their answers with.
-        BrataRen.Framework.Context.Context.GetInstance().PutData(BrataRen.Framework.Core.CoreConsts.Context.NAME,
-            BrataRen.Framework.Core.CoreConsts.Context.KEY__GG_API_SHARED_SECRET, StandIns.Server.StandInServer.SharedSecret, false);
-
-        var camera = new GameObject("Main Camera") { tag = "MainCamera" };
-        camera.AddComponent<Camera>().orthographic = true;
-        camera.transform.position = new Vector3(0, 0, -10);
-
-        var game = new GameObject("Game");
-        game.SetActive(false);
-        var splash = new GameObject("splash");
-        splash.transform.SetParent(game.transform);
-        splash.AddComponent<Canvas>();
-        splash.AddComponent<UnityEngine.UI.Image>().sprite = Resources.Load<Sprite>("UI/Sprites/Splash");
-        game.AddComponent<Game>().splash = splash;
-        game.SetActive(true);
-
+        NewProcess(dataFolder);
+        Host.OpenScene();
         if (!Engine.Until(() => UIManager.Instance != null, 30))
             throw new TimeoutException("the game showed no UI" + string.Concat(Engine.Errors.Select(e => "\n" + e)));
         Engine.Seconds(1);
@@ -101,8 +83,11 @@ public static class GameRunner
         return () => { foreach (var f in fields) f.Key.SetValue(o, f.Value); };
     }
 
-    static void NewProcess()
+    // A new process of the app on the data folder, before its scene opens: the engine reset, the
+    // game's static state (its services among it) as it was when the tests loaded.
+    public static void NewProcess(string dataFolder)
     {
+        Engine.Reset(dataFolder);
         foreach (var back in restore) back();
     }
 }
