@@ -32,7 +32,6 @@ public class ABTestTests : IDisposable
         server = StandInServer.Start(Path.Combine(folder, "server"));
         Environment.SetEnvironmentVariable(StandInServer.Setting, server.BaseUrl);
         ABTestBackend.SharedSecret = Secret;
-        Context.GetInstance().PutData(CoreConsts.Context.NAME, CoreConsts.Context.KEY__GG_API_SHARED_SECRET, Secret, false);
     }
 
     public void Dispose()
@@ -50,9 +49,9 @@ public class ABTestTests : IDisposable
     // A/B-test service with GameServices' callbacks (each also noted here), then the game config.
     void Start(bool withGameConfig = true)
     {
-        Engine.Reset(Path.Combine(folder, "device"));
+        NewProcess(Path.Combine(folder, "device"));
+        Context.GetInstance().PutData(CoreConsts.Context.NAME, CoreConsts.Context.KEY__GG_API_SHARED_SECRET, Secret, false);
         calls.Clear();
-        typeof(ServiceLocator).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         var onSuccess = GameServicesCallback<Action<ABTestInstanceData>>("OnABRegisterSuccess");
         var onFail = GameServicesCallback<Action<int, string>>("OnABRegisterFail");
         var onExit = GameServicesCallback<Action<string, string>>("OnABExitTest");

@@ -49,12 +49,6 @@ public class AdsStoreTests : IDisposable
 
     static string Loc(Dict key) { return GameServices.GetLocalization().GetString(key); }
 
-    static string Text(string name) { string t; return Engine.Texts().TryGetValue(name, out t) ? t : null; }
-
-    static bool HasButton(string name) { return Engine.Dump().Contains("button " + name + "\n"); }
-
-    static void Tap(string name) { Assert.True(Engine.Tap(name), "no button " + name); Engine.Seconds(1); }
-
     // A game from the menu, left through the pause menu's home button: the game's end.
     void PlayAndLeave(Action duringTheGame)
     {
@@ -63,7 +57,7 @@ public class AdsStoreTests : IDisposable
         Tap("PauseButton");
         Tap("HomeButton");
         Engine.Seconds(1);
-        Assert.True(HasButton("PlayButton"));
+        Assert.True(Shown("PlayButton"));
     }
 
     int Count(AdEvent e) { return adEvents.Count(x => x == e); }
@@ -83,7 +77,7 @@ public class AdsStoreTests : IDisposable
         Tap("RemoveAdsButton");
         Assert.Equal(Loc(Dict.REMOVE_ADS_PANEL_TITLE), Text("Title"));
         Assert.Equal("€1.99", Text("PriceLabel"));
-        Assert.True(HasButton("ConfirmButton"));
+        Assert.True(Shown("ConfirmButton"));
 
         Assert.True(Engine.Tap("ConfirmButton"));
         Engine.Frames(2);
@@ -91,7 +85,7 @@ public class AdsStoreTests : IDisposable
         Assert.Contains("button ConfirmButton (not interactable)", Engine.Dump());
         Engine.Seconds(1);
         Assert.Equal("€1.99", Text("PriceLabel"));
-        Assert.True(HasButton("ConfirmButton"));
+        Assert.True(Shown("ConfirmButton"));
 
         // Nothing was bought: restoring grants nothing, and the ads stay.
         bool restored = false;
@@ -99,7 +93,7 @@ public class AdsStoreTests : IDisposable
         Assert.True(restored);
         Tap("BackButton");
         Assert.True(AdsEnabled);
-        Assert.True(HasButton("RemoveAdsButton"));
+        Assert.True(Shown("RemoveAdsButton"));
         PlayAndLeave(() => Assert.True(Banner));
         Assert.Equal(1, Count(AdEvent.INTERSTITIAL_SHOWN));
         Assert.Empty(Engine.Errors);
@@ -117,8 +111,8 @@ public class AdsStoreTests : IDisposable
         Tap("ConfirmButton");
         Assert.False(AdsEnabled);
         Assert.False(Banner);
-        Assert.True(HasButton("PlayButton"));
-        Assert.False(HasButton("RemoveAdsButton"));
+        Assert.True(Shown("PlayButton"));
+        Assert.False(Shown("RemoveAdsButton"));
         Assert.True(Engine.Until(() => AnalyticsBackend.Received(server).Any(e => (string)e["type"] == "REVENUE" && (int)e["amount"] == 199)));
 
         // A theme's product unlocks its theme.
@@ -135,7 +129,7 @@ public class AdsStoreTests : IDisposable
         Start(again: true);
         Tap("PauseButton");
         Tap("HomeButton");
-        Assert.False(HasButton("RemoveAdsButton"));
+        Assert.False(Shown("RemoveAdsButton"));
         PlayAndLeave(() => Assert.False(Banner));
         Assert.Equal(0, Count(AdEvent.INTERSTITIAL_SHOWN));
         Assert.Equal(0, Count(AdEvent.BANNER_SHOWN));

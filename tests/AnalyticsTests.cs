@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using BrataRen.Framework.Context;
 using BrataRen.Framework.GGAnalytics.SDK;
 using BrataRen.Framework.Services;
@@ -25,7 +24,6 @@ public class AnalyticsTests : IDisposable
 
     public AnalyticsTests()
     {
-        Engine.Reset(Path.Combine(root, "device"));
         collector = StandInServer.Start(Path.Combine(root, "server"));
         port = new Uri(collector.BaseUrl).Port;
         System.Environment.SetEnvironmentVariable(StandInServer.Setting, collector.BaseUrl);
@@ -44,6 +42,7 @@ public class AnalyticsTests : IDisposable
     // The context the game's ContextInitializer fills, then the services as GGApp registers them.
     IAnalyticsService StartApp(BufferType bufferType = BufferType.SYNC)
     {
+        NewProcess(Path.Combine(root, "device"));
         ContextBuilder.Create()
             .BeginContext("AnalyticsService")
                 .PutData("ApplicationId", "YOUR_APPLICATION_ID", false)
@@ -59,7 +58,6 @@ public class AnalyticsTests : IDisposable
                 .PutData("BufferType", bufferType, false)
             .EndContext();
 
-        typeof(ServiceLocator).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         ServiceLocator.Instance.LoadServices(new Dictionary<Type, IService>
         {
             { typeof(IPersistencyService), new PersistencyService(new IDataStoreAdapter[] { new PlayerPrefsAdapter() }) },
@@ -159,7 +157,6 @@ public class AnalyticsTests : IDisposable
         Assert.Equal(new[] { "install", "login", "start", "gameover" }, Pending());
 
         CollectorBack();
-        Engine.Reset(UnityEngine.Application.persistentDataPath);
         StartApp();
         Assert.True(Delivered(5));
         Assert.Equal(new[] { "install", "login", "start", "gameover", "login" }, Names());

@@ -1,9 +1,7 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Assets.Scripts.Game;
-using Assets.Scripts.Game.Component.Grid;
 using Assets.Scripts.Game.Component.Pieces;
 using Assets.Scripts.Game.Data;
 using BrataRen.Framework.Services;
@@ -12,7 +10,6 @@ using StandIns;
 using StandIns.Server;
 using UnityEngine;
 using Xunit;
-using GameGrid = Assets.Scripts.Game.Component.Grid.Grid;
 using Type = Assets.Scripts.Game.Component.Blocks.Type;
 
 // J7 (continue after a loss) and J8 (stars), from the start as the host runs the game, with the star
@@ -62,12 +59,7 @@ public class ContinueStarsTests : IDisposable
         Assert.NotNull(TheBoard());
     }
 
-    static Board TheBoard() { var go = Engine.Find("Board"); return go == null ? null : go.GetComponent<Board>(); }
-    static GridBlock[][] Cells() { return Engine.Find("Base Container").GetComponent<GameGrid>().GetGridBlocks(); }
-    static Piece[] Pieces() { return Engine.Find("Piece Tray").GetComponent<PieceTray>().GetCurrentPieceObjects().Where(p => p != null).ToArray(); }
-    static bool Shown(string button) { return Engine.Dump().Split('\n').Contains("button " + button); }
     static bool[] Filled() { return Cells().SelectMany(row => row.Select(c => c.HasBlock())).ToArray(); }
-    static string Text(string name) { string t; return Engine.Texts().TryGetValue(name, out t) ? t : null; }
     static string Screen() { return GameServices.GetGameScreenDataProvider().GetCurrentScreenName(); }
 
     static bool Fits(Piece piece)
@@ -76,43 +68,9 @@ public class ContinueStarsTests : IDisposable
         return Enumerable.Range(0, 100).Any(i => piece.CheckAvailableByPos(cells, i % 10, i / 10));
     }
 
-    static Type[][] Piece(Type type, params string[] rows)
-    {
-        var piece = new Type[5][];
-        for (int y = 0; y < 5; y++)
-        {
-            piece[y] = new Type[5];
-            for (int x = 0; y < rows.Length && x < rows[y].Length; x++)
-                piece[y][x] = rows[y][x] == '1' ? type : Type.Empty;
-        }
-        return piece;
-    }
-
-    static InitialBlock[] Blocks(Func<int, int, bool> filled)
-    {
-        var blocks = new List<InitialBlock>();
-        for (int y = 0; y < 10; y++) for (int x = 0; x < 10; x++) if (filled(x, y)) blocks.Add(new InitialBlock(Type.Piece_2x2, x, y));
-        return blocks.ToArray();
-    }
-
     // Two holes apart in every row and column (80 cells): the single fits, the 5-long nowhere.
     static readonly InitialBlock[] TwoHolesARow = Blocks((x, y) => x != y && x != (y + 5) % 10);
     static Type[][][] SingleAndLine() { return new[] { Piece(Type.Piece_1x1, "1"), Piece(Type.Piece_5x1, "11111"), null }; }
-
-    static void Tap(string button)
-    {
-        Assert.True(Engine.Tap(button), button + " is not on the screen");
-        Engine.Seconds(1);
-    }
-
-    // What the controller does when a held piece is let go over cell (x, y) and fits there.
-    static void Drop(Piece piece, int x, int y)
-    {
-        Assert.True(piece.CheckAvailableByPos(Cells(), x, y, true));
-        piece.Place();
-        TheBoard().OnPiecePlaced();
-        Engine.Seconds(1);
-    }
 
     static int rewards;
 

@@ -1,3 +1,5 @@
+// Every test file reads GameRunner's helpers without the class's name.
+global using static GameRunner;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -6,7 +8,13 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using Assets.Scripts.Game;
+using Assets.Scripts.Game.Component.Grid;
+using Assets.Scripts.Game.Component.Pieces;
+using Assets.Scripts.Game.Data;
 using StandIns;
+using Xunit;
+using GameGrid = Assets.Scripts.Game.Component.Grid.Grid;
+using Type = Assets.Scripts.Game.Component.Blocks.Type;
 
 // Starts the game as the host does: the engine on a data folder, the host's scene (the main camera and
 // the Game object with its splash), frames until the game has shown its UI. Each start is a new process
@@ -89,5 +97,51 @@ public static class GameRunner
     {
         Engine.Reset(dataFolder);
         foreach (var back in restore) back();
+    }
+
+    // ---- the board and the screen as the tests read and use them ----
+
+    // A piece as the game holds it: five rows of five, from the top; '1' a block of that kind.
+    public static Type[][] Piece(Type type, params string[] rows)
+    {
+        var piece = new Type[5][];
+        for (int y = 0; y < 5; y++)
+        {
+            piece[y] = new Type[5];
+            for (int x = 0; y < rows.Length && x < rows[y].Length; x++)
+                piece[y][x] = rows[y][x] == '1' ? type : Type.Empty;
+        }
+        return piece;
+    }
+
+    // The cells (x, y) of a board where the condition holds, each with a block.
+    public static InitialBlock[] Blocks(Func<int, int, bool> filled)
+    {
+        var blocks = new List<InitialBlock>();
+        for (int y = 0; y < 10; y++) for (int x = 0; x < 10; x++) if (filled(x, y)) blocks.Add(new InitialBlock(Type.Piece_2x2, x, y));
+        return blocks.ToArray();
+    }
+
+    public static Board TheBoard() { var go = Engine.Find("Board"); return go == null ? null : go.GetComponent<Board>(); }
+    public static GridBlock[][] Cells() { return Engine.Find("Base Container").GetComponent<GameGrid>().GetGridBlocks(); }
+    public static Piece[] Pieces() { return Engine.Find("Piece Tray").GetComponent<PieceTray>().GetCurrentPieceObjects().Where(p => p != null).ToArray(); }
+    // Whether the button shows and can be pressed.
+    public static bool Shown(string button) { return Engine.Dump().Split('\n').Contains("button " + button); }
+    public static string Text(string name) { string t; return Engine.Texts().TryGetValue(name, out t) ? t : null; }
+
+    // A finger taps the button; a second goes by.
+    public static void Tap(string button)
+    {
+        Assert.True(Engine.Tap(button), button + " is not on the screen");
+        Engine.Seconds(1);
+    }
+
+    // What the controller does when a held piece is let go over cell (x, y) and fits there.
+    public static void Drop(Piece piece, int x, int y)
+    {
+        Assert.True(piece.CheckAvailableByPos(Cells(), x, y, true));
+        piece.Place();
+        TheBoard().OnPiecePlaced();
+        Engine.Seconds(1);
     }
 }

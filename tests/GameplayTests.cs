@@ -1,8 +1,6 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Game;
-using Assets.Scripts.Game.Component.Grid;
 using Assets.Scripts.Game.Component.Pieces;
 using Assets.Scripts.Game.Data;
 using BrataRen.Framework.Services;
@@ -10,7 +8,6 @@ using BrataRen.Framework.Util;
 using StandIns;
 using UnityEngine;
 using Xunit;
-using GameGrid = Assets.Scripts.Game.Component.Grid.Grid;
 using Type = Assets.Scripts.Game.Component.Blocks.Type;
 
 [Collection("Engine")]
@@ -18,20 +15,10 @@ public class GameplayTests
 {
     // ---- helpers: the board on the screen, and a finger dragging a piece ----
 
-    static Board TheBoard() { var go = Engine.Find("Board"); return go == null ? null : go.GetComponent<Board>(); }
     static PieceTray Tray() { return Engine.Find("Piece Tray").GetComponent<PieceTray>(); }
-    static GridBlock[][] Cells() { return Engine.Find("Base Container").GetComponent<GameGrid>().GetGridBlocks(); }
-    static Piece[] Pieces() { return Tray().GetCurrentPieceObjects().Where(p => p != null).ToArray(); }
     static int Score() { return int.Parse(Engine.Texts()["Score"]); }
     static int BoardScore() { return TheBoard().GetGameData().StartingScore; }
-    static bool Shown(string button) { return Engine.Dump().Split('\n').Contains("button " + button); }
     static bool SoundOn() { return GameServices.GetSettings().GetSettingBool(SettingsType.SFX); }
-
-    static void Tap(string button)
-    {
-        Assert.True(Engine.Tap(button), button + " is not on the screen");
-        Engine.Seconds(1);
-    }
 
     static void Play()
     {
@@ -42,18 +29,6 @@ public class GameplayTests
     static (bool[,] filled, Type[][][] pieces, int score) State()
     {
         return (Filled(), Tray().GetCurrentPieces(), Score());
-    }
-
-    static Type[][] Piece(Type type, params string[] rows)
-    {
-        var piece = new Type[5][];
-        for (int y = 0; y < 5; y++)
-        {
-            piece[y] = new Type[5];
-            for (int x = 0; y < rows.Length && x < rows[y].Length; x++)
-                piece[y][x] = rows[y][x] == '1' ? type : Type.Empty;
-        }
-        return piece;
     }
 
     static bool[,] Filled()
@@ -107,13 +82,6 @@ public class GameplayTests
         GameServices.GetGameSettings().SaveGame(save, true);
         GameRunner.Restart(folder);
         Assert.NotNull(TheBoard());
-    }
-
-    static InitialBlock[] Blocks(Func<int, int, bool> filled)
-    {
-        var blocks = new List<InitialBlock>();
-        for (int y = 0; y < 10; y++) for (int x = 0; x < 10; x++) if (filled(x, y)) blocks.Add(new InitialBlock(Type.Piece_2x2, x, y));
-        return blocks.ToArray();
     }
 
     // ---- the jobs, from the start ----
@@ -343,15 +311,6 @@ public class GameplayTests
         Game.GetInstance().StartGame(null, game, false);
         Engine.Seconds(1);
         return TheBoard();
-    }
-
-    // What the controller does when a held piece is let go over cell (x, y) and fits there.
-    static void Drop(Piece piece, int x, int y)
-    {
-        Assert.True(piece.CheckAvailableByPos(Cells(), x, y, true));
-        piece.Place();
-        TheBoard().OnPiecePlaced();
-        Engine.Seconds(1);
     }
 
     [Fact]

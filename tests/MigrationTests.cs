@@ -2,13 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Game;
-using Assets.Scripts.Game.Component.Grid;
 using Assets.Scripts.Game.Component.Pieces;
 using BrataRen.Framework.Services;
 using StandIns;
 using UnityEngine;
 using Xunit;
-using GameGrid = Assets.Scripts.Game.Component.Grid.Grid;
 using Theme = BrataRen.Framework.Services.Theme.Theme;
 using Type = Assets.Scripts.Game.Component.Blocks.Type;
 
@@ -25,8 +23,6 @@ public class MigrationTests
     // The keys it reads and then drops ("sndEnabled" it leaves).
     static readonly string[] OldKeys = { "bestScore", "selectedTheme", "adsDeleted", "saved.game", "promoVersion" };
 
-    static Board TheBoard() { var go = Engine.Find("Board"); return go == null ? null : go.GetComponent<Board>(); }
-    static GridBlock[][] Cells() { return Engine.Find("Base Container").GetComponent<GameGrid>().GetGridBlocks(); }
     static Type[][][] TrayPieces() { return Engine.Find("Piece Tray").GetComponent<PieceTray>().GetCurrentPieces(); }
 
     // The older version's "saved.game": the score, the grid column by column (a cell's hex colour
@@ -47,18 +43,6 @@ public class MigrationTests
         PlayerPrefs.Save();
         GameRunner.Start(folder);
         return folder;
-    }
-
-    // A piece as the game holds it, rows from the top.
-    static Type[][] Piece(Type type, params string[] rows)
-    {
-        var piece = new Type[5][];
-        for (int y = 0; y < 5; y++)
-        {
-            piece[y] = new Type[5];
-            for (int x = 0; x < 5; x++) piece[y][x] = rows[y][x] == '1' ? type : Type.Empty;
-        }
-        return piece;
     }
 
     static List<(int x, int y, Type type)> Filled()

@@ -65,13 +65,7 @@ public class NetConfigTests : IDisposable
         Engine.Frame();
     }
 
-    static string Popup()
-    {
-        string text;
-        return Engine.Texts().TryGetValue("MessageLabel", out text) ? text : null;
-    }
-
-    static bool Visible(string name) { return Engine.Dump().Contains("button " + name + "\n"); }
+    static string Popup() { return Text("MessageLabel"); }
 
     static Sprite SpriteOf(string name) { return Engine.Find(name).GetComponent<UnityEngine.UI.Image>().sprite; }
 
@@ -116,7 +110,7 @@ public class NetConfigTests : IDisposable
         ServeConfig(PromoConfig);
         Start();
 
-        Assert.True(Engine.Until(() => Visible("PromoButton"), 10));
+        Assert.True(Engine.Until(() => Shown("PromoButton"), 10));
         var icon = SpriteOf("PromoButton").texture;
         Assert.Equal(new[] { 96, 64 }, new[] { icon.width, icon.height });
         Assert.Equal(new Color32(200, 30, 40, 255), (Color32)icon.GetPixel(10, 10));
@@ -195,12 +189,12 @@ public class NetConfigTests : IDisposable
         Start();
         Assert.True(Engine.Until(() => server.Log.Contains("GET cdn.example/promo/picture.png"), 10));
         Engine.Until(() => false, 0.5f);
-        Assert.False(Visible("PromoButton"));
+        Assert.False(Shown("PromoButton"));
         Assert.Equal(0, PlayerPrefs.GetInt("promoPicture_w"));
 
         ServePromoImages();
         Start(again: true);
-        Assert.True(Engine.Until(() => Visible("PromoButton"), 10));
+        Assert.True(Engine.Until(() => Shown("PromoButton"), 10));
         Assert.Equal(300, PlayerPrefs.GetInt("promoPicture_w"));
     }
 }

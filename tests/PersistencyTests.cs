@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using BrataRen.Framework.Services;
 using BrataRen.Framework.Services.Analytics;
 using BrataRen.Framework.Services.Database;
-using UnityEngine;
 using Xunit;
 
 [Collection("Engine")]
@@ -24,13 +22,6 @@ public class PersistencyTests
         public void Destroy() { }
     }
 
-    static void FreshDataFolder()
-    {
-        var dir = Path.Combine(Path.GetTempPath(), "persistency-tests", Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        Application.persistentDataPath = dir;
-    }
-
     // A start of the app: the data store over the primary adapter and the future adapter, booted
     // with the service lifecycle.
     static ServiceDecorator StartDB(out IPersistencyService db)
@@ -43,10 +34,11 @@ public class PersistencyTests
         return decorator;
     }
 
+    // J27, called as the game's callers call the data store.
     [Fact]
-    public void TypedValuesSurviveARestart()
+    public void J27_TypedValuesSurviveARestart()
     {
-        FreshDataFolder();
+        NewProcess(NewDataFolder());
         IPersistencyService db;
         var run = StartDB(out db);
         db.SetInt("score", 1200);
@@ -81,8 +73,7 @@ public class PersistencyTests
     [Fact]
     public void FutureAdapterMismatchIsReported()
     {
-        FreshDataFolder();
-        typeof(ServiceLocator).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+        NewProcess(NewDataFolder());
         ServiceLocator.Instance.LoadServices(new Dictionary<Type, IService> { { typeof(IAnalyticsService), new RecordingAnalytics() } });
         var analytics = Assert.IsType<RecordingAnalytics>(ServiceLocator.Instance.GetService<IAnalyticsService>());
         analytics.Events.Clear();

@@ -18,18 +18,6 @@ public class SettingsTests
 {
     // ---- helpers ----
 
-    static Type[][] Piece(Type type, params string[] rows)
-    {
-        var piece = new Type[5][];
-        for (int y = 0; y < 5; y++)
-        {
-            piece[y] = new Type[5];
-            for (int x = 0; y < rows.Length && x < rows[y].Length; x++)
-                piece[y][x] = rows[y][x] == '1' ? type : Type.Empty;
-        }
-        return piece;
-    }
-
     // A board filled as a chequerboard: no two free cells touch, so no line is full.
     static readonly (int X, int Y)[] Chequer =
         Enumerable.Range(0, 100).Select(i => (X: i % 10, Y: i / 10)).Where(c => (c.X + c.Y) % 2 == 1).ToArray();

@@ -17,15 +17,7 @@ using Xunit;
 public class TrashTests
 {
     static IPieceTrash Trash { get { return GameServices.GetPieceTrashService(); } }
-    static Piece[] Pieces() { return Engine.Find("Piece Tray").GetComponent<PieceTray>().GetCurrentPieceObjects().Where(p => p != null).ToArray(); }
-    static bool Shown(string button) { return Engine.Dump().Split('\n').Contains("button " + button); }
     static int Count() { return Engine.Find("TrashButton", true).GetComponent<Animator>().GetInteger("Count"); }
-
-    static void Tap(string button)
-    {
-        Assert.True(Engine.Tap(button), button + " is not on the screen");
-        Engine.Seconds(1);
-    }
 
     // A finger takes the piece from its slot over the trash button, on to the point if one is
     // given, and lets go.
