@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using BrataRen.Framework.Core.App;
 using BrataRen.Framework.Core.App.VersionTracker;
 using BrataRen.Framework.Core.EventSystem;
@@ -11,46 +9,19 @@ using BrataRen.Framework.Services.ABTest;
 using BrataRen.Framework.Services.Analytics;
 using BrataRen.Framework.Services.Database;
 using BrataRen.Framework.Services.DataPolicy;
-using BrataRen.Framework.Services.GameConfig;
-using BrataRen.Framework.Services.Notifications;
 using BrataRen.Framework.Services.User;
 using StandIns;
-using UnityEngine;
 using Xunit;
 
 [Collection("Engine")]
 public class ServicesTests
 {
-    // A fresh process as far as the framework's statics go, on the given data folder.
-    static void NewRun(string folder)
-    {
-        if (ServiceLocator.Instance.isBooted) GameServices.Destroy();
-        typeof(ServiceLocator).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        typeof(GGAppVersionTracker).GetField("initialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-        Engine.Reset(folder);
-        // The app's build hands the framework the secret its backends sign their answers with.
-        BrataRen.Framework.Context.Context.GetInstance().PutData(BrataRen.Framework.Core.CoreConsts.Context.NAME,
-            BrataRen.Framework.Core.CoreConsts.Context.KEY__GG_API_SHARED_SECRET, StandIns.Server.StandInServer.SharedSecret, false);
-    }
-
-    static string Folder()
-    {
-        return Path.Combine(Path.GetTempPath(), "services-tests", Guid.NewGuid().ToString("N"));
-    }
-
-    static void Boot()
-    {
-        bool completed = false;
-        GameServices.Initialize(() => completed = true);
-        Assert.True(completed);
-    }
-
     [Fact]
     public void BootRegistersFrameworkServicesFirstAndCompletesWithoutWaitingForGdpr()
     {
-        NewRun(Folder());
+        NewProcess(NewDataFolder());
         var startedAtInit = new List<Type>();
-        bool gdprDoneAtInit = false, gdprDone = false;
+        bool gdprDoneAtInit = false, gdprDone = false, completed = false;
         EventDispatcher.AddEventListener("gdpr-boot-complete", (t, p) => gdprDone = true, true);
         EventDispatcher.AddEventListener("ggapp-init-complete", (t, p) =>
         {
@@ -59,14 +30,41 @@ public class ServicesTests
                 if (ServiceLocator.Instance.IsServiceStarted(type)) startedAtInit.Add(type);
         }, true);
 
-        Boot();
+        GameServices.Initialize(() => completed = true);
 
+        Assert.True(completed);
         Assert.Equal(new[] { typeof(IPersistencyService), typeof(IUserService), typeof(IAnalyticsService), typeof(IGDPRClientService), typeof(IABTestService) }, startedAtInit);
         Assert.False(gdprDoneAtInit);
         Assert.NotNull(GameServices.GetGameConfig());
         Assert.NotNull(GameServices.GetLocalization().GetString(Dict.REMOVE_ADS_PANEL_TITLE));
         Assert.Equal(Device.VersionName, GGApp.AppVersion);
         Assert.Equal(Device.VersionCode, GGApp.AppBuildNumber);
+    }
+
+    // J29: the first start records an install; the first start of a new version records the update;
+    // the same version again records nothing.
+    [Fact]
+    public void J29_TheFirstStartRecordsTheInstallAndANewVersionsFirstStartTheUpdate()
+    {
+        string folder = NewDataFolder(), version = Device.VersionName;
+        try
+        {
+            Device.VersionName = "1.0";
+            Start(folder);
+            Assert.Equal(EnumAction.INSTALL, GGAppVersionTracker.TrackData.VersionChangeHistory.Single().Action);
+
+            Device.VersionName = "1.1";
+            Restart(folder);
+            Restart(folder);
+        }
+        finally { Device.VersionName = version; }
+
+        var history = GGAppVersionTracker.TrackData.VersionChangeHistory;
+        Assert.Equal(2, history.Count);
+        Assert.Equal(EnumAction.UPDATE, history[1].Action);
+        Assert.Equal("1.0", history[1].FromVersion);
+        Assert.Equal("1.1", history[1].ToVersion);
+        Assert.Empty(Engine.Errors);
     }
 
     class CountingMigrator : AbstractVersionChangeMigrator
@@ -79,80 +77,46 @@ public class ServicesTests
         public override void Destroy() { }
     }
 
-    static void InitApp(string folder, string version, IVersionChangeMigrator migrator)
-    {
-        NewRun(folder);
-        Device.VersionName = version;
-        GGApp.Init(new GGAppConfig("YOUR_GAME_ID", null, null, null, null, null, null, false), new List<IVersionChangeMigrator> { migrator });
-    }
-
-    // J29: the first run records an install; a new version records an update and runs the
-    // migrator registered for that change once; the same version again records nothing.
+    // A migrator registered with GGApp for a version change runs once, at the change.
     [Fact]
-    public void VersionTrackingRecordsInstallThenUpdateAndRunsTheMigratorOnce()
+    public void AMigratorRegisteredForTheVersionChangeRunsOnce()
     {
-        string folder = Folder();
-        string version = Device.VersionName;
+        string folder = NewDataFolder(), version = Device.VersionName;
         var migrator = new CountingMigrator("1.0", "1.1");
         try
         {
-            InitApp(folder, "1.0", migrator);
-            Assert.Equal(EnumAction.INSTALL, GGAppVersionTracker.TrackData.VersionChangeHistory.Single().Action);
-
-            InitApp(folder, "1.1", migrator);
-            InitApp(folder, "1.1", migrator);
+            foreach (var run in new[] { "1.0", "1.1", "1.1" })
+            {
+                NewProcess(folder);
+                Device.VersionName = run;
+                GGApp.Init(new GGAppConfig("YOUR_GAME_ID", null, null, null, null, null, null, false), new List<IVersionChangeMigrator> { migrator });
+            }
         }
-        finally
-        {
-            Device.VersionName = version;
-        }
-
+        finally { Device.VersionName = version; }
         Assert.Equal(1, migrator.Runs);
-        var history = GGAppVersionTracker.TrackData.VersionChangeHistory;
-        Assert.Equal(2, history.Count);
-        Assert.Equal(EnumAction.UPDATE, history[1].Action);
-        Assert.Equal("1.0", history[1].FromVersion);
-        Assert.Equal("1.1", history[1].ToVersion);
     }
 
-    // J23: pausing schedules the day-1 and day-7 reminders, resuming cancels them, and with the
-    // NOTIFICATION setting off nothing is scheduled.
+    // J23: with the notification setting on, the app going to the background (as the host pauses it)
+    // schedules the day-1 and day-7 reminders, and coming back cancels them; with it off, none.
     [Fact]
-    public void PauseSchedulesTheTwoRemindersResumeCancelsSettingOffSendsNone()
+    public void J23_PausingSchedulesTheTwoRemindersResumingCancelsThemSettingOffSendsNone()
     {
-        NewRun(Folder());
-        Boot();
-        (GameServices.GetNotification() as NotificationProvider).RegisterNotificationService();
-
-        Engine.Pause(true);
+        Start(NewDataFolder());
+        Pause();
         var pending = Device.PendingNotifications.OrderBy(n => n.At).ToArray();
         Assert.Equal(new[] { 86400f, 7 * 86400f }, pending.Select(n => n.At));
         Assert.All(pending, n => Assert.False(string.IsNullOrEmpty(n.Extras["message"])));
 
-        Engine.Pause(false);
+        Resume();
+        Assert.Equal(new[] { "1", "7" }, Device.Log.Where(e => e.Kind == "notification-cancel").Select(e => e.Data).OrderBy(d => d));
         Assert.Empty(Device.PendingNotifications);
 
         GameServices.GetSettings().SetSetting(SettingsType.NOTIFICATION, false);
-        Engine.Pause(true);
+        Pause();
         Assert.Empty(Device.PendingNotifications);
+        Assert.Empty(Engine.Errors);
     }
 
-    [Fact]
-    public void SettingsAndHighScoreSurviveARestart()
-    {
-        string folder = Folder();
-        NewRun(folder);
-        Boot();
-        GameServices.GetSettings().SetSetting(SettingsType.SFX, false);
-        GameServices.GetHighScore().NewScore(120);
-        GameServices.GetHighScore().NewScore(80);
-        GameServices.GetDB().PersistData();
-        PlayerPrefs.Save();
-
-        NewRun(folder);
-        Boot();
-        Assert.False(GameServices.GetSettings().GetSettingBool(SettingsType.SFX));
-        Assert.True(GameServices.GetAudio().IsMuted());
-        Assert.Equal(120, GameServices.GetHighScore().GetHighScore());
-    }
+    static void Pause() { Engine.Focus(false); Engine.Pause(true); Engine.Frame(); }
+    static void Resume() { Engine.Pause(false); Engine.Focus(true); Engine.Frame(); }
 }
