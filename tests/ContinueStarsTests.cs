@@ -258,8 +258,9 @@ public class ContinueStarsTests : IDisposable
                         new[] { Piece(Type.Piece_3x3, "111", "111", "111"), Piece(Type.Piece_1x1, "1"), null }, 195);
         Assert.Equal("0", Text("StarLabel"));
         Drop(Pieces()[0], 0, 0);
-        // 195 + 9 + 60 + 150 = 414: past 200, 300 and 400.
+        // 195 + 9 + 60 + 150 = 414: past 200, 300 and 400; more than four lines sound the biggest explosion.
         Assert.Equal("414", Text("Score"));
+        Assert.Contains(Engine.Sounds, s => s.StartsWith("brick_explode_5", StringComparison.OrdinalIgnoreCase));
         Assert.Equal("3", Text("StarLabel"));
 
         // A game left for the menu and resumed goes on counting its stars (the per-game count the

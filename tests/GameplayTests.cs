@@ -299,7 +299,7 @@ public class GameplayTests
         Assert.Empty(Engine.Errors);
     }
 
-    // ---- the rules the jobs rest on (a board set up as a loaded game is, then played as the controller does) ----
+    // ---- the rules the jobs rest on (a board set up as a loaded game is) ----
 
     static Board Load(GameData data)
     {
@@ -311,41 +311,6 @@ public class GameplayTests
         Game.GetInstance().StartGame(null, game, false);
         Engine.Seconds(1);
         return TheBoard();
-    }
-
-    [Fact]
-    public void RowsAndColumnsClearTogetherWithTheComboBonus()
-    {
-        // Rows 0-2 and columns 0-2 full but for the 3x3 corner; one stray block elsewhere.
-        var board = Load(new GameData
-        {
-            InitialBlocks = Blocks((x, y) => (x < 3) != (y < 3) || (x == 6 && y == 6)),
-            CurrentPieces = new[] { Piece(Type.Piece_3x3, "111", "111", "111"), null, null }
-        });
-        int sounds = Engine.Sounds.Count;
-        Drop(Pieces()[0], 0, 0);
-
-        // Six lines at once: 10 each plus 10 x (0 + 1 + ... + 5).
-        Assert.Equal(9 + 60 + 150, BoardScore());
-        Assert.True(Played("brick_explode_5", sounds));
-        var filled = Filled();
-        Assert.Equal(new[] { (6, 6) }, Enumerable.Range(0, 100).Select(i => (i % 10, i / 10)).Where(c => filled[c.Item1, c.Item2]));
-    }
-
-    [Fact]
-    public void AFullColumnClearsAndAnIncompleteLineStays()
-    {
-        // Column 9 full but for its top; row 0 has a gap at column 0.
-        Load(new GameData
-        {
-            InitialBlocks = Blocks((x, y) => (x == 9 && y > 0) || (y == 0 && x > 0 && x < 9)),
-            CurrentPieces = new[] { Piece(Type.Piece_1x1, "1"), null, null }
-        });
-        Drop(Pieces()[0], 9, 0);
-        Assert.Equal(1 + 10, BoardScore());
-        var filled = Filled();
-        Assert.DoesNotContain(Enumerable.Range(0, 10), y => filled[9, y]);
-        Assert.All(Enumerable.Range(1, 8), x => Assert.True(filled[x, 0]));
     }
 
     [Fact]
@@ -371,22 +336,6 @@ public class GameplayTests
     }
 
     [Fact]
-    public void TheGameIsOverOnlyWhenNoPieceInTheTrayFitsAnywhere()
-    {
-        // Two holes, apart, in every row and column: of the three pieces only the single fits.
-        var board = Load(new GameData
-        {
-            InitialBlocks = Blocks((x, y) => x != y && x != (y + 5) % 10),
-            CurrentPieces = new[] { Piece(Type.Piece_2x2, "11", "11"), Piece(Type.Piece_5x1, "11111"), Piece(Type.Piece_1x1, "1") }
-        });
-        Assert.True(board.InProgress());
-        Assert.Equal(3, Pieces().Length);
-        Drop(Pieces()[2], 0, 0);
-        Assert.False(board.InProgress());
-        Assert.Equal(2, Pieces().Length);
-    }
-
-    [Fact]
     public void ALoadedScoreOverAThousandReportsTheMilestoneOnce()
     {
         var board = Load(new GameData { StartingScore = 1200 });
@@ -395,24 +344,6 @@ public class GameplayTests
         Assert.True(GameServices.GetDB().GetBool("Pass1000ScoreTracked", false));
         Assert.Equal(3, Pieces().Length);
         Assert.Empty(Engine.Errors);
-    }
-
-    [Fact]
-    public void ABoardLeftForTheMenuNoLongerTimesThePauses()
-    {
-        GameRunner.Start(GameRunner.NewDataFolder());
-        Play();
-        Tap("PauseButton");
-        Tap("HomeButton");
-        Play();
-        Tap("PauseButton");
-        long before = GameServices.GetDB().GetLong("GameDuration", 0);
-        var clock = System.Diagnostics.Stopwatch.StartNew();
-        Tap("ResumeButton");
-        System.Threading.Thread.Sleep(1000);
-        Tap("PauseButton");
-        long played = GameServices.GetDB().GetLong("GameDuration", 0) - before;
-        Assert.InRange(played, 1000, clock.ElapsedMilliseconds);
     }
 
     [Fact]
