@@ -28,7 +28,7 @@ public class SqliteTests
 
     // J28: the example copies the shipped database and prints the result of each of its 13 queries.
     [Fact]
-    public void QueryExampleRunsAllQueriesAgainstTheShippedDatabase()
+    public void J28_QueryExampleRunsAllQueriesAgainstTheShippedDatabase()
     {
         FreshDataFolder();
         TextWriter console = Console.Out;
