@@ -15,13 +15,11 @@ using StandIns;
 using StandIns.Server;
 using Xunit;
 
-// J20 (A/B test): the A/B-test service booted as GGApp boots it, with GameServices' own callbacks,
-// then the game config as GameServices loads it, against the A/B-test backend stand-in.
+// J20 (A/B test) from the start, against the A/B-test backend stand-in; then its rules, with the
+// A/B-test service booted as GGApp boots it, GameServices' own callbacks, and the game config.
 [Collection("Engine")]
 public class ABTestTests : IDisposable
 {
-    const string Secret = "tests-shared-secret";
-
     readonly string folder = Path.Combine(Path.GetTempPath(), "abtest-tests-" + Guid.NewGuid().ToString("N"));
     readonly StandInServer server;
     readonly List<string> calls = new List<string>();
@@ -31,13 +29,13 @@ public class ABTestTests : IDisposable
     {
         server = StandInServer.Start(Path.Combine(folder, "server"));
         Environment.SetEnvironmentVariable(StandInServer.Setting, server.BaseUrl);
-        ABTestBackend.SharedSecret = Secret;
     }
 
     public void Dispose()
     {
         server.Dispose();
         Environment.SetEnvironmentVariable(StandInServer.Setting, null);
+        ABTestBackend.SharedSecret = StandInServer.SharedSecret;
     }
 
     void Serve(string testKey, string variants)
@@ -50,7 +48,7 @@ public class ABTestTests : IDisposable
     void Start(bool withGameConfig = true)
     {
         NewProcess(Path.Combine(folder, "device"));
-        Context.GetInstance().PutData(CoreConsts.Context.NAME, CoreConsts.Context.KEY__GG_API_SHARED_SECRET, Secret, false);
+        Context.GetInstance().PutData(CoreConsts.Context.NAME, CoreConsts.Context.KEY__GG_API_SHARED_SECRET, StandInServer.SharedSecret, false);
         calls.Clear();
         var onSuccess = GameServicesCallback<Action<ABTestInstanceData>>("OnABRegisterSuccess");
         var onFail = GameServicesCallback<Action<int, string>>("OnABRegisterFail");
@@ -98,35 +96,33 @@ public class ABTestTests : IDisposable
 
     bool ServerLogged(string text) { return Settle(() => { lock (server.Log) return server.Log.Any(l => l.Contains(text)); }); }
 
+    // The test registers at the first start the backend serves it; its values override the defaults
+    // there, and are kept for the next start, which needs no backend to apply them (the star system shows).
     [Fact]
     public void J20_AServedTestOverridesTheConfigDefaultsAndIsKeptForTheNextStart()
     {
-        Start();
-        Assert.True(Settle(Completed));
-        Assert.Equal(new[] { "completed" }, calls);
-        Assert.False(service.IsInABTest());
+        string device = Path.Combine(folder, "device");
+        GameRunner.Start(device);
+        Assert.True(Settle(() => GameServices.GetABTest().IsABTestLoaded()));
+        Assert.False(GameServices.GetABTest().IsInABTest());
         Assert.Equal(0, Config.GetInt("StarSystemEnabled"));
         Assert.Equal(1, Config.GetInt("Themes"));
 
         Serve("stars", "{ \"on\": { \"StarSystemEnabled\": 1, \"Themes\": 0 } }");
-        Start();
-        Assert.True(Settle(Completed));
-        Assert.Equal(new[] { "success stars", "completed" }, calls);
-        Assert.Equal("on", service.GetRegisteredTest().Variant);
+        Restart(device);
+        Assert.True(Settle(() => GameServices.GetABTest().IsInABTest()));
+        Assert.Equal("on", GameServices.GetABTest().GetRegisteredTest().Variant);
         Assert.Equal(1, Config.GetInt("StarSystemEnabled"));
         Assert.Equal(0, Config.GetInt("Themes"));
         Assert.Equal(250, Config.GetInt("StarTier1Cost"));
         Assert.True(ServerLogged("stars flow ended with 1"));
 
-        // Next start with the backend gone: the kept test applies from the start and stays.
         server.Dispose();
-        Start();
-        Assert.Equal(1, Config.GetInt("StarSystemEnabled"));
-        Assert.True(Settle(Completed));
-        Assert.Equal(new[] { "fail 10000", "completed" }, calls);
-        Assert.True(service.IsInABTest());
+        Restart(device);
         Assert.Equal(1, Config.GetInt("StarSystemEnabled"));
         Assert.Equal(0, Config.GetInt("Themes"));
+        Assert.Equal("0", Text("StarLabel"));
+        Assert.Empty(Engine.Errors);
     }
 
     [Fact]
