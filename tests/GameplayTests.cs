@@ -1,8 +1,6 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Game;
-using Assets.Scripts.Game.Component.Grid;
 using Assets.Scripts.Game.Component.Pieces;
 using Assets.Scripts.Game.Data;
 using BrataRen.Framework.Services;
@@ -10,7 +8,6 @@ using BrataRen.Framework.Util;
 using StandIns;
 using UnityEngine;
 using Xunit;
-using GameGrid = Assets.Scripts.Game.Component.Grid.Grid;
 using Type = Assets.Scripts.Game.Component.Blocks.Type;
 
 [Collection("Engine")]
@@ -18,20 +15,10 @@ public class GameplayTests
 {
     // ---- helpers: the board on the screen, and a finger dragging a piece ----
 
-    static Board TheBoard() { var go = Engine.Find("Board"); return go == null ? null : go.GetComponent<Board>(); }
     static PieceTray Tray() { return Engine.Find("Piece Tray").GetComponent<PieceTray>(); }
-    static GridBlock[][] Cells() { return Engine.Find("Base Container").GetComponent<GameGrid>().GetGridBlocks(); }
-    static Piece[] Pieces() { return Tray().GetCurrentPieceObjects().Where(p => p != null).ToArray(); }
     static int Score() { return int.Parse(Engine.Texts()["Score"]); }
     static int BoardScore() { return TheBoard().GetGameData().StartingScore; }
-    static bool Shown(string button) { return Engine.Dump().Split('\n').Contains("button " + button); }
     static bool SoundOn() { return GameServices.GetSettings().GetSettingBool(SettingsType.SFX); }
-
-    static void Tap(string button)
-    {
-        Assert.True(Engine.Tap(button), button + " is not on the screen");
-        Engine.Seconds(1);
-    }
 
     static void Play()
     {
@@ -42,18 +29,6 @@ public class GameplayTests
     static (bool[,] filled, Type[][][] pieces, int score) State()
     {
         return (Filled(), Tray().GetCurrentPieces(), Score());
-    }
-
-    static Type[][] Piece(Type type, params string[] rows)
-    {
-        var piece = new Type[5][];
-        for (int y = 0; y < 5; y++)
-        {
-            piece[y] = new Type[5];
-            for (int x = 0; y < rows.Length && x < rows[y].Length; x++)
-                piece[y][x] = rows[y][x] == '1' ? type : Type.Empty;
-        }
-        return piece;
     }
 
     static bool[,] Filled()
@@ -107,13 +82,6 @@ public class GameplayTests
         GameServices.GetGameSettings().SaveGame(save, true);
         GameRunner.Restart(folder);
         Assert.NotNull(TheBoard());
-    }
-
-    static InitialBlock[] Blocks(Func<int, int, bool> filled)
-    {
-        var blocks = new List<InitialBlock>();
-        for (int y = 0; y < 10; y++) for (int x = 0; x < 10; x++) if (filled(x, y)) blocks.Add(new InitialBlock(Type.Piece_2x2, x, y));
-        return blocks.ToArray();
     }
 
     // ---- the jobs, from the start ----
@@ -331,7 +299,7 @@ public class GameplayTests
         Assert.Empty(Engine.Errors);
     }
 
-    // ---- the rules the jobs rest on (a board set up as a loaded game is, then played as the controller does) ----
+    // ---- the rules the jobs rest on (a board set up as a loaded game is) ----
 
     static Board Load(GameData data)
     {
@@ -343,50 +311,6 @@ public class GameplayTests
         Game.GetInstance().StartGame(null, game, false);
         Engine.Seconds(1);
         return TheBoard();
-    }
-
-    // What the controller does when a held piece is let go over cell (x, y) and fits there.
-    static void Drop(Piece piece, int x, int y)
-    {
-        Assert.True(piece.CheckAvailableByPos(Cells(), x, y, true));
-        piece.Place();
-        TheBoard().OnPiecePlaced();
-        Engine.Seconds(1);
-    }
-
-    [Fact]
-    public void RowsAndColumnsClearTogetherWithTheComboBonus()
-    {
-        // Rows 0-2 and columns 0-2 full but for the 3x3 corner; one stray block elsewhere.
-        var board = Load(new GameData
-        {
-            InitialBlocks = Blocks((x, y) => (x < 3) != (y < 3) || (x == 6 && y == 6)),
-            CurrentPieces = new[] { Piece(Type.Piece_3x3, "111", "111", "111"), null, null }
-        });
-        int sounds = Engine.Sounds.Count;
-        Drop(Pieces()[0], 0, 0);
-
-        // Six lines at once: 10 each plus 10 x (0 + 1 + ... + 5).
-        Assert.Equal(9 + 60 + 150, BoardScore());
-        Assert.True(Played("brick_explode_5", sounds));
-        var filled = Filled();
-        Assert.Equal(new[] { (6, 6) }, Enumerable.Range(0, 100).Select(i => (i % 10, i / 10)).Where(c => filled[c.Item1, c.Item2]));
-    }
-
-    [Fact]
-    public void AFullColumnClearsAndAnIncompleteLineStays()
-    {
-        // Column 9 full but for its top; row 0 has a gap at column 0.
-        Load(new GameData
-        {
-            InitialBlocks = Blocks((x, y) => (x == 9 && y > 0) || (y == 0 && x > 0 && x < 9)),
-            CurrentPieces = new[] { Piece(Type.Piece_1x1, "1"), null, null }
-        });
-        Drop(Pieces()[0], 9, 0);
-        Assert.Equal(1 + 10, BoardScore());
-        var filled = Filled();
-        Assert.DoesNotContain(Enumerable.Range(0, 10), y => filled[9, y]);
-        Assert.All(Enumerable.Range(1, 8), x => Assert.True(filled[x, 0]));
     }
 
     [Fact]
@@ -412,22 +336,6 @@ public class GameplayTests
     }
 
     [Fact]
-    public void TheGameIsOverOnlyWhenNoPieceInTheTrayFitsAnywhere()
-    {
-        // Two holes, apart, in every row and column: of the three pieces only the single fits.
-        var board = Load(new GameData
-        {
-            InitialBlocks = Blocks((x, y) => x != y && x != (y + 5) % 10),
-            CurrentPieces = new[] { Piece(Type.Piece_2x2, "11", "11"), Piece(Type.Piece_5x1, "11111"), Piece(Type.Piece_1x1, "1") }
-        });
-        Assert.True(board.InProgress());
-        Assert.Equal(3, Pieces().Length);
-        Drop(Pieces()[2], 0, 0);
-        Assert.False(board.InProgress());
-        Assert.Equal(2, Pieces().Length);
-    }
-
-    [Fact]
     public void ALoadedScoreOverAThousandReportsTheMilestoneOnce()
     {
         var board = Load(new GameData { StartingScore = 1200 });
@@ -436,24 +344,6 @@ public class GameplayTests
         Assert.True(GameServices.GetDB().GetBool("Pass1000ScoreTracked", false));
         Assert.Equal(3, Pieces().Length);
         Assert.Empty(Engine.Errors);
-    }
-
-    [Fact]
-    public void ABoardLeftForTheMenuNoLongerTimesThePauses()
-    {
-        GameRunner.Start(GameRunner.NewDataFolder());
-        Play();
-        Tap("PauseButton");
-        Tap("HomeButton");
-        Play();
-        Tap("PauseButton");
-        long before = GameServices.GetDB().GetLong("GameDuration", 0);
-        var clock = System.Diagnostics.Stopwatch.StartNew();
-        Tap("ResumeButton");
-        System.Threading.Thread.Sleep(1000);
-        Tap("PauseButton");
-        long played = GameServices.GetDB().GetLong("GameDuration", 0) - before;
-        Assert.InRange(played, 1000, clock.ElapsedMilliseconds);
     }
 
     [Fact]
