@@ -100,7 +100,7 @@ public class AdsStoreTests : IDisposable
     }
 
     [Fact]
-    public void J10_APaidPurchaseRemovesTheAdsForGoodAndReportsTheRevenue()
+    public void APaidPurchaseRemovesTheAdsForGoodAndReportsTheRevenue()
     {
         Start();
         BillingClient.SetPaidForTests(true);
@@ -167,7 +167,7 @@ public class AdsStoreTests : IDisposable
     // In the EEA the banner waits for the player's consent answer; a refusal still lets it show,
     // without personal data.
     [Fact]
-    public void J16_InTheEEATheBannerWaitsForTheConsentAnswer()
+    public void InTheEEATheBannerWaitsForTheConsentAnswer()
     {
         Device.Locale = "de-DE";
         Start();
@@ -184,7 +184,7 @@ public class AdsStoreTests : IDisposable
 
     // A banner that could not load (the device offline) is asked for again 15 seconds later.
     [Fact]
-    public void J16_ABannerThatFailedIsAskedForAgainLater()
+    public void ABannerThatFailedIsAskedForAgainLater()
     {
         Start();
         Device.Online = false;
