@@ -15,22 +15,11 @@ namespace UnityEngine.UI
     public abstract class Graphic : UIBehaviour
     {
         [SerializeField] protected Color m_Color = Color.white;
-        [SerializeField] protected Material m_Material;
         [SerializeField] bool m_RaycastTarget = true;
 
         public virtual Color color { get { return m_Color; } set { m_Color = value; } }
-        public virtual Material material { get { return m_Material; } set { m_Material = value; } }
-        public virtual Texture mainTexture { get { return null; } }
         public bool raycastTarget { get { return m_RaycastTarget; } set { m_RaycastTarget = value; } }
         public RectTransform rectTransform { get { return (RectTransform)transform; } }
-        public Canvas canvas { get { return GetComponentInParent<Canvas>(); } }
-
-        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { var c = m_Color; c.a = alpha; m_Color = c; }
-        public void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha) { m_Color = targetColor; }
-        public virtual void SetAllDirty() { }
-        public virtual void SetLayoutDirty() { }
-        public virtual void SetVerticesDirty() { }
-        public virtual void SetMaterialDirty() { }
 
         // Whether it is seen: active and enabled, and no CanvasGroup above it fades it out entirely.
         internal bool Visible
@@ -73,25 +62,14 @@ namespace UnityEngine.UI
         }
     }
 
-    public abstract class MaskableGraphic : Graphic
-    {
-        public bool maskable { get; set; } = true;
-    }
+    public abstract class MaskableGraphic : Graphic { }
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
-        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
-
         [SerializeField] Sprite m_Sprite;
         public Sprite overrideSprite;
-        public Type type;
-        public FillMethod fillMethod;
-        public float fillAmount = 1f;
-        public bool fillClockwise = true, preserveAspect;
 
         public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
-        public override Texture mainTexture { get { return m_Sprite == null ? null : m_Sprite.texture; } }
 
         public void SetNativeSize()
         {
@@ -106,27 +84,14 @@ namespace UnityEngine.UI
     public class RawImage : MaskableGraphic
     {
         [SerializeField] Texture m_Texture;
-        public Rect uvRect = new Rect(0, 0, 1, 1);
         public Texture texture { get { return m_Texture; } set { m_Texture = value; } }
-        public override Texture mainTexture { get { return m_Texture; } }
-        public void SetNativeSize() { if (m_Texture != null) rectTransform.sizeDelta = new Vector2(m_Texture.width, m_Texture.height); }
     }
-
-    public enum HorizontalWrapMode { Wrap, Overflow }
-    public enum VerticalWrapMode { Truncate, Overflow }
 
     public class Text : MaskableGraphic
     {
         [SerializeField] protected string m_Text = "";
-        public Font font;
         public int fontSize = 14;
-        public FontStyle fontStyle;
-        public TextAnchor alignment;
         public float lineSpacing = 1f;
-        public bool supportRichText = true, resizeTextForBestFit, alignByGeometry;
-        public int resizeTextMinSize = 10, resizeTextMaxSize = 40;
-        public HorizontalWrapMode horizontalOverflow;
-        public VerticalWrapMode verticalOverflow;
 
         public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
 
@@ -154,10 +119,7 @@ namespace UnityEngine.UI
 
     public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler
     {
-        public enum Transition { None, ColorTint, SpriteSwap, Animation }
-
         [SerializeField] bool m_Interactable = true;
-        public Transition transition = Transition.ColorTint;
         public ColorBlock colors = ColorBlock.defaultColorBlock;
         public Graphic targetGraphic;
         internal bool pressed;
@@ -172,8 +134,6 @@ namespace UnityEngine.UI
             foreach (var g in GetComponentsInParent<CanvasGroup>()) { if (!g.interactable) return false; if (g.ignoreParentGroups) break; }
             return true;
         }
-
-        public virtual void Select() { if (EventSystem.current != null) EventSystem.current.SetSelectedGameObject(gameObject); }
         public virtual void OnPointerDown(PointerEventData eventData) { pressed = IsInteractable(); }
         public virtual void OnPointerUp(PointerEventData eventData) { pressed = false; }
         public virtual void OnPointerEnter(PointerEventData eventData) { }
@@ -219,16 +179,11 @@ namespace UnityEngine.UI
 
     public class InputField : Selectable
     {
-        public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
-        [Serializable] public class SubmitEvent : UnityEvent<string> { }
         [Serializable] public class OnChangeEvent : UnityEvent<string> { }
 
         [SerializeField] string m_Text = "";
         public Text textComponent;
-        public Graphic placeholder;
         public int characterLimit;
-        public ContentType contentType;
-        public SubmitEvent onEndEdit = new SubmitEvent();
         public OnChangeEvent onValueChanged = new OnChangeEvent();
 
         public string text
@@ -249,7 +204,7 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(RectTransform))]
     public class ContentSizeFitter : UIBehaviour
     {
-        public enum FitMode { Unconstrained, MinSize, PreferredSize }
+        public enum FitMode { Unconstrained, PreferredSize = 2 }
         public FitMode horizontalFit, verticalFit;
 
         // Sizes its rect to its text's preferred size, as the layout system would.
@@ -263,26 +218,17 @@ namespace UnityEngine.UI
         }
     }
 
-    public static class LayoutRebuilder
-    {
-        public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot) { }
-        public static void MarkLayoutForRebuild(RectTransform rect) { }
-    }
-
     [RequireComponent(typeof(Canvas))]
     public class CanvasScaler : UIBehaviour
     {
-        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
+        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize }
         public enum ScreenMatchMode { MatchWidthOrHeight, Expand, Shrink }
 
         public ScaleMode uiScaleMode;
         public Vector2 referenceResolution = new Vector2(800, 600);
         public ScreenMatchMode screenMatchMode;
         public float matchWidthOrHeight;
-        public float referencePixelsPerUnit = 100f;
         [SerializeField] float m_ScaleFactor = 1f;
-
-        public float scaleFactor { get { return m_ScaleFactor; } set { m_ScaleFactor = Mathf.Max(0.01f, value); } }
 
         // The canvas's scale factor for this screen.
         internal float ScaleFor(int width, int height)
@@ -299,20 +245,12 @@ namespace UnityEngine.UI
     }
 
     [RequireComponent(typeof(Canvas))]
-    public class GraphicRaycaster : BaseRaycaster
-    {
-        public enum BlockingObjects { None, TwoD, ThreeD, All }
-        public bool ignoreReversedGraphics = true;
-        public BlockingObjects blockingObjects;
-    }
-
-    public class Mask : UIBehaviour { public bool showMaskGraphic = true; }
+    public class GraphicRaycaster : BaseRaycaster { }
 }
 
 namespace UnityEngine
 {
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+    public enum FontStyle { Normal }
 
     public sealed class CanvasGroup : Behaviour
     {
@@ -320,25 +258,8 @@ namespace UnityEngine
         public bool interactable = true, blocksRaycasts = true, ignoreParentGroups;
     }
 
-    [Serializable]
-    public class RectOffset
-    {
-        public int left, right, top, bottom;
-        public RectOffset() { }
-        public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
-        public int horizontal { get { return left + right; } }
-        public int vertical { get { return top + bottom; } }
-    }
-
     public sealed class Font : Object
     {
-        public Font() { }
-        public Font(string name) { this.name = name; }
-        public int fontSize { get; set; } = 16;
-        public bool dynamic { get { return true; } }
-        public void RequestCharactersInTexture(string characters) { }
-        public void RequestCharactersInTexture(string characters, int size) { }
         public void RequestCharactersInTexture(string characters, int size, FontStyle style) { }
-        public bool HasCharacter(char c) { return true; }
     }
 }
