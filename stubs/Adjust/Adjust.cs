@@ -13,7 +13,7 @@ namespace com.adjust.sdk
 {
     public enum AdjustEnvironment { Sandbox, Production }
 
-    public enum AdjustLogLevel { Verbose = 1, Debug, Info, Warn, Error, Assert, Suppress }
+    public enum AdjustLogLevel { Verbose = 1, Info = 3 }
 
     public class AdjustConfig
     {
@@ -56,9 +56,9 @@ namespace com.adjust.sdk
     }
 
     public class AdjustSessionSuccess { public string Adid { get; set; } public string Message { get; set; } }
-    public class AdjustSessionFailure { public string Adid { get; set; } public string Message { get; set; } }
+    public class AdjustSessionFailure { public string Message { get; set; } }
     public class AdjustEventSuccess { public string Adid { get; set; } public string EventToken { get; set; } public string Message { get; set; } }
-    public class AdjustEventFailure { public string Adid { get; set; } public string EventToken { get; set; } public string Message { get; set; } }
+    public class AdjustEventFailure { public string Message { get; set; } }
 
     public class Adjust
     {
