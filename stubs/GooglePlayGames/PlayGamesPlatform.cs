@@ -12,19 +12,14 @@ using GooglePlayGames.BasicApi;
 
 namespace GooglePlayGames.BasicApi
 {
-    public enum LeaderboardStart { TopScores = 1, PlayerCentered = 2 }
-    public enum LeaderboardCollection { Public = 1, Social = 2 }
-    public enum LeaderboardTimeSpan { Daily = 1, Weekly = 2, AllTime = 3 }
+    public enum LeaderboardStart { PlayerCentered = 2 }
+    public enum LeaderboardCollection { Public = 1 }
+    public enum LeaderboardTimeSpan { AllTime = 3 }
 
     public class PlayGamesScore : IScore
     {
         public PlayGamesScore(long value) { this.value = value; }
         public long value { get; set; }
-        public string leaderboardID { get; set; }
-        public string userID { get { return "player"; } }
-        public int rank { get { return 1; } }
-        public string formattedValue { get { return value.ToString(); } }
-        public void ReportScore(Action<bool> callback) { PlayGamesPlatform.Instance.ReportScore(value, leaderboardID, callback); }
     }
 
     public class LeaderboardScoreData
@@ -68,12 +63,6 @@ namespace GooglePlayGames
         public ILocalUser localUser { get { return this; } }
 
         public bool authenticated { get { return signedIn; } }
-        public bool underage { get { return false; } }
-        public string userName { get { return signedIn ? "player" : ""; } }
-        public string id { get { return signedIn ? "player" : "0"; } }
-        public bool isFriend { get { return false; } }
-        public void Authenticate(ILocalUser user, Action<bool> callback) { Authenticate(callback); }
-        public void ShowAchievementsUI() { Debug.Log("[PlayGames] achievements: " + JsonConvert.SerializeObject(Load().achievements)); }
 
         static string AccountFile { get { return Path.Combine(Application.persistentDataPath, "playgames.json"); } }
 

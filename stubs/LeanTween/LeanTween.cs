@@ -3,7 +3,6 @@
 // and call their callbacks when done. Only the members the game calls.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using StandIns;
 using UnityEngine;
 using UnityEngine.UI;
@@ -30,12 +29,7 @@ public class LTDescr
     public LTDescr setDelay(float seconds) { delay = seconds; return this; }
     public LTDescr setOnComplete(Action callback) { onComplete = callback; return this; }
     public LTDescr setOnComplete(Action<object> callback) { onComplete = () => callback(null); return this; }
-    public LTDescr setOnComplete(Action<object> callback, object param) { onComplete = () => callback(param); return this; }
-    public LTDescr setLoopPingPong() { loop = LeanTweenType.pingPong; return this; }
     public LTDescr setLoopClamp() { loop = LeanTweenType.clamp; return this; }
-    public LTDescr setIgnoreTimeScale(bool useUnscaledTime) { ignoreTimeScale = useUnscaledTime; return this; }
-    public LTDescr setTime(float seconds) { time = seconds; return this; }
-    public void cancel() { LeanTween.cancel(id); }
     public void cancel(GameObject go) { LeanTween.cancel(go); }
 
     // One frame's step; whether it is over.
@@ -178,11 +172,6 @@ public static class LeanTween
     public static LTDescr textAlpha(RectTransform rect, float to, float time) { return GraphicColor<Text>(rect, time, c => new Color(c.r, c.g, c.b, to)); }
     public static LTDescr color(RectTransform rect, Color to, float time) { return GraphicColor<Graphic>(rect, time, c => to); }
 
-    public static LTDescr value(GameObject go, Action<float> callOnUpdate, float from, float to, float time)
-    {
-        return Add(go, time, null, p => callOnUpdate(from + (to - from) * p));
-    }
-
     public static LTDescr delayedCall(float delayTime, Action callback)
     {
         return Add(null, delayTime, null, null).setOnComplete(callback);
@@ -193,15 +182,8 @@ public static class LeanTween
         return Add(null, delayTime, null, null).setOnComplete(callback);
     }
 
-    public static LTDescr delayedCall(GameObject go, float delayTime, Action callback)
-    {
-        return Add(go, delayTime, null, null).setOnComplete(callback);
-    }
-
     public static void cancel(int uniqueId) { tweens.RemoveAll(t => t.id == uniqueId); }
     public static void cancel(GameObject go) { tweens.RemoveAll(t => ReferenceEquals(t.gameObject, go)); }
-    public static void cancelAll() { tweens.Clear(); }
-    public static bool isTweening(GameObject go) { return tweens.Any(t => ReferenceEquals(t.gameObject, go)); }
 
     internal static float Ease(LeanTweenType type, float t)
     {

@@ -38,13 +38,10 @@ namespace StandIns
         public static string VersionName = Environment.GetEnvironmentVariable("GAME_VERSION") ?? "1.0";
         public static int VersionCode = int.Parse(Environment.GetEnvironmentVariable("GAME_VERSION_CODE") ?? "1", CultureInfo.InvariantCulture);
         public static string ProductName = "Game";
-        public static string CompanyName = "DefaultCompany";
         public static bool Online = true;
         public static bool LimitAdTracking;
         // This machine's locale, unless the host sets another (a name such as "de-DE").
         public static string Locale;
-        // Stable ids of this machine, as a device keeps them.
-        public static string AndroidId = Hash("android-id").Substring(0, 16);
         public static string AdvertisingId = new Guid(Hash("advertising-id").Substring(0, 32)).ToString();
 
         public static readonly List<DeviceEntry> Log = new List<DeviceEntry>();

@@ -1,5 +1,5 @@
 // The stand-in engine's control API (for the host and the tests) and its frame loop: the live objects,
-// MonoBehaviour messages, coroutines, Invoke timers, deferred Destroy and the main-thread
+// MonoBehaviour messages, coroutines, deferred Destroy and the main-thread
 // SynchronizationContext that async code continues on, as the Unity engine runs them.
 using System;
 using System.Collections.Generic;
@@ -292,7 +292,6 @@ namespace StandIns
             {
                 if (active) Sleep(mb);
                 foreach (var co in mb.coroutines.ToArray()) co.Stop();
-                foreach (var t in mb.invokes.ToArray()) t.Cancel();
                 if (mb.awoken) Messages.Send(mb, "OnDestroy", null);
             }
             c.destroyed = true;
@@ -305,7 +304,7 @@ namespace StandIns
             {
                 c.destroyed = true;
                 var mb = c as MonoBehaviour;
-                if (mb != null) { mb.coroutines.Clear(); mb.invokes.Clear(); }
+                if (mb != null) mb.coroutines.Clear();
             }
             go.destroyed = true;
         }
@@ -320,16 +319,12 @@ namespace StandIns
             }
         }
 
-        // ---- timers: Invoke, delayed Destroy, waits of the stand-ins ----
+        // ---- timers: delayed Destroy, waits of the stand-ins ----
 
-        internal sealed class Timer
+        sealed class Timer
         {
-            internal float due, repeat = -1f;
-            internal string method;
-            internal MonoBehaviour owner;
+            internal float due;
             internal Action action;
-            internal Func<bool> condition;
-            internal void Cancel() { timers.Remove(this); if (owner != null) owner.invokes.Remove(this); }
         }
 
         internal static void After(float seconds, Action action)
@@ -337,35 +332,13 @@ namespace StandIns
             timers.Add(new Timer { due = Time.time + seconds, action = action });
         }
 
-        // Runs the action in the first frame where the condition holds.
-        internal static void When(Func<bool> condition, Action action)
-        {
-            timers.Add(new Timer { condition = condition, action = action });
-        }
-
-        internal static void Invoke(MonoBehaviour mb, string method, float time, float repeat)
-        {
-            var t = new Timer { due = Time.time + time, repeat = repeat, method = method, owner = mb };
-            timers.Add(t);
-            mb.invokes.Add(t);
-        }
-
         static void RunTimers()
         {
             foreach (var t in timers.ToArray())
             {
-                if (!timers.Contains(t)) continue;
-                if (t.condition != null ? !t.condition() : Time.time < t.due) continue;
-                if (t.repeat > 0f) t.due += t.repeat; else t.Cancel();
-                try
-                {
-                    if (t.owner != null)
-                    {
-                        if (t.owner.destroyed) { t.Cancel(); continue; }
-                        if (t.owner.gameObject.activeInHierarchy) Messages.Invoke(t.owner, t.method, null);
-                    }
-                    else t.action();
-                }
+                if (!timers.Contains(t) || Time.time < t.due) continue;
+                timers.Remove(t);
+                try { t.action(); }
                 catch (Exception e) { LogException(e); }
             }
         }

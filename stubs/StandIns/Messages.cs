@@ -34,12 +34,6 @@ namespace StandIns
             try { return m.Invoke(mb, m.GetParameters().Length == 0 ? null : new[] { arg }); }
             catch (TargetInvocationException e) { Engine.LogException(e.InnerException ?? e); return null; }
         }
-
-        internal static object Invoke(MonoBehaviour mb, string name, object arg)
-        {
-            if (Find(mb.GetType(), name) == null) { Debug.LogError("Trying to Invoke method: " + mb.GetType().Name + "." + name + " couldn't be called."); return null; }
-            return Send(mb, name, arg);
-        }
     }
 
     // Continuations posted from any thread run on the frame loop's thread during the next frame.

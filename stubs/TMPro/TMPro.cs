@@ -11,19 +11,15 @@ using UnityEngine.UI;
 
 namespace TMPro
 {
-    public enum TextAlignmentOptions { TopLeft = 257, Top = 258, TopRight = 260, Left = 513, Center = 514, Right = 516, BottomLeft = 1025, Bottom = 1026, BottomRight = 1028, Justified = 520 }
-    public enum FontStyles { Normal = 0, Bold = 1, Italic = 2, Underline = 4, LowerCase = 8, UpperCase = 16 }
-    public enum TextOverflowModes { Overflow, Ellipsis, Masking, Truncate, ScrollRect, Page, Linked }
 
     public class TMP_FontAsset : ScriptableObject { }
 
     public struct TMP_LinkInfo
     {
         public TMP_Text textComponent;
-        public int hashCode, linkIdFirstCharacterIndex, linkIdLength, linkTextfirstCharacterIndex, linkTextLength;
+        public int hashCode, linkIdLength, linkTextfirstCharacterIndex, linkTextLength;
         internal string id, linkText;
         public string GetLinkID() { return id; }
-        public string GetLinkText() { return linkText; }
     }
 
     public class TMP_TextInfo
@@ -40,18 +36,9 @@ namespace TMPro
         [SerializeField] protected string m_text = "";
         public TMP_FontAsset font;
         public float fontSize = 36f;
-        public FontStyles fontStyle;
-        public TextAlignmentOptions alignment = TextAlignmentOptions.TopLeft;
-        public bool richText = true, enableWordWrapping = true, enableAutoSizing;
-        public float fontSizeMin = 18f, fontSizeMax = 72f, characterSpacing, lineSpacing;
-        public TextOverflowModes overflowMode;
-        public int maxVisibleCharacters = 99999;
+        public bool richText = true, enableWordWrapping = true;
 
         public virtual string text { get { return m_text; } set { m_text = value ?? ""; } }
-        public void SetText(string value) { text = value; }
-        public void SetText(string format, float arg0) { text = format.Replace("{0}", arg0.ToString()); }
-        public void ForceMeshUpdate() { }
-        public void ForceMeshUpdate(bool ignoreActiveState) { }
 
         // The text as shown: rich-text tags removed.
         public string GetParsedText() { return Parse().Item1; }
@@ -68,9 +55,6 @@ namespace TMPro
                 };
             }
         }
-
-        public float preferredWidth { get { return GetParsedText().Length * fontSize * 0.5f; } }
-        public float preferredHeight { get { return GetParsedText().Split('\n').Length * fontSize * 1.2f; } }
 
         Tuple<string, List<TMP_LinkInfo>> Parse()
         {
@@ -122,7 +106,6 @@ namespace TMPro
     }
 
     public class TextMeshProUGUI : TMP_Text { }
-    public class TextMeshPro : TMP_Text { }
 
     public static class TMP_TextUtilities
     {

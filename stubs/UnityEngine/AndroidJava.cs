@@ -52,12 +52,9 @@ namespace UnityEngine
             if (!fields.TryGetValue(fieldName, out v)) throw new AndroidJavaException("java.lang.NoSuchFieldError: " + className + "." + fieldName);
             return Java.Convert<T>(v);
         }
-        public void Set<T>(string fieldName, T value) { fields[fieldName] = value; }
         public T CallStatic<T>(string methodName, params object[] args) { return Java.Convert<T>(Java.CallStatic(className, methodName, args)); }
         public void CallStatic(string methodName, params object[] args) { Java.CallStatic(className, methodName, args); }
         public T GetStatic<T>(string fieldName) { return Java.Convert<T>(Java.GetStatic(className, fieldName)); }
-        public IntPtr GetRawObject() { return IntPtr.Zero; }
-        public IntPtr GetRawClass() { return IntPtr.Zero; }
         public void Dispose() { }
         public override string ToString() { return path ?? className; }
     }
@@ -68,12 +65,6 @@ namespace UnityEngine
         {
             if (!Java.KnownClass(className)) throw new AndroidJavaException("java.lang.ClassNotFoundException: " + className);
         }
-    }
-
-    public class AndroidJavaProxy
-    {
-        public readonly string javaInterface;
-        public AndroidJavaProxy(string javaInterface) { this.javaInterface = javaInterface; }
     }
 
     static class Java

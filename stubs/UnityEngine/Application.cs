@@ -8,10 +8,9 @@ using StandIns;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum StackTraceLogType { None, ScriptOnly, Full }
-    public enum ThreadPriority { Low, BelowNormal, Normal, High }
+    public enum RuntimePlatform { OSXEditor = 0, IPhonePlayer = 8, Android = 11 }
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork = 2 }
+    public enum StackTraceLogType { None }
 
     public enum SystemLanguage
     {
@@ -38,28 +37,12 @@ namespace UnityEngine
             set { persistentPath = value; }
         }
 
-        public static string temporaryCachePath { get { var p = Path.Combine(persistentDataPath, "cache"); Directory.CreateDirectory(p); return p; } }
-        public static string dataPath { get { return AppContext.BaseDirectory; } }
-        public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
-
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-        public static bool isEditor { get { return false; } }
-        public static bool isMobilePlatform { get { return true; } }
-        public static bool isPlaying { get { return true; } }
-        public static string unityVersion { get { return "2018.4.0f1"; } }
-
-        public static string version { get { return Device.VersionName; } }
-        public static string identifier { get { return Device.PackageName; } }
-        public static string bundleIdentifier { get { return Device.PackageName; } }
         public static string productName { get { return Device.ProductName; } }
-        public static string companyName { get { return Device.CompanyName; } }
 
         public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
-        public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.Normal;
-        static readonly StackTraceLogType[] stackTraces = { StackTraceLogType.ScriptOnly, StackTraceLogType.ScriptOnly, StackTraceLogType.ScriptOnly, StackTraceLogType.ScriptOnly, StackTraceLogType.ScriptOnly };
-        public static void SetStackTraceLogType(LogType type, StackTraceLogType stackTrace) { stackTraces[(int)type] = stackTrace; }
-        public static StackTraceLogType GetStackTraceLogType(LogType type) { return stackTraces[(int)type]; }
+        // The console log carries no stack traces.
+        public static void SetStackTraceLogType(LogType type, StackTraceLogType stackTrace) { }
 
         public static SystemLanguage systemLanguage
         {

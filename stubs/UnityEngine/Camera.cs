@@ -7,7 +7,7 @@ using StandIns;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
+    public enum CameraClearFlags { Skybox = 1 }
 
     public class Camera : Behaviour
     {
@@ -27,9 +27,6 @@ namespace UnityEngine
         {
             get { return Engine.Cameras().FirstOrDefault(c => c.gameObject.CompareTag("MainCamera")); }
         }
-        public static Camera current { get { return null; } }
-        public static Camera[] allCameras { get { return Engine.Cameras().ToArray(); } }
-        public static int allCamerasCount { get { return Engine.Cameras().Count(); } }
 
         public int pixelWidth { get { return targetTexture != null ? targetTexture.width : (int)(Screen.width * rect.width); } }
         public int pixelHeight { get { return targetTexture != null ? targetTexture.height : (int)(Screen.height * rect.height); } }
@@ -51,21 +48,6 @@ namespace UnityEngine
             Vector3 local = Quaternion.Inverse(transform.rotation) * (p - transform.position);
             return new Vector3(px.x + (local.x / (2f * w) + 0.5f) * px.width, px.y + (local.y / (2f * h) + 0.5f) * px.height, local.z);
         }
-
-        public Vector3 ViewportToWorldPoint(Vector3 v)
-        {
-            Rect px = pixelRect;
-            return ScreenToWorldPoint(new Vector3(px.x + v.x * px.width, px.y + v.y * px.height, v.z));
-        }
-
-        public Vector3 WorldToViewportPoint(Vector3 p)
-        {
-            Rect px = pixelRect;
-            Vector3 s = WorldToScreenPoint(p);
-            return new Vector3((s.x - px.x) / px.width, (s.y - px.y) / px.height, s.z);
-        }
-
-        public Vector3 ScreenToViewportPoint(Vector3 p) { Rect px = pixelRect; return new Vector3((p.x - px.x) / px.width, (p.y - px.y) / px.height, p.z); }
 
         public Ray ScreenPointToRay(Vector3 p)
         {

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's coroutines: Coroutine, YieldInstruction, WaitForSeconds(Realtime),
-// WaitForEndOfFrame, WaitUntil/WaitWhile, CustomYieldInstruction and AsyncOperation. A coroutine runs
+// WaitForEndOfFrame, CustomYieldInstruction and AsyncOperation. A coroutine runs
 // at once up to its first yield, then is resumed by the frame loop: after Update for null and
 // timed waits, at the end of the frame for WaitForEndOfFrame; a yielded IEnumerator runs nested.
 using System;
@@ -18,7 +18,6 @@ namespace UnityEngine
     }
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 
     public abstract class CustomYieldInstruction : IEnumerator
     {
@@ -35,38 +34,15 @@ namespace UnityEngine
         public override bool keepWaiting { get { return Time.realtimeSinceStartup < until; } }
     }
 
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return !predicate(); } }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return predicate(); } }
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         internal Func<bool> doneWhen = () => true;
         public bool isDone { get { return doneWhen(); } }
-        public float progress { get { return isDone ? 1f : 0f; } }
-        public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
-        public event Action<AsyncOperation> completed
-        {
-            add { if (isDone) value(this); else Engine.When(() => isDone, () => value(this)); }
-            remove { }
-        }
     }
 
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour owner;
-        internal string methodName;
         readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         int resumeFrame;
         float until = -1f;
@@ -80,8 +56,6 @@ namespace UnityEngine
             stack.Push(routine);
             Engine.Coroutines.Add(this);
         }
-
-        internal bool Runs(IEnumerator routine) { return stack.Contains(routine); }
 
         internal void Stop()
         {

@@ -31,40 +31,27 @@ namespace UnityEngine.EventSystems
     {
         public BaseEventData(EventSystem eventSystem) { currentInputModule = null; }
         public BaseInputModule currentInputModule { get; private set; }
-        public GameObject selectedObject { get { return EventSystem.current == null ? null : EventSystem.current.currentSelectedGameObject; } }
-        public bool used { get; private set; }
-        public void Use() { used = true; }
     }
 
     public struct RaycastResult
     {
         public GameObject gameObject;
-        public float distance;
         public Vector2 screenPosition;
-        public Vector3 worldPosition;
-        public bool isValid { get { return gameObject != null; } }
     }
 
     public class PointerEventData : BaseEventData
     {
-        public enum InputButton { Left, Right, Middle }
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
-        public int pointerId { get; set; }
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
         public Vector2 pressPosition { get; set; }
-        public InputButton button { get; set; }
         public int clickCount { get; set; }
-        public float clickTime { get; set; }
         public bool eligibleForClick { get; set; }
-        public bool dragging { get; set; }
         public GameObject pointerEnter { get; set; }
         public GameObject pointerPress { get; set; }
         public GameObject rawPointerPress { get; set; }
         public RaycastResult pointerCurrentRaycast { get; set; }
         public RaycastResult pointerPressRaycast { get; set; }
-        public Camera enterEventCamera { get { return null; } }
-        public Camera pressEventCamera { get { return null; } }
         public List<GameObject> hovered = new List<GameObject>();
     }
 
@@ -72,15 +59,11 @@ namespace UnityEngine.EventSystems
     public class StandaloneInputModule : BaseInputModule { }
     public abstract class BaseRaycaster : UIBehaviour { }
     public class PhysicsRaycaster : BaseRaycaster { }
-    public class Physics2DRaycaster : PhysicsRaycaster { }
 
     public class EventSystem : UIBehaviour
     {
         public static EventSystem current { get; set; }
         public GameObject currentSelectedGameObject { get; private set; }
-        public GameObject firstSelectedGameObject { get; set; }
-        public bool sendNavigationEvents { get; set; } = true;
-        public int pixelDragThreshold { get; set; } = 10;
 
         void OnEnable() { if (current == null) current = this; }
         void OnDisable() { if (current == this) current = null; }
@@ -92,17 +75,6 @@ namespace UnityEngine.EventSystems
             Handlers.Send<IDeselectHandler>(currentSelectedGameObject, h => h.OnDeselect(data));
             currentSelectedGameObject = selected;
             Handlers.Send<ISelectHandler>(selected, h => h.OnSelect(data));
-        }
-        public void SetSelectedGameObject(GameObject selected, BaseEventData data) { SetSelectedGameObject(selected); }
-
-        public bool IsPointerOverGameObject() { return IsPointerOverGameObject(-1); }
-        public bool IsPointerOverGameObject(int pointerId) { return Raycast(Input.mousePosition).isValid; }
-
-        public void RaycastAll(PointerEventData data, List<RaycastResult> results)
-        {
-            results.Clear();
-            var hit = Raycast(data.position);
-            if (hit.isValid) results.Add(hit);
         }
 
         // ---- the stand-in's pointer processing ----
@@ -177,26 +149,6 @@ namespace UnityEngine.EventSystems
             for (int i = now.Count - 1; i >= 0; i--)
                 if (!data.hovered.Contains(now[i])) { data.hovered.Add(now[i]); Handlers.Send<IPointerEnterHandler>(now[i], h => h.OnPointerEnter(data)); }
         }
-    }
-
-    public static class ExecuteEvents
-    {
-        public delegate void EventFunction<T1>(T1 handler, BaseEventData eventData);
-        public static readonly EventFunction<IPointerClickHandler> pointerClickHandler = (h, d) => h.OnPointerClick((PointerEventData)d);
-        public static readonly EventFunction<IPointerDownHandler> pointerDownHandler = (h, d) => h.OnPointerDown((PointerEventData)d);
-        public static readonly EventFunction<IPointerUpHandler> pointerUpHandler = (h, d) => h.OnPointerUp((PointerEventData)d);
-        public static readonly EventFunction<IPointerEnterHandler> pointerEnterHandler = (h, d) => h.OnPointerEnter((PointerEventData)d);
-        public static readonly EventFunction<IPointerExitHandler> pointerExitHandler = (h, d) => h.OnPointerExit((PointerEventData)d);
-
-        public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
-        {
-            return Handlers.Send<T>(target, h => functor(h, eventData));
-        }
-        public static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData eventData, EventFunction<T> callbackFunction) where T : IEventSystemHandler
-        {
-            return Handlers.SendUp<T>(root, h => callbackFunction(h, eventData));
-        }
-        public static GameObject GetEventHandler<T>(GameObject root) where T : IEventSystemHandler { return Handlers.Find<T>(root); }
     }
 
     internal static class Handlers

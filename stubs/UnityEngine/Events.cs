@@ -9,11 +9,7 @@ using StandIns;
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
-    public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
-
-    public enum UnityEventCallState { Off, EditorAndRuntime, RuntimeOnly }
 
     // A call written in a prefab: the target's method by name, with the argument given there (if any).
     [Serializable]
@@ -22,11 +18,10 @@ namespace UnityEngine.Events
         public Object target;
         public string methodName;
         public object argument;
-        public UnityEventCallState callState = UnityEventCallState.RuntimeOnly;
 
         internal void Invoke(object[] eventArgs)
         {
-            if (target == null || callState == UnityEventCallState.Off) return;
+            if (target == null) return;
             var methods = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Where(m => m.Name == methodName);
             var method = methods.FirstOrDefault(m => m.GetParameters().Length == (argument != null ? 1 : eventArgs.Length))
                          ?? methods.FirstOrDefault(m => m.GetParameters().Length <= 1);
@@ -50,15 +45,9 @@ namespace UnityEngine.Events
     {
         public List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
         [NonSerialized] internal List<Delegate> runtime = new List<Delegate>();
-
-        public int GetPersistentEventCount() { return m_PersistentCalls.Count; }
-        public string GetPersistentMethodName(int index) { return m_PersistentCalls[index].methodName; }
-        public Object GetPersistentTarget(int index) { return m_PersistentCalls[index].target; }
-        public void SetPersistentListenerState(int index, UnityEventCallState state) { m_PersistentCalls[index].callState = state; }
         public void RemoveAllListeners() { runtime.Clear(); }
 
         protected void Add(Delegate d) { if (runtime == null) runtime = new List<Delegate>(); runtime.Add(d); }
-        protected void Remove(Delegate d) { if (runtime != null) runtime.Remove(d); }
 
         protected void Fire(params object[] args)
         {
@@ -76,23 +65,12 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { Add(call); }
-        public void RemoveListener(UnityAction call) { Remove(call); }
         public void Invoke() { Fire(); }
     }
 
     [Serializable]
     public class UnityEvent<T0> : UnityEventBase
     {
-        public void AddListener(UnityAction<T0> call) { Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { Remove(call); }
         public void Invoke(T0 arg0) { Fire(arg0); }
-    }
-
-    [Serializable]
-    public class UnityEvent<T0, T1> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0, T1> call) { Add(call); }
-        public void RemoveListener(UnityAction<T0, T1> call) { Remove(call); }
-        public void Invoke(T0 arg0, T1 arg1) { Fire(arg0, arg1); }
     }
 }

@@ -1,14 +1,12 @@
 // Stand-in for UnityEngine.RectTransform and Canvas: a UI rectangle laid out from its parent's rect by
 // anchors, pivot, size and anchored position. A root Canvas fills the screen (divided by its scale
 // factor), so an overlay canvas's world coordinates are screen pixels.
-using System;
 
 namespace UnityEngine
 {
     public class RectTransform : Transform
     {
         public enum Axis { Horizontal, Vertical }
-        public enum Edge { Left, Right, Top, Bottom }
 
         public Vector2 anchorMin = new Vector2(0.5f, 0.5f);
         public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
@@ -88,27 +86,6 @@ namespace UnityEngine
             }
         }
 
-        public Vector2 offsetMin
-        {
-            get { Rect r = rect; return anchoredPosition + r.min - Vector2.zero; }
-            set
-            {
-                Vector2 d = value - offsetMin;
-                sizeDelta -= d;
-                anchoredPosition += Vector2.Scale(d, Vector2.one - pivot);
-            }
-        }
-        public Vector2 offsetMax
-        {
-            get { Rect r = rect; return anchoredPosition + r.max; }
-            set
-            {
-                Vector2 d = value - offsetMax;
-                sizeDelta += d;
-                anchoredPosition += Vector2.Scale(d, pivot);
-            }
-        }
-
         public void SetSizeWithCurrentAnchors(Axis axis, float size)
         {
             Vector2 ps = ParentSize;
@@ -116,16 +93,6 @@ namespace UnityEngine
             var sd = sizeDelta;
             sd[i] = size - ps[i] * (anchorMax[i] - anchorMin[i]);
             sizeDelta = sd;
-        }
-
-        public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
-        {
-            int axis = edge == Edge.Top || edge == Edge.Bottom ? 1 : 0;
-            bool end = edge == Edge.Top || edge == Edge.Right;
-            var a = anchorMin; a[axis] = end ? 1 : 0; anchorMin = a;
-            a = anchorMax; a[axis] = end ? 1 : 0; anchorMax = a;
-            var sd = sizeDelta; sd[axis] = size; sizeDelta = sd;
-            var ap = anchoredPosition; ap[axis] = end ? -inset - size * (1 - pivot[axis]) : inset + size * pivot[axis]; anchoredPosition = ap;
         }
 
         // Corners in world space: bottom-left, top-left, top-right, bottom-right.
@@ -136,12 +103,6 @@ namespace UnityEngine
             corners[1] = TransformPoint(new Vector3(r.xMin, r.yMax));
             corners[2] = TransformPoint(new Vector3(r.xMax, r.yMax));
             corners[3] = TransformPoint(new Vector3(r.xMax, r.yMin));
-        }
-        public void GetLocalCorners(Vector3[] corners)
-        {
-            Rect r = rect;
-            corners[0] = new Vector3(r.xMin, r.yMin); corners[1] = new Vector3(r.xMin, r.yMax);
-            corners[2] = new Vector3(r.xMax, r.yMax); corners[3] = new Vector3(r.xMax, r.yMin);
         }
 
         // Where this rectangle lies on the screen (pixels, origin bottom-left), through its canvas's camera.
@@ -165,9 +126,7 @@ namespace UnityEngine
         public RenderMode renderMode;
         public Camera worldCamera;
         public float planeDistance = 100;
-        public bool pixelPerfect, overrideSorting;
         public int sortingOrder;
-        public string sortingLayerName = "Default";
         float scale = 1f;
 
         // A CanvasScaler beside it sets the factor for the screen, as it does in the engine.
@@ -195,6 +154,5 @@ namespace UnityEngine
             if (renderMode == RenderMode.ScreenSpaceOverlay) return null;
             return worldCamera != null ? worldCamera : renderMode == RenderMode.WorldSpace ? Camera.main : null;
         }
-        public static void ForceUpdateCanvases() { }
     }
 }

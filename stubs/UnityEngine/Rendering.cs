@@ -1,4 +1,4 @@
-// Stand-in for the engine's renderers and 3D/2D physics: Material, Shader, Renderer, SpriteRenderer
+// Stand-in for the engine's renderers and 3D/2D physics: Material, Renderer, SpriteRenderer
 // (sprite, colour, sorting as plain data; the screen dump reads them), box colliders, and
 // Physics.Raycast against the active, enabled BoxColliders/BoxCollider2Ds along a ray.
 using System;
@@ -7,37 +7,19 @@ using StandIns;
 
 namespace UnityEngine
 {
-    public class Shader : Object
-    {
-        public static Shader Find(string name) { return new Shader { name = name }; }
-    }
-
     public class Material : Object
     {
-        public Material(Shader shader) { this.shader = shader; name = shader == null ? "" : shader.name; }
-        public Material(Material source) { shader = source.shader; color = source.color; mainTexture = source.mainTexture; name = source.name; }
         internal Material() { }
-        public Shader shader { get; set; }
-        public Color color { get; set; } = Color.white;
-        public Texture mainTexture { get; set; }
     }
 
     public class Renderer : Component
     {
         bool enabledFlag = true;
         public bool enabled { get { return enabledFlag; } set { enabledFlag = value; } }
-        public bool isVisible { get { return enabledFlag && gameObject.activeInHierarchy; } }
         public int sortingOrder { get; set; }
         public string sortingLayerName { get; set; } = "Default";
-        public int sortingLayerID { get; set; }
-        [SerializeField] Material m_Material;
-        public Material material { get { return m_Material ?? (m_Material = new Material { name = "Default-Material" }); } set { m_Material = value; } }
-        public Material sharedMaterial { get { return material; } set { material = value; } }
-        public Material[] materials { get { return new[] { material }; } set { material = value.FirstOrDefault(); } }
         public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
     }
-
-    public class MeshRenderer : Renderer { }
 
     public sealed class SpriteRenderer : Renderer
     {
@@ -45,8 +27,6 @@ namespace UnityEngine
         [SerializeField] Color m_Color = Color.white;
         public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
         public Color color { get { return m_Color; } set { m_Color = value; } }
-        public bool flipX { get; set; }
-        public bool flipY { get; set; }
 
         // The sprite's extent in the world: its rect in units around its pivot, through the transform.
         public override Bounds bounds
@@ -69,7 +49,6 @@ namespace UnityEngine
     {
         bool enabledFlag = true;
         public bool enabled { get { return enabledFlag; } set { enabledFlag = value; } }
-        public bool isTrigger { get; set; }
         public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
     }
 
@@ -90,7 +69,6 @@ namespace UnityEngine
 
     public class Collider2D : Behaviour
     {
-        public bool isTrigger { get; set; }
         public Vector2 offset;
         public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
     }
@@ -112,7 +90,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         internal Component hitCollider;
-        public Collider collider { get { return hitCollider as Collider; } }
         public Transform transform { get { return hitCollider == null ? null : hitCollider.transform; } }
         public Vector3 point { get; internal set; }
         public float distance { get; internal set; }
@@ -121,8 +98,6 @@ namespace UnityEngine
     public static class Physics
     {
         public const int DefaultRaycastLayers = -5;
-
-        public static bool Raycast(Ray ray, out RaycastHit hit) { return Raycast(ray, out hit, float.PositiveInfinity, DefaultRaycastLayers); }
         public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance) { return Raycast(ray, out hit, maxDistance, DefaultRaycastLayers); }
         public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance, int layerMask)
         {
@@ -175,7 +150,6 @@ namespace UnityEngine
 
     public static class StaticBatchingUtility
     {
-        public static void Combine(GameObject staticBatchRoot) { }
         public static void Combine(GameObject[] gos, GameObject staticBatchRoot) { }
     }
 }

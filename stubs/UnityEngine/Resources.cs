@@ -3,7 +3,7 @@
 // another): a prefab from <path>.json (the plain form read by StandIns.Prefabs), a TextAsset from a
 // text file, a Texture2D or Sprite from a PNG/JPG. Art that is not there (sprites, textures, audio,
 // fonts, materials) loads as a blank placeholder named after the path. Loads are cached, as the
-// engine keeps loaded assets. TextAsset, ScriptableObject, JsonUtility, SystemInfo are here too.
+// engine keeps loaded assets. TextAsset, ScriptableObject, JsonUtility are here too.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -41,7 +41,6 @@ namespace UnityEngine
         }
 
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
-        public static void UnloadAsset(Object asset) { }
 
         static Object Find(string path, Type type)
         {
@@ -80,7 +79,6 @@ namespace UnityEngine
         public TextAsset() : this("") { }
         public TextAsset(string text) { data = System.Text.Encoding.UTF8.GetBytes(text); }
         internal TextAsset(byte[] data) { this.data = data; }
-        public byte[] bytes { get { return data; } }
         public string text
         {
             get
@@ -94,7 +92,6 @@ namespace UnityEngine
 
     public class ScriptableObject : Object
     {
-        public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
         public static ScriptableObject CreateInstance(Type type)
         {
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
@@ -129,64 +126,16 @@ namespace UnityEngine
         static readonly JsonSerializerSettings settings = new JsonSerializerSettings { ContractResolver = new FieldsOnly() };
 
         public static T FromJson<T>(string json) { return JsonConvert.DeserializeObject<T>(json, settings); }
-        public static object FromJson(string json, Type type) { return JsonConvert.DeserializeObject(json, type, settings); }
-        public static void FromJsonOverwrite(string json, object objectToOverwrite) { JsonConvert.PopulateObject(json, objectToOverwrite, settings); }
-        public static string ToJson(object obj) { return ToJson(obj, false); }
-        public static string ToJson(object obj, bool prettyPrint)
-        {
-            return JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, settings);
-        }
-    }
-
-    public enum DeviceType { Unknown, Handheld, Console, Desktop }
-
-    public static class SystemInfo
-    {
-        public static string deviceUniqueIdentifier { get { return Device.AndroidId; } }
-        public static string deviceModel { get { return "StandIn Device"; } }
-        public static string deviceName { get { return "StandIn Device"; } }
-        public static DeviceType deviceType { get { return DeviceType.Handheld; } }
-        public static string operatingSystem { get { return "Android OS 9 / API-28"; } }
-        public static int systemMemorySize { get { return 4096; } }
     }
 }
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
+    public struct Scene { }
 
-    public struct Scene
-    {
-        internal int handle;
-        internal string sceneName;
-        public string name { get { return sceneName; } }
-        public int buildIndex { get { return handle == 0 ? -1 : 0; } }
-        public bool isLoaded { get { return handle != 0; } }
-        public bool IsValid() { return handle != 0; }
-        public GameObject[] GetRootGameObjects() { return Engine.Roots.Select(t => t.gameObject).Where(g => !g.destroyed).ToArray(); }
-    }
-
-    // One scene, the one the host builds; loading another drops all but the objects kept on load.
+    // One scene, the one the host builds; none other is loaded.
     public static class SceneManager
     {
-        static int loads = 1;
-        static Scene active = new Scene { handle = 1, sceneName = "Main" };
-
         public static event Events.UnityAction<Scene, Scene> activeSceneChanged;
-        public static event Events.UnityAction<Scene, LoadSceneMode> sceneLoaded;
-        public static int sceneCount { get { return 1; } }
-        public static Scene GetActiveScene() { return active; }
-
-        public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
-        public static void LoadScene(string sceneName, LoadSceneMode mode)
-        {
-            var previous = active;
-            if (mode == LoadSceneMode.Single)
-                foreach (var root in Engine.Roots.ToArray()) if (!root.gameObject.keptOnLoad) Object.Destroy(root.gameObject);
-            active = new Scene { handle = ++loads, sceneName = sceneName };
-            Time.timeSinceLevelLoad = 0f;
-            sceneLoaded?.Invoke(active, mode);
-            activeSceneChanged?.Invoke(previous, active);
-        }
     }
 }

@@ -7,26 +7,17 @@ namespace UnityEngine.SocialPlatforms
 {
     public interface IUserProfile
     {
-        string userName { get; }
-        string id { get; }
-        bool isFriend { get; }
     }
 
     public interface ILocalUser : IUserProfile
     {
         void Authenticate(Action<bool> callback);
         bool authenticated { get; }
-        bool underage { get; }
     }
 
     public interface IScore
     {
-        string leaderboardID { get; set; }
         long value { get; set; }
-        string userID { get; }
-        int rank { get; }
-        string formattedValue { get; }
-        void ReportScore(Action<bool> callback);
     }
 
     public interface ISocialPlatform
@@ -34,24 +25,16 @@ namespace UnityEngine.SocialPlatforms
         ILocalUser localUser { get; }
         void ReportScore(long score, string board, Action<bool> callback);
         void ReportProgress(string achievementID, double progress, Action<bool> callback);
-        void ShowAchievementsUI();
         void ShowLeaderboardUI();
-        void Authenticate(ILocalUser user, Action<bool> callback);
     }
 
     sealed class DevicePlatform : ISocialPlatform, ILocalUser
     {
         public ILocalUser localUser { get { return this; } }
-        public string userName { get { return ""; } }
-        public string id { get { return "0"; } }
-        public bool isFriend { get { return false; } }
         public bool authenticated { get { return false; } }
-        public bool underage { get { return false; } }
         public void Authenticate(Action<bool> callback) { if (callback != null) callback(false); }
-        public void Authenticate(ILocalUser user, Action<bool> callback) { Authenticate(callback); }
         public void ReportScore(long score, string board, Action<bool> callback) { if (callback != null) callback(false); }
         public void ReportProgress(string achievementID, double progress, Action<bool> callback) { if (callback != null) callback(false); }
-        public void ShowAchievementsUI() { }
         public void ShowLeaderboardUI() { }
     }
 }
@@ -68,6 +51,5 @@ namespace UnityEngine
         public static void ReportScore(long score, string board, Action<bool> callback) { Active.ReportScore(score, board, callback); }
         public static void ReportProgress(string achievementID, double progress, Action<bool> callback) { Active.ReportProgress(achievementID, progress, callback); }
         public static void ShowLeaderboardUI() { Active.ShowLeaderboardUI(); }
-        public static void ShowAchievementsUI() { Active.ShowAchievementsUI(); }
     }
 }

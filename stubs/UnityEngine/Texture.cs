@@ -8,19 +8,13 @@ using StbImageWriteSharp;
 
 namespace UnityEngine
 {
-    public enum TextureFormat { Alpha8 = 1, ARGB32 = 5, RGB24 = 3, RGBA32 = 4 }
-    public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureWrapMode { Repeat, Clamp }
-    public enum RenderTextureFormat { ARGB32 = 0, Default = 7 }
+    public enum TextureFormat { RGB24 = 3, RGBA32 = 4 }
 
     public class Texture : Object
     {
         internal int w, h;
         public virtual int width { get { return w; } set { w = value; } }
         public virtual int height { get { return h; } set { h = value; } }
-        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-        public TextureWrapMode wrapMode { get; set; }
-        public int anisoLevel { get; set; } = 1;
     }
 
     public class Texture2D : Texture
@@ -35,21 +29,8 @@ namespace UnityEngine
             pixels = new Color32[width * height];
         }
 
-        public static Texture2D whiteTexture
-        {
-            get { var t = new Texture2D(4, 4); for (int i = 0; i < t.pixels.Length; i++) t.pixels[i] = new Color32(255, 255, 255, 255); return t; }
-        }
-
         public Color GetPixel(int x, int y) { return pixels[Clamp(y, h) * w + Clamp(x, w)]; }
-        public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < w && y < h) pixels[y * w + x] = c; }
-        public Color32[] GetPixels32() { return (Color32[])pixels.Clone(); }
-        public void SetPixels32(Color32[] colors) { Array.Copy(colors, pixels, Math.Min(colors.Length, pixels.Length)); }
-        public Color[] GetPixels() { return Array.ConvertAll(pixels, p => (Color)p); }
-        public void SetPixels(Color[] colors) { for (int i = 0; i < Math.Min(colors.Length, pixels.Length); i++) pixels[i] = colors[i]; }
         public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
-        public bool Resize(int width, int height) { w = width; h = height; pixels = new Color32[w * h]; return true; }
         static int Clamp(int v, int n) { return v < 0 ? 0 : v >= n ? n - 1 : v; }
 
         // Copies pixels of the active render texture (or the screen, which shows nothing here) into this one.
@@ -65,7 +46,6 @@ namespace UnityEngine
                         ? from.pixels[sy * from.width + sx] : new Color32(0, 0, 0, 255);
                 }
         }
-        public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps) { ReadPixels(source, destX, destY); }
 
         public bool LoadImage(byte[] data) { return LoadImage(data, false); }
         public bool LoadImage(byte[] data, bool markNonReadable)
@@ -107,17 +87,9 @@ namespace UnityEngine
         internal Color32[] pixels;
         public static RenderTexture active { get; set; }
         public int depth { get; set; }
-        public RenderTextureFormat format { get; set; }
         public RenderTexture(int width, int height, int depth) { w = width; h = height; this.depth = depth; pixels = new Color32[width * height]; }
-        public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth) { this.format = format; }
-        public bool Create() { return true; }
         public void Release() { }
-        public bool IsCreated() { return true; }
-        public static RenderTexture GetTemporary(int width, int height, int depth = 0) { return new RenderTexture(width, height, depth); }
-        public static void ReleaseTemporary(RenderTexture temp) { }
     }
-
-    public enum SpriteMeshType { FullRect, Tight }
 
     public class Sprite : Object
     {
@@ -125,20 +97,11 @@ namespace UnityEngine
         public Rect rect { get; private set; }
         public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; } = 100f;
-        public Vector4 border { get; private set; }
-        public Bounds bounds { get { return new Bounds(Vector3.zero, new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0)); } }
-        public Rect textureRect { get { return rect; } }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return Create(texture, rect, pivot, 100f); }
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
         {
             return new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit, name = texture != null ? texture.name : "" };
-        }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType, Vector4 border)
-        {
-            var s = Create(texture, rect, pivot, pixelsPerUnit);
-            s.border = border;
-            return s;
         }
     }
 }

@@ -85,15 +85,6 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WWWForm
-    {
-        readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
-        public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value)); }
-        public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
-        public byte[] data { get { return Encoding.UTF8.GetBytes(string.Join("&", fields.Select(f => WWW.EscapeURL(f.Key) + "=" + WWW.EscapeURL(f.Value)))); } }
-        public Dictionary<string, string> headers { get { return new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } }; } }
-    }
-
     public class WWW : CustomYieldInstruction, IDisposable
     {
         readonly Task<HttpResult> task;
@@ -101,7 +92,6 @@ namespace UnityEngine
 
         public WWW(string url) : this(url, null, null) { }
         public WWW(string url, byte[] postData) : this(url, postData, null) { }
-        public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
             this.url = url;
@@ -112,12 +102,10 @@ namespace UnityEngine
 
         public string url { get; private set; }
         public bool isDone { get { return task.IsCompleted; } }
-        public float progress { get { return isDone ? 1f : 0f; } }
         public override bool keepWaiting { get { return !isDone; } }
         public string error { get { var r = Result; return r == null ? null : r.error; } }
         public byte[] bytes { get { var r = Result; return r == null ? new byte[0] : r.body; } }
         public string text { get { var r = Result; return r == null ? "" : r.Text; } }
-        public int bytesDownloaded { get { return bytes.Length; } }
         public Dictionary<string, string> responseHeaders { get { var r = Result; return r == null ? new Dictionary<string, string>() : r.headers; } }
 
         // As the engine: the downloaded image, or an 8x8 placeholder when the data is no image.
@@ -133,12 +121,9 @@ namespace UnityEngine
                 return tex ?? new Texture2D(8, 8);
             }
         }
-
-        public void LoadImageIntoTexture(Texture2D t) { t.LoadImage(bytes); }
         public void Dispose() { }
 
         public static string EscapeURL(string s) { return Uri.EscapeDataString(s ?? "").Replace("%20", "+"); }
-        public static string UnEscapeURL(string s) { return Uri.UnescapeDataString((s ?? "").Replace("+", " ")); }
     }
 }
 
@@ -158,7 +143,6 @@ namespace UnityEngine.Networking
     public class UploadHandler : IDisposable
     {
         public byte[] data { get; internal set; }
-        public string contentType { get; set; }
         public void Dispose() { }
     }
 
@@ -174,46 +158,26 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequest : IDisposable
     {
-        public const string kHttpVerbGET = "GET", kHttpVerbPOST = "POST", kHttpVerbPUT = "PUT", kHttpVerbDELETE = "DELETE";
+        public const string kHttpVerbGET = "GET", kHttpVerbPUT = "PUT";
         readonly Dictionary<string, string> headers = new Dictionary<string, string>();
         Task<HttpResult> task;
 
         public UnityWebRequest() { }
-        public UnityWebRequest(string url) { this.url = url; }
-        public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
         public UnityWebRequest(string url, string method, DownloadHandler downloadHandler, UploadHandler uploadHandler)
         {
             this.url = url; this.method = method; this.downloadHandler = downloadHandler; this.uploadHandler = uploadHandler;
         }
-
-        public static UnityWebRequest Get(string url) { return new UnityWebRequest(url, kHttpVerbGET, new DownloadHandlerBuffer(), null); }
-        public static UnityWebRequest Delete(string url) { return new UnityWebRequest(url, kHttpVerbDELETE); }
         public static UnityWebRequest Put(string url, byte[] bodyData)
         {
             return new UnityWebRequest(url, kHttpVerbPUT, new DownloadHandlerBuffer(), new UploadHandlerRaw(bodyData));
-        }
-        public static UnityWebRequest Put(string url, string bodyData) { return Put(url, Encoding.UTF8.GetBytes(bodyData)); }
-        public static UnityWebRequest Post(string url, string postData)
-        {
-            var r = new UnityWebRequest(url, kHttpVerbPOST, new DownloadHandlerBuffer(), new UploadHandlerRaw(Encoding.UTF8.GetBytes(WWW.EscapeURL(postData))));
-            r.SetRequestHeader("Content-Type", "application/x-www-form-urlencoded");
-            return r;
-        }
-        public static UnityWebRequest Post(string url, WWWForm form)
-        {
-            var r = new UnityWebRequest(url, kHttpVerbPOST, new DownloadHandlerBuffer(), new UploadHandlerRaw(form.data));
-            r.SetRequestHeader("Content-Type", "application/x-www-form-urlencoded");
-            return r;
         }
 
         public string url { get; set; }
         public string method { get; set; } = kHttpVerbGET;
         public int timeout { get; set; }
-        public bool chunkedTransfer { get; set; }
         public DownloadHandler downloadHandler { get; set; }
         public UploadHandler uploadHandler { get; set; }
         public void SetRequestHeader(string name, string value) { headers[name] = value; }
-        public string GetRequestHeader(string name) { string v; return headers.TryGetValue(name, out v) ? v : null; }
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
@@ -222,7 +186,6 @@ namespace UnityEngine.Networking
             op.doneWhen = () => isDone;
             return op;
         }
-        public UnityWebRequestAsyncOperation Send() { return SendWebRequest(); }
 
         HttpResult Result
         {
@@ -239,19 +202,11 @@ namespace UnityEngine.Networking
         public bool isNetworkError { get { var r = Result; return r != null && r.error != null && r.status == 0; } }
         public bool isHttpError { get { return responseCode >= 400; } }
         public string error { get { var r = Result; return r == null ? null : r.status >= 400 ? "HTTP/1.1 " + r.status + " " + r.reason : r.error; } }
-        public ulong downloadedBytes { get { var r = Result; return r == null ? 0 : (ulong)r.body.Length; } }
-        public float downloadProgress { get { return isDone ? 1f : 0f; } }
         public Dictionary<string, string> GetResponseHeaders()
         {
             var r = Result;
             return r == null ? null : r.headers.Where(h => h.Key != "STATUS").ToDictionary(h => h.Key, h => h.Value);
         }
-        public string GetResponseHeader(string name)
-        {
-            string v; var r = Result;
-            return r != null && r.headers.TryGetValue(name.ToUpperInvariant(), out v) ? v : null;
-        }
-        public void Abort() { }
         public void Dispose() { }
     }
 }
