@@ -8,13 +8,13 @@
 // signed as the game checks them: header = base64(md5hex("<responseTimestamp>-<status>-[...-]<secret>")),
 // the secret being the setting GAME_SHARED_S (or SharedSecret, set by a test).
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using static StandIns.Server.StandInServer;
 
 namespace StandIns.Server
 {
@@ -110,21 +110,6 @@ namespace StandIns.Server
             };
             if (payload != null) answer.Add(payload);
             return StandInResponse.Text(answer.ToString(Formatting.None));
-        }
-
-        static StandInResponse Error(int status, string message)
-        {
-            return StandInResponse.Text(JsonConvert.SerializeObject(new Dictionary<string, object>
-            {
-                { "status", "error" }, { "errorCode", status }, { "errorMessage", message }
-            }), status);
-        }
-
-        static string Md5Hex(string text)
-        {
-            var sb = new StringBuilder();
-            foreach (byte b in MD5.HashData(Encoding.UTF8.GetBytes(text))) sb.Append(b.ToString("x2"));
-            return sb.ToString();
         }
     }
 }

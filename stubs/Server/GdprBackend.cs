@@ -8,10 +8,10 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Security.Cryptography;
 using System.Text;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using static StandIns.Server.StandInServer;
 
 namespace StandIns.Server
 {
@@ -128,21 +128,6 @@ namespace StandIns.Server
             };
             if (userdata != null) answer["userdata"] = userdata;
             return StandInResponse.Text(JsonConvert.SerializeObject(answer));
-        }
-
-        static StandInResponse Error(int status, string message)
-        {
-            return StandInResponse.Text(JsonConvert.SerializeObject(new Dictionary<string, object>
-            {
-                { "status", "error" }, { "errorCode", status }, { "errorMessage", message }
-            }), status);
-        }
-
-        static string Md5Hex(string text)
-        {
-            var sb = new StringBuilder();
-            foreach (byte b in MD5.HashData(Encoding.UTF8.GetBytes(text))) sb.Append(b.ToString("x2"));
-            return sb.ToString();
         }
 
         static Dictionary<string, Player> Load(StandInServer server)

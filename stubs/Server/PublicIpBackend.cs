@@ -5,7 +5,6 @@
 // GAME_SHARED_S (StandInServer.SharedSecret).
 using System;
 using System.Collections.Generic;
-using System.Security.Cryptography;
 using System.Text;
 using Newtonsoft.Json;
 
@@ -22,15 +21,12 @@ namespace StandIns.Server
                 if (request.Method != "GET" || request.Path != "/ip") return StandInResponse.Text("not found", 404, "text/plain");
                 long timestamp = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
                 string ip = request.RemoteAddress;
-                var hash = new StringBuilder();
-                foreach (byte b in MD5.HashData(Encoding.UTF8.GetBytes(timestamp + "-" + ip + "-" + StandInServer.SharedSecret)))
-                    hash.Append(b.ToString("x2"));
                 return StandInResponse.Text(JsonConvert.SerializeObject(new Dictionary<string, object>
                 {
                     { "responseTimestamp", timestamp },
                     { "status", "ok" },
                     { "ipAddress", ip },
-                    { "header", Convert.ToBase64String(Encoding.UTF8.GetBytes(hash.ToString())) }
+                    { "header", Convert.ToBase64String(Encoding.UTF8.GetBytes(StandInServer.Md5Hex(timestamp + "-" + ip + "-" + StandInServer.SharedSecret))) }
                 }));
             });
         }

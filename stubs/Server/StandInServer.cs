@@ -9,8 +9,10 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
+using Newtonsoft.Json;
 
 namespace StandIns.Server
 {
@@ -159,6 +161,23 @@ namespace StandIns.Server
             if (string.IsNullOrEmpty(server) || !Uri.TryCreate(url, UriKind.Absolute, out uri) || uri.IsFile) return url;
             if (uri.IsLoopback) return url;
             return server.TrimEnd('/') + "/" + uri.Host + uri.PathAndQuery;
+        }
+
+        // The backends' error answer: {"status": "error", "errorCode", "errorMessage"} with that HTTP status.
+        internal static StandInResponse Error(int status, string message)
+        {
+            return StandInResponse.Text(JsonConvert.SerializeObject(new Dictionary<string, object>
+            {
+                { "status", "error" }, { "errorCode", status }, { "errorMessage", message }
+            }), status);
+        }
+
+        // The MD5 of the text's UTF-8 bytes in lowercase hex, as the backends sign their answers.
+        internal static string Md5Hex(string text)
+        {
+            var sb = new StringBuilder();
+            foreach (byte b in MD5.HashData(Encoding.UTF8.GetBytes(text))) sb.Append(b.ToString("x2"));
+            return sb.ToString();
         }
 
         public void Dispose()
