@@ -157,32 +157,16 @@ namespace UnityEngine.UI
 
     public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler
     {
-        [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
-        public enum MovementType { Unrestricted, Elastic, Clamped }
+        public RectTransform content;
+        public bool horizontal = true, vertical = true;
+        public float horizontalNormalizedPosition { get; set; }
 
-        public RectTransform content, viewport;
-        public bool horizontal = true, vertical = true, inertia = true;
-        public MovementType movementType = MovementType.Elastic;
-        public float scrollSensitivity = 1f;
-        public ScrollRectEvent onValueChanged = new ScrollRectEvent();
-        public Vector2 velocity { get; set; }
-        Vector2 position = new Vector2(0, 1);
-
-        public Vector2 normalizedPosition
-        {
-            get { return position; }
-            set { if (value == position) return; position = value; onValueChanged.Invoke(value); }
-        }
-        public float horizontalNormalizedPosition { get { return position.x; } set { normalizedPosition = new Vector2(value, position.y); } }
-        public float verticalNormalizedPosition { get { return position.y; } set { normalizedPosition = new Vector2(position.x, value); } }
-        public void StopMovement() { velocity = Vector2.zero; }
-
-        // A drag moves the content with the finger along the axes it scrolls. Unless Unrestricted, the
-        // content is kept covering the view (a smaller one where its pivot puts it), where the engine's
-        // Elastic movement also brings it back once the finger rests; there is no inertia.
+        // A drag moves the content with the finger along the axes it scrolls; the content is kept
+        // covering the view (a smaller one where its pivot puts it), where the engine's elastic
+        // movement also brings it back once the finger rests; there is no inertia.
         Vector2 dragStart, contentStart;
 
-        RectTransform ViewRect { get { return viewport != null ? viewport : (RectTransform)transform; } }
+        RectTransform ViewRect { get { return (RectTransform)transform; } }
 
         // The pointer in the view's units (the content's parent's, as in the engine).
         Vector2 Cursor(Vector2 screen)
@@ -205,19 +189,16 @@ namespace UnityEngine.UI
             var at = contentStart + Cursor(eventData.position) - dragStart;
             if (!horizontal) at.x = content.anchoredPosition.x;
             if (!vertical) at.y = content.anchoredPosition.y;
-            if (movementType != MovementType.Unrestricted)
+            var corners = new Vector3[4];
+            content.GetWorldCorners(corners);
+            Rect view = ViewRect.rect;
+            Vector2 min = ViewRect.InverseTransformPoint(corners[0]), max = ViewRect.InverseTransformPoint(corners[2]);
+            for (int axis = 0; axis < 2; axis++)
             {
-                var corners = new Vector3[4];
-                content.GetWorldCorners(corners);
-                Rect view = ViewRect.rect;
-                Vector2 min = ViewRect.InverseTransformPoint(corners[0]), max = ViewRect.InverseTransformPoint(corners[2]);
-                for (int axis = 0; axis < 2; axis++)
-                {
-                    float move = at[axis] - content.anchoredPosition[axis], excess = view.size[axis] - (max[axis] - min[axis]);
-                    if (excess > 0) { min[axis] -= excess * content.pivot[axis]; max[axis] += excess * (1 - content.pivot[axis]); }
-                    if (max[axis] + move < view.max[axis]) at[axis] += view.max[axis] - (max[axis] + move);
-                    else if (min[axis] + move > view.min[axis]) at[axis] += view.min[axis] - (min[axis] + move);
-                }
+                float move = at[axis] - content.anchoredPosition[axis], excess = view.size[axis] - (max[axis] - min[axis]);
+                if (excess > 0) { min[axis] -= excess * content.pivot[axis]; max[axis] += excess * (1 - content.pivot[axis]); }
+                if (max[axis] + move < view.max[axis]) at[axis] += view.max[axis] - (max[axis] + move);
+                else if (min[axis] + move > view.min[axis]) at[axis] += view.min[axis] - (min[axis] + move);
             }
             content.anchoredPosition = at;
         }
