@@ -21,7 +21,6 @@ namespace UnityEngine
         public int cullingMask = -1;
         public Rect rect = new Rect(0, 0, 1, 1);
         public RenderTexture targetTexture;
-        internal int renders;
 
         public static Camera main
         {
@@ -57,7 +56,7 @@ namespace UnityEngine
         public delegate void CameraCallback(Camera cam);
         public static CameraCallback onPostRender;
 
-        public void Render() { renders++; onPostRender?.Invoke(this); }
+        public void Render() { onPostRender?.Invoke(this); }
 
         public void CopyFrom(Camera other)
         {

@@ -6,10 +6,8 @@ namespace UnityEngine
     {
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
-        public static float unscaledTime { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; }
         public static float realtimeSinceStartup { get; internal set; }
-        public static float timeSinceLevelLoad { get; internal set; }
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; internal set; }
 
@@ -17,16 +15,14 @@ namespace UnityEngine
         {
             unscaledDeltaTime = dt;
             deltaTime = dt * timeScale;
-            unscaledTime += dt;
             realtimeSinceStartup += dt;
             time += deltaTime;
-            timeSinceLevelLoad += deltaTime;
             frameCount++;
         }
 
         internal static void Reset()
         {
-            time = deltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = timeSinceLevelLoad = 0f;
+            time = deltaTime = unscaledDeltaTime = realtimeSinceStartup = 0f;
             timeScale = 1f;
             frameCount = 0;
         }
