@@ -122,7 +122,6 @@ namespace UnityEngine.UI
         [SerializeField] bool m_Interactable = true;
         public ColorBlock colors = ColorBlock.defaultColorBlock;
         public Graphic targetGraphic;
-        internal bool pressed;
 
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
         public Image image { get { return targetGraphic as Image; } set { targetGraphic = value; } }
@@ -134,8 +133,8 @@ namespace UnityEngine.UI
             foreach (var g in GetComponentsInParent<CanvasGroup>()) { if (!g.interactable) return false; if (g.ignoreParentGroups) break; }
             return true;
         }
-        public virtual void OnPointerDown(PointerEventData eventData) { pressed = IsInteractable(); }
-        public virtual void OnPointerUp(PointerEventData eventData) { pressed = false; }
+        public virtual void OnPointerDown(PointerEventData eventData) { }
+        public virtual void OnPointerUp(PointerEventData eventData) { }
         public virtual void OnPointerEnter(PointerEventData eventData) { }
         public virtual void OnPointerExit(PointerEventData eventData) { }
     }
