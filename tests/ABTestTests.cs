@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using BrataRen.Framework.Context;
 using BrataRen.Framework.Core;
 using BrataRen.Framework.Services;
@@ -77,24 +76,13 @@ public class ABTestTests : IDisposable
         return (T)Delegate.CreateDelegate(typeof(T), typeof(GameServices).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Static));
     }
 
-    // Frames with real time between them, so that the HTTP answers come before the adapter's timeout.
-    static bool Settle(Func<bool> condition)
-    {
-        for (int i = 0; i < 600 && !condition(); i++)
-        {
-            Engine.Frame();
-            Thread.Sleep(5);
-        }
-        return condition();
-    }
-
     bool Completed() { return calls.Contains("completed"); }
 
     static IGameConfig Config { get { return GameServices.GetGameConfig(); } }
 
     static string KeptTest { get { return ServiceLocator.Instance.GetService<IPersistencyService>().GetString(ABTestServiceConsts.PERSISTENCY_KEY__REGISTERED_TEST, null); } }
 
-    bool ServerLogged(string text) { return Settle(() => { lock (server.Log) return server.Log.Any(l => l.Contains(text)); }); }
+    bool ServerLogged(string text) { return Engine.Until(() => { lock (server.Log) return server.Log.Any(l => l.Contains(text)); }); }
 
     // The test registers at the first start the backend serves it; its values override the defaults
     // there, and are kept for the next start, which needs no backend to apply them (the star system shows).
@@ -103,14 +91,14 @@ public class ABTestTests : IDisposable
     {
         string device = Path.Combine(folder, "device");
         GameRunner.Start(device);
-        Assert.True(Settle(() => GameServices.GetABTest().IsABTestLoaded()));
+        Assert.True(Engine.Until(() => GameServices.GetABTest().IsABTestLoaded()));
         Assert.False(GameServices.GetABTest().IsInABTest());
         Assert.Equal(0, Config.GetInt("StarSystemEnabled"));
         Assert.Equal(1, Config.GetInt("Themes"));
 
         Serve("stars", "{ \"on\": { \"StarSystemEnabled\": 1, \"Themes\": 0 } }");
         Restart(device);
-        Assert.True(Settle(() => GameServices.GetABTest().IsInABTest()));
+        Assert.True(Engine.Until(() => GameServices.GetABTest().IsInABTest()));
         Assert.Equal("on", GameServices.GetABTest().GetRegisteredTest().Variant);
         Assert.Equal(1, Config.GetInt("StarSystemEnabled"));
         Assert.Equal(0, Config.GetInt("Themes"));
@@ -132,7 +120,7 @@ public class ABTestTests : IDisposable
         server.Dispose();
         Start();
         Assert.True(service.IsABTestLoading());
-        Assert.True(Settle(Completed));
+        Assert.True(Engine.Until(Completed));
         Assert.Equal(new[] { "fail 10000", "completed" }, calls);
         Assert.True(service.IsABTestLoaded());
         Assert.False(service.IsABTestLoading());
@@ -146,7 +134,7 @@ public class ABTestTests : IDisposable
         Serve("stars", "{ \"on\": { \"StarSystemEnabled\": 1 } }");
         ABTestBackend.SharedSecret = "another-secret";
         Start(withGameConfig: false);
-        Assert.True(Settle(Completed));
+        Assert.True(Engine.Until(Completed));
         Assert.Equal(new[] { "fail 10000", "completed" }, calls);
         Assert.Null(service.GetRegisteredTest());
         Assert.Null(KeptTest);
@@ -157,12 +145,12 @@ public class ABTestTests : IDisposable
     {
         Serve("stars", "{ \"on\": { \"StarSystemEnabled\": 1 } }");
         Start(withGameConfig: false);
-        Assert.True(Settle(Completed));
+        Assert.True(Engine.Until(Completed));
 
         Serve("themes", "{ \"off\": { \"Themes\": 0 } }");
         Start(withGameConfig: false);
         Assert.Equal("stars", service.GetRegisteredTest().TestKey);
-        Assert.True(Settle(Completed));
+        Assert.True(Engine.Until(Completed));
         Assert.Equal(new[] { "exit stars", "success themes", "completed" }, calls);
         Assert.Contains("\"themes\"", KeptTest);
         Assert.Equal(0, service.GetRegisteredTest().VariandDataAsDict["Themes"]);
@@ -174,7 +162,7 @@ public class ABTestTests : IDisposable
         Serve("stars", "{ \"on\": { \"StarSystemEnabled\": 1 } }");
         Start(withGameConfig: false);
         Assert.False(service.ForceToExitCurrentTest());
-        Assert.True(Settle(Completed));
+        Assert.True(Engine.Until(Completed));
 
         Assert.True(service.ForceToExitCurrentTest());
         Assert.Equal(new[] { "success stars", "completed", "exit stars" }, calls);

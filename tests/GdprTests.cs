@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using BrataRen.Framework.Core.EventSystem;
 using BrataRen.Framework.Services;
 using BrataRen.Framework.Services.DataPolicy;
@@ -57,18 +56,6 @@ public class GdprTests : IDisposable
 
     static IGDPRClientService Service { get { return GameServices.GetGdprClientService(); } }
 
-    // Frames with real time between them, so that the backend answers before the HTTP adapter's timeout
-    // (counted in game time) runs out.
-    static bool Settle(Func<bool> condition)
-    {
-        for (int i = 0; i < 1000 && !condition(); i++)
-        {
-            Engine.Frame();
-            Thread.Sleep(5);
-        }
-        return condition();
-    }
-
     static bool Shown(string name) { return Engine.Find(name) != null; }
 
     static void Tap(string button) { Assert.True(Engine.Tap(button), button + " could not be tapped"); }
@@ -84,7 +71,7 @@ public class GdprTests : IDisposable
 
     static List<string> OpenedUrls { get { return Device.Intents.Select(e => e.Data).ToList(); } }
 
-    bool ServerLogged(string text) { return Settle(() => { lock (server.Log) return server.Log.Any(l => l.Contains(text)); }); }
+    bool ServerLogged(string text) { return Engine.Until(() => { lock (server.Log) return server.Log.Any(l => l.Contains(text)); }); }
 
     // The backend's log line "gdpr <user>: code <code> mailed to <address>".
     string MailedCode()
@@ -115,13 +102,13 @@ public class GdprTests : IDisposable
         Tap("ConsentAcceptButton");
         Assert.False(Shown("ConsentDialog"));
 
-        Assert.True(Settle(() => events.Contains("gdpr-boot-complete")));
+        Assert.True(Engine.Until(() => events.Contains("gdpr-boot-complete")));
         Assert.Equal(new[] { "gdpr-consent-change", "gdpr-boot-complete" }, events);
         Assert.Equal((int)ConsentStatus.ACCEPT, payloads["gdpr-consent-change"]["gdpr-consent-change-payload-concent-status"]);
         Assert.Equal((int)ConsentStatus.ACCEPT, payloads["gdpr-boot-complete"]["gdpr-boot-complete-payload-concent-status"]);
         Assert.True(ServerLogged("tos accepted"));
         Assert.True(ServerLogged("consent accept (de_DE)"));
-        Assert.True(Settle(() => GameServices.GetDB().GetBool("consent_status_synced", false)));
+        Assert.True(Engine.Until(() => GameServices.GetDB().GetBool("consent_status_synced", false)));
         Assert.True(GameServices.GetDB().GetBool("terms_of_services_status_synced", false));
         Assert.Empty(Engine.Errors);
 
@@ -170,14 +157,14 @@ public class GdprTests : IDisposable
         // Show my data: e-mail, code, confirmation; a wrong code shows the error.
         OpenPrivacySettings();
         Tap("ShowMyDataButton");
-        Assert.True(Settle(() => Shown("ShowMyDataDialog")));
+        Assert.True(Engine.Until(() => Shown("ShowMyDataDialog")));
         Type("EmailInputField", "player@mail.com");
         Tap("ShowMyDataSubmitButton");
         string code = MailedCode();
-        Assert.True(Settle(() => Shown("ConfirmationDialog")));
+        Assert.True(Engine.Until(() => Shown("ConfirmationDialog")));
         Type("CodeInputField", code == "100000" ? "100001" : "100000");
         Tap("ConfirmationSubmitButton");
-        Assert.True(Settle(() => Shown("ErrorDialog")));
+        Assert.True(Engine.Until(() => Shown("ErrorDialog")));
         Assert.Equal("Something went wrong", Engine.Texts()["ErrorTitle"]);
         Tap("ErrorOkButton");
         Assert.False(Shown("ErrorDialog"));
@@ -185,12 +172,12 @@ public class GdprTests : IDisposable
         // "I have a code" with no address typed: the backend's address; the right code succeeds.
         OpenPrivacySettings();
         Tap("ShowMyDataButton");
-        Assert.True(Settle(() => Shown("ShowMyDataDialog")));
+        Assert.True(Engine.Until(() => Shown("ShowMyDataDialog")));
         Tap("EnterCodeButton");
-        Assert.True(Settle(() => Shown("ConfirmationDialog")));
+        Assert.True(Engine.Until(() => Shown("ConfirmationDialog")));
         Type("CodeInputField", code);
         Tap("ConfirmationSubmitButton");
-        Assert.True(Settle(() => Shown("SuccessDialog")));
+        Assert.True(Engine.Until(() => Shown("SuccessDialog")));
         Assert.True(ServerLogged("email player@mail.com verified"));
         Tap("SuccessOkButton");
 
@@ -198,9 +185,9 @@ public class GdprTests : IDisposable
         OpenPrivacySettings();
         Tap("DeleteMyDataButton");
         Tap("DeleteMyDataYesButton");
-        Assert.True(Settle(() => Shown("DeleteMyDataConfirmationDialog")));
+        Assert.True(Engine.Until(() => Shown("DeleteMyDataConfirmationDialog")));
         Tap("DeleteMyDataConfirmationYesButton");
-        Assert.True(Settle(() => Shown("DeletedDataDialog")));
+        Assert.True(Engine.Until(() => Shown("DeletedDataDialog")));
         Assert.True(ServerLogged("player forgotten"));
         Assert.False(GameServices.GetDB().HasKey("data_policy_consent_showed_once"));
         Assert.Equal(ConsentStatus.NO_RESPONSE, Service.GetConsentStatus());
@@ -228,7 +215,7 @@ public class GdprTests : IDisposable
         Start("en-US");
         Tap("NoticeAcceptButton");
         Assert.False(Shown("ConsentDialog"));
-        Assert.True(Settle(() => events.Contains("gdpr-boot-complete")));
+        Assert.True(Engine.Until(() => events.Contains("gdpr-boot-complete")));
         Assert.Equal(ConsentStatus.NO_RESPONSE, Service.GetConsentStatus());
 
         // Back from the background in an EEA locale: the consent is asked then.
@@ -259,14 +246,14 @@ public class GdprTests : IDisposable
 
         // A link tapped offline: the connection error is put before the notice, which comes back after it.
         TapLink("NoticeBody", "privacyPolicyLink");
-        Assert.True(Settle(() => Shown("ErrorDialog")));
+        Assert.True(Engine.Until(() => Shown("ErrorDialog")));
         Assert.False(Shown("NoticeDialog"));
         Assert.Equal("No connection", Engine.Texts()["ErrorTitle"]);
         Assert.DoesNotContain(PolicyUrl, OpenedUrls);
         Tap("ErrorOkButton");
         Assert.True(Shown("NoticeDialog"));
         Tap("NoticeAcceptButton");
-        Assert.True(Settle(() => events.Contains("gdpr-boot-complete")));
+        Assert.True(Engine.Until(() => events.Contains("gdpr-boot-complete")));
 
         // The privacy settings offline: only the error.
         Assert.False(Service.ShowPrivacyPolicySettings());
@@ -288,7 +275,7 @@ public class GdprTests : IDisposable
         Tap("NoticeAcceptButton");
         OpenPrivacySettings();
         Tap("ShowMyDataButton");
-        Assert.True(Settle(() => Shown("ShowMyDataDialog")));
+        Assert.True(Engine.Until(() => Shown("ShowMyDataDialog")));
 
         // The address's top-level domain has two to four letters.
         foreach (var wrong in new[] { "not-an-address", "player@mail.games" })
@@ -302,7 +289,7 @@ public class GdprTests : IDisposable
         // "I have a code" while the backend knows no address: back to the e-mail, with the error.
         Tap("EnterCodeButton");
         Assert.True(ServerLogged("user data asked"));
-        Assert.True(Settle(() => Shown("ShowMyDataDialog")));
+        Assert.True(Engine.Until(() => Shown("ShowMyDataDialog")));
         Engine.Frames(2);
         Assert.True(Shown("ShowMyDataErrorMessage"));
         Assert.Empty(Engine.Errors);

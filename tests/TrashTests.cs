@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using Assets.Scripts.Game.Component.Pieces;
 using BrataRen.Framework.Services;
 using BrataRen.Framework.Services.PieceTrashService;
@@ -37,8 +36,7 @@ public class TrashTests
     static Vector2 TrashPoint() { return Engine.ScreenCenter(Engine.Find("TrashButton", true)); }
 
     // Runs the test on a device in the A/B test that turns the trash on: the test registers during
-    // the first start, its values count from the next one. The frames meanwhile take real time, so
-    // that the backend's answers come before the game's timeout (counted in frames).
+    // the first start, its values count from the next one.
     static void WithTheTrashOn(Action<string> test)
     {
         var data = GameRunner.NewDataFolder();
@@ -49,7 +47,7 @@ public class TrashTests
             try
             {
                 GameRunner.Start(data);
-                for (int i = 0; i < 600 && !GameServices.GetABTest().IsInABTest(); i++) { Engine.Frame(); Thread.Sleep(10); }
+                Engine.Until(() => GameServices.GetABTest().IsInABTest());
                 GameRunner.Restart(data);
                 Assert.Equal(1, GameServices.GetGameConfig().GetInt("TrashCan"));
                 test(data);
