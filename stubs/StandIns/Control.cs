@@ -36,8 +36,7 @@ namespace StandIns
         // Taps the button on the named object as a finger would, if it is active and interactable; whether it did.
         public static bool Tap(string objectName)
         {
-            var button = Objects.Where(g => g.name == objectName && g.activeInHierarchy)
-                                .Select(g => g.GetComponent<Button>()).FirstOrDefault(b => b != null);
+            var button = OnActive<Button>(objectName);
             if (button == null || !button.isActiveAndEnabled || !button.IsInteractable()) return false;
             var data = new PointerEventData(EventSystem.current) { position = ScreenCenter(button.gameObject), clickCount = 1, pointerPress = button.gameObject };
             Handlers.Send<IPointerDownHandler>(button.gameObject, h => h.OnPointerDown(data));
@@ -52,12 +51,18 @@ namespace StandIns
         // and interactable, then runs a frame; whether it did.
         public static bool Type(string objectName, string text)
         {
-            var field = Objects.Where(g => g.name == objectName && g.activeInHierarchy)
-                               .Select(g => g.GetComponent<InputField>()).FirstOrDefault(f => f != null);
+            var field = OnActive<InputField>(objectName);
             if (field == null || !field.isActiveAndEnabled || !field.IsInteractable()) return false;
             field.text = text;
             Frame();
             return true;
+        }
+
+        // The component on the first active object of that name that has one.
+        static T OnActive<T>(string objectName) where T : Component
+        {
+            return Objects.Where(g => g.name == objectName && g.activeInHierarchy)
+                          .Select(g => g.GetComponent<T>()).FirstOrDefault(c => c != null);
         }
 
         // Where the object shows on the screen: its UI rect's centre, or its position through the main camera.
