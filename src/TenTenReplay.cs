@@ -348,9 +348,9 @@ public class TenTenReplay
 					{
 						if (direction == RemoveLineDirection.HORIZONTAL)
 						{
-							for (int y = 0; y < 10; y++)
+							for (int x = 0; x < 10; x++)
 							{
-								GridBlock gridBlock2 = TenTenReplayScene.Singleton.Grid.GetBlockXY(lineIndex, y);
+								GridBlock gridBlock2 = TenTenReplayScene.Singleton.Grid.GetBlockXY(x, lineIndex);
 								if (gridBlock2 != null)
 								{
 									gridBlock2.SetType(Type.NONE, Color.white, Explosion: false, 0f, Tween: false);
@@ -363,7 +363,7 @@ public class TenTenReplay
 					{
 						for (int i2 = 0; i2 < 10; i2++)
 						{
-							GridBlock gridBlock3 = TenTenReplayScene.Singleton.Grid.GetBlockXY(i2, lineIndex);
+							GridBlock gridBlock3 = TenTenReplayScene.Singleton.Grid.GetBlockXY(lineIndex, i2);
 							if (gridBlock3 != null)
 							{
 								gridBlock3.SetType(Type.NONE, Color.white, Explosion: false, 0f, Tween: false);
