@@ -238,7 +238,8 @@ public class TenTenReplayScene
 			yield break;
 
 		foreach (GameObject g in LastBlocks)
-			g.transform.localScale = new Vector3(0.9f, 0.9f, 1f);
+			if (g != null)
+				g.transform.localScale = new Vector3(0.9f, 0.9f, 1f);
 
 		yield return null;
 	}
