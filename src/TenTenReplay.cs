@@ -378,7 +378,8 @@ public class TenTenReplay
 					TenTenReplayScene.Singleton.Statistics.UpdateScore(score);
 				}
 				frameIndex++;
-				OnFrameReady(frameIndex, GIF.GetFrames()[frameIndex - 1], frameIndex == framesCount);
+				Texture2D[] frames = GIF.GetFrames();
+				OnFrameReady(frameIndex, (frames.Length > 0) ? frames[frames.Length - 1] : null, frameIndex == framesCount);
 				OnProgress((float)frameIndex * 1f / (float)framesCount);
 				yield return null;
 				lastAction = type;
