@@ -259,6 +259,7 @@ public class TenTenReplay
 
 	public static IEnumerator RecordGIF(Action<float> OnProgress, Action<int, Texture2D, bool> OnFrameReady, Action<bool, string> OnComplete)
 	{
+		CancelRecord = false;
 		string replayData = File.ReadAllText(SessionPath);
 		if (replayData.EndsWith(","))
 		{
