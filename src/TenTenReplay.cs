@@ -285,7 +285,7 @@ public class TenTenReplay
 				if (CancelRecord)
 				{
 					Game.GetInstance().StartCoroutine(CanceledRecording());
-					break;
+					yield break;
 				}
 				ActionType type = (ActionType)(int)action[0];
 				if (lastAction == ActionType.REMOVE_LINE && skip < 3)
