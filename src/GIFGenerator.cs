@@ -160,6 +160,7 @@ public class GIFGenerator
         }
         
         Encoder.Finish();
+        FS.Close();
         OnProgress(100);
         yield return null;
         OnComplete(_cancel, OutputPath);
