@@ -36,7 +36,7 @@ public class GIFGenerator
         
         Frames = new List<GIFFrame>();
         Encoder = new AnimatedGifEncoder();
-        FS = new System.IO.FileStream(OutputPath, System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.Write, System.IO.FileShare.None);
+        FS = new System.IO.FileStream(OutputPath, System.IO.FileMode.Create, System.IO.FileAccess.Write, System.IO.FileShare.None);
         Encoder.Start(FS);
         Encoder.SetQuality(20);
         Encoder.SetDelay(delay);
@@ -98,7 +98,7 @@ public class GIFGenerator
     public IEnumerator AddScreenShot(Rect rect, int delay, Camera camera)
     {
         yield return new WaitForEndOfFrame();
-        Texture2D texture = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
+        Texture2D texture = new Texture2D((int)rect.width, (int)rect.height, TextureFormat.RGB24, false);
         texture.ReadPixels(rect, 0, 0);
         texture.Apply();
         AddFrame(texture, delay);
@@ -148,8 +148,8 @@ public class GIFGenerator
             {
                 yield break;
             }
-            Encoder.AddFrame(Frames[i].Texture);
             Encoder.SetDelay(Frames[i].Delay);
+            Encoder.AddFrame(Frames[i].Texture);
             OnProgress((100 * i / Frames.Count));
             yield return null;
         }
