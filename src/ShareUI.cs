@@ -69,6 +69,7 @@ public class ShareUI : MonoBehaviour {
 		Destroy (gameObject);
 
 		byte[] dataToSave = screenShot.EncodeToPNG ();
+		Destroy (screenShot);
 		
 		string destination = Path.Combine (Application.persistentDataPath, System.DateTime.Now.ToString ("yyyyMMddHHmmss") + ".png");
 		File.WriteAllBytes (destination, dataToSave);
