@@ -259,6 +259,7 @@ public class TenTenReplay
 
 	public static IEnumerator RecordGIF(Action<float> OnProgress, Action<int, Texture2D, bool> OnFrameReady, Action<bool, string> OnComplete)
 	{
+		CancelRecord = false;
 		string replayData = File.ReadAllText(SessionPath);
 		if (replayData.EndsWith(","))
 		{
@@ -284,7 +285,7 @@ public class TenTenReplay
 				if (CancelRecord)
 				{
 					Game.GetInstance().StartCoroutine(CanceledRecording());
-					break;
+					yield break;
 				}
 				ActionType type = (ActionType)(int)action[0];
 				if (lastAction == ActionType.REMOVE_LINE && skip < 3)
@@ -348,9 +349,9 @@ public class TenTenReplay
 					{
 						if (direction == RemoveLineDirection.HORIZONTAL)
 						{
-							for (int y = 0; y < 10; y++)
+							for (int x = 0; x < 10; x++)
 							{
-								GridBlock gridBlock2 = TenTenReplayScene.Singleton.Grid.GetBlockXY(lineIndex, y);
+								GridBlock gridBlock2 = TenTenReplayScene.Singleton.Grid.GetBlockXY(x, lineIndex);
 								if (gridBlock2 != null)
 								{
 									gridBlock2.SetType(Type.NONE, Color.white, Explosion: false, 0f, Tween: false);
@@ -363,7 +364,7 @@ public class TenTenReplay
 					{
 						for (int i2 = 0; i2 < 10; i2++)
 						{
-							GridBlock gridBlock3 = TenTenReplayScene.Singleton.Grid.GetBlockXY(i2, lineIndex);
+							GridBlock gridBlock3 = TenTenReplayScene.Singleton.Grid.GetBlockXY(lineIndex, i2);
 							if (gridBlock3 != null)
 							{
 								gridBlock3.SetType(Type.NONE, Color.white, Explosion: false, 0f, Tween: false);
@@ -378,8 +379,9 @@ public class TenTenReplay
 					TenTenReplayScene.Singleton.Statistics.UpdateScore(score);
 				}
 				frameIndex++;
-				OnFrameReady(frameIndex, GIF.GetFrames()[frameIndex - 1], frameIndex == framesCount);
-				OnProgress((float)frameIndex * 1f / (float)framesCount);
+				Texture2D[] frames = GIF.GetFrames();
+				OnFrameReady(frameIndex, (frames.Length > 0) ? frames[frames.Length - 1] : null, frameIndex == framesCount);
+				OnProgress((float)frameIndex * 30f / (float)framesCount);
 				yield return null;
 				lastAction = type;
 			}
