@@ -102,10 +102,12 @@ public class SettingsPanel : MonoBehaviour
     private void onFeedbackClick()
     {
         UIManager.Instance.OnButtonClick();
-        string subject = GameServices.GetLocalization().GetString(Dict.SETTINGS_SUPPORT_MAIL_SUBJECT, null);
+        string subject = System.Uri.EscapeDataString(GameServices.GetLocalization().GetString(Dict.SETTINGS_SUPPORT_MAIL_SUBJECT, null));
         // The body is built already URL-encoded: "%20" is an encoded space and EscapeURL encodes
-        // the two newlines, so the player's ID sits on its own line above the localized text.
-        string body = "UserID:%20" + GameServices.GetUserService().GetUserID() + WWW.EscapeURL("\n\n") + GameServices.GetLocalization().GetString(Dict.SETTINGS_SUPPORT_MAIL_BODY, null);
+        // the two newlines, so the player's ID sits on its own line above the localized text. The
+        // subject and the localized text are percent-encoded too, so their spaces, '&' and '#'
+        // reach the mail app as written.
+        string body = "UserID:%20" + GameServices.GetUserService().GetUserID() + WWW.EscapeURL("\n\n") + System.Uri.EscapeDataString(GameServices.GetLocalization().GetString(Dict.SETTINGS_SUPPORT_MAIL_BODY, null));
 
         Application.OpenURL("mailto:" + GameServices.GetLocalization().GetString(Dict.SETTINGS_SUPPORT_MAIL_ADRESS, null) + "?subject=" + subject + "&body=" + body);
     }

@@ -95,7 +95,7 @@ public class SettingsTests
         Assert.Empty(Engine.Sounds);
         string user = GameServices.GetUserService().GetUserID();
         Assert.False(string.IsNullOrEmpty(user));
-        Assert.Equal(new[] { "mailto:support@mail.example?subject=Support request&body=UserID:%20" + user + "%0A%0APlease describe your problem here." }, Urls());
+        Assert.Equal(new[] { "mailto:support@mail.example?subject=Support%20request&body=UserID:%20" + user + "%0A%0APlease%20describe%20your%20problem%20here." }, Urls());
 
         GameRunner.Restart(data);
         Assert.False(SettingsPanel.SND_ENABLED);
