@@ -62,7 +62,7 @@ public class ConsentDialog : MonoBehaviour, IGDPRControllerAware
 
         consentTitle.text = Translator.Instance.GetPhrase("Consent_Title");
         //@GMK-68 Support for multiple companies
-        consentBody.text = Translator.Instance.GetPhrase("Consent_Body", "Wellezo").Replace("<link=\"privacyPolicyLink\">", "<link=\"gramPrivacyPolicyLink\">").Replace("<link=\"gramPrivacyPolicyLink\">", "<link=\"legalAds\">");
+        consentBody.text = Translator.Instance.GetPhrase("Consent_Body", "Wellezo").Replace("<link=\"gramPrivacyPolicyLink\">", "<link=\"legalAds\">").Replace("<link=\"privacyPolicyLink\">", "<link=\"gramPrivacyPolicyLink\">");
 
         acceptButton.GetComponentInChildren<Text>().text = Translator.Instance.GetPhrase("Consent_Accept");
         denyButton.GetComponentInChildren<Text>().text = Translator.Instance.GetPhrase("Consent_Deny");
@@ -86,10 +86,7 @@ public class ConsentDialog : MonoBehaviour, IGDPRControllerAware
 
         consentStatus = options != null && options.ContainsKey(DialogOptions.CONSENT_STATUS) ? (ConsentStatus)options[DialogOptions.CONSENT_STATUS] : ConsentStatus.NO_RESPONSE;
         setConsentStatusText(consentStatus);
-        if (consentStatus == ConsentStatus.ACCEPT)
-        {
-            consentChangeStatusButton.GetComponent<SwitchButton>().IsChecked = true;
-        }
+        consentChangeStatusButton.GetComponent<SwitchButton>().IsChecked = consentStatus == ConsentStatus.ACCEPT;
 
         wipConsentStatus = null;
 

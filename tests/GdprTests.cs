@@ -99,6 +99,9 @@ public class GdprTests : IDisposable
         Tap("NoticeAcceptButton");
 
         Assert.Equal("Your data, your choice", Engine.Texts()["ConsentTitle"]);
+        // Its policy link opens the privacy policy, not the ads page.
+        TapLink("ConsentBody", "gramPrivacyPolicyLink");
+        Assert.Equal(PolicyUrl, OpenedUrls.Last());
         Tap("ConsentAcceptButton");
         Assert.False(Shown("ConsentDialog"));
 
