@@ -32,6 +32,12 @@ public class TrashUI : MonoBehaviour
         UIBridge.AddListener(UIEvent.GameCleanStart, OnCleanStart);
     }
 
+    void OnDestroy() {
+        UIBridge.RemoveListener(UIEvent.TrashDrop, OnVideoTrashDrop);
+        UIBridge.RemoveListener(UIEvent.LoadFromSave, OnLoadFromSave);
+        UIBridge.RemoveListener(UIEvent.GameCleanStart, OnCleanStart);
+    }
+
     void Start()
     {
         TrashButton.onClick.RemoveAllListeners();
@@ -208,10 +214,8 @@ public class TrashUI : MonoBehaviour
             this.TrashContainer.gameObject.SetActive(false);
             return;
         }
-        if (UIManager.Instance.CurrentScreenState == UIManager.ScreenState.GAME) {
-            this.TrashContainer.gameObject.SetActive(true);
-        }
-        else {
+        // In the game screen SetState has just shown or hidden the container.
+        if (UIManager.Instance.CurrentScreenState != UIManager.ScreenState.GAME) {
             this.TrashContainer.gameObject.SetActive(false);
         }
         switch(used)

@@ -129,6 +129,12 @@ public class TrashTests
             Assert.Contains(piece, Pieces());
             Assert.False(Shown("VideoPlaceHolder"));
 
+            // The same game left and loaded again keeps it away.
+            Tap("PauseButton");
+            Tap("HomeButton");
+            Tap("PlayButton");
+            Assert.False(Shown("TrashButton"));
+
             Tap("PauseButton");
             Tap("RestartButton");
             Assert.True(Shown("TrashButton"));
