@@ -16,8 +16,8 @@ public class FriendScoreItem : MonoBehaviour
             Picture.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(1, 1));
             Picture.gameObject.SetActive(true);
         }
-        ScoreLabel.text = name;
-        NameLabel.text = score;
+        NameLabel.text = name;
+        ScoreLabel.text = score;
     }
 
     public long GetScore()
