@@ -65,7 +65,8 @@ public class GooglePlayServicesProvider : IGameService, IProvider
 				LeaderboardCollection.Public,
 				LeaderboardTimeSpan.AllTime,
 				(data) => {
-					
+					// No entry for the player yet, or the load failed: there is no score to take.
+					if (data.PlayerScore == null) return;
 					long newScore = data.PlayerScore.value;
 
 					if((newScore != 0) && (newScore > GameServices.GetHighScore().GetHighScore()))
@@ -77,6 +78,7 @@ public class GooglePlayServicesProvider : IGameService, IProvider
 	               });
 		} else {
 			Debug.Log ("Could not authenticate with GooglePlay!");
+			_isAuthenticated = false;
 		}
 
 		GameServices.GetDB ().SetBool (SIGNED_IN, _isAuthenticated, true);
