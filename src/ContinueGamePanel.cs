@@ -58,10 +58,11 @@ public class ContinueGamePanel : PopupRoot {
 
         UIManager.Instance.RewardedScreenState = UIManager.ScreenState.CONTINUE;
         UIManager.Instance.OnButtonClick();
+        // Without a video to play the offer stays as it is.
+        if (!GameServices.GetAdvertising().CanShowRewardedVideo("REWARDED_VID"))
+            return;
         DisableButtons();
-        if (GameServices.GetAdvertising().CanShowRewardedVideo("REWARDED_VID")) {
-            GameServices.GetAdvertising().ShowRewardedVideo("REWARDED_VID", false);
-        }
+        GameServices.GetAdvertising().ShowRewardedVideo("REWARDED_VID", false);
         Dictionary<string, string> parameters = new Dictionary<string, string>();
         parameters.Add("step", "success");
         _board.SendGameEvent("rewarded_funnel", _board.durationManager.GetTotalGameDuration(), parameters);
