@@ -316,11 +316,11 @@ public class BrickManager
 		}
 		
 		int _current_weight = 0;
-		int _data_random_point = Random.Range(0, total+1);
+		int _data_random_point = Random.Range(0, total);
 		foreach (BrickData data in BrickManager.bricks)
 		{
 			_current_weight += data.getWeight();
-			if( _data_random_point <= _current_weight )
+			if( _data_random_point < _current_weight )
 			{
 				return data;
 			}

@@ -188,6 +188,9 @@ public class FBManager
 
 	private static void onScores(FBResult result)
 	{
+		// A failed request carries an error and no scores: the saved friends stay as they are.
+		if (!String.IsNullOrEmpty(result.Error))
+			return;
 		GraphScoreResponse gsr = JsonReader.Deserialize<GraphScoreResponse>(result.Text);
 		List<GraphScoreResponse.GraphScore> llist = gsr.data;
 		foreach(GraphScoreResponse.GraphScore sc in llist)
