@@ -148,9 +148,13 @@ public class AdsStoreTests : IDisposable
             Assert.Equal(game, Count(AdEvent.INTERSTITIAL_DISMISSED));
         }
 
-        // A rewarded video is asked for, played to its end and rewards through the adapter's listeners.
+        // A rewarded video is asked for, played to its end and rewards through the adapter's listeners,
+        // the one after a listener that leaves as it is called too.
         var ads = GameServices.GetAdvertising();
         float reward = 0;
+        Action<AdEvent, AdEventData> once = null;
+        once = (e, d) => ads.RemoveListener(e, once);
+        ads.AddListener(AdEvent.REWARDED_REWARD_RECEIVED, once);
         ads.AddListener(AdEvent.REWARDED_REWARD_RECEIVED, (e, d) => reward += ((RewardReceivedEventData)d).amount);
         ads.PrepareRewardedVideo("REWARDED_VID");
         Engine.Frames(2);

@@ -1007,7 +1007,7 @@ namespace BrataRen.Framework.Services.Advertising
                 _oneTimeListeners[eventType].Dequeue().Invoke(eventType, eventData);
             }
 
-            foreach (Action<AdEvent, AdEventData> callBack in _listeners[eventType])
+            foreach (Action<AdEvent, AdEventData> callBack in _listeners[eventType].ToArray())
             {
                 callBack.Invoke(eventType, eventData);
             }
