@@ -95,4 +95,20 @@ public class PersistencyTests
         Assert.Equal("7", report.Value["actual_data"]);
         Assert.Equal("3", report.Value["data"]);
     }
+
+    // Adapters with their own prefixes share the SQLite table: each lists its own keys alone. A string
+    // set and then removed reads back as the caller's default.
+    [Fact]
+    public void APrefixedAdapterListsItsOwnKeysAndARemovedStringReadsAsTheDefault()
+    {
+        NewProcess(NewDataFolder());
+        var player = new SqlitePrefsAdapter("player_");
+        new SqlitePrefsAdapter("cloud_").SetInt("stars", 3);
+        new SqlitePrefsAdapter().SetInt("plain", 1);
+        player.SetString("name", "Ann");
+        Assert.Equal(new object[] { "name" }, player.GetKeys());
+
+        player.Remove("name");
+        Assert.Null(player.GetString("name", null));
+    }
 }

@@ -142,7 +142,11 @@ namespace BrataRen.Framework.Services.Database
 				for (int i = 0; i < queryResult.rows.Count; i++) {
 					KeyValuePair<SqliteField, object> field = queryResult.rows [i].fields.First ();
 					string keyName = (string)field.Value;
-					if (!string.IsNullOrEmpty (_prefix) && keyName.StartsWith (_prefix)) {
+					if (!string.IsNullOrEmpty (_prefix)) {
+						// keys of other prefixes (or none) in the shared table are not this adapter's
+						if (!keyName.StartsWith (_prefix)) {
+							continue;
+						}
 						keyName = keyName.Substring (_prefix.Length);
 					}
 					_logger.Debug ("Getting Key Name: " + keyName);
