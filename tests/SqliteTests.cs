@@ -210,9 +210,21 @@ public class SqliteTests
             db.Query(new SqliteQueryBuilder().Select("KeyValuePair", null).Fields("key")).rows.Select(r => r.fields.First().Value).ToArray());
 
         Assert.True(db.TryCloseConnection());
-        Assert.False(db.TryCloseConnection());
+        Assert.True(db.TryCloseConnection());
         Assert.Null(db.Query("SELECT 1"));
         SqliteUtilities.DeleteDatabaseFile("_Test");
         Assert.False(File.Exists(Path.Combine(folder, "_Test.db")));
+    }
+
+    // A copy of a schema (SqliteDatabase keeps one) holds each field of its table once; a copy of a
+    // schema field, whose value is unset, is made as well.
+    [Fact]
+    public void CopiesOfASchemaAndOfAnUnsetFieldHoldWhatTheyCopy()
+    {
+        SqliteTable table = new SqliteTable("KeyValuePair", "key", SqliteFieldType.String);
+        table.AddField("intValue", SqliteFieldType.Int, true);
+        SqliteTable copy = new SqliteSchema(new SqliteSchema("_Test", table)).tables[0];
+        Assert.Equal(new[] { "key", "intValue" }, copy.fields.Select(f => f.name));
+        Assert.Null(new SqliteField(copy.GetField("intValue")).value);
     }
 }

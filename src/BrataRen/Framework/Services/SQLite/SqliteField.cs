@@ -34,7 +34,8 @@ namespace BrataRen.Framework.Services.SQLite
 		{
 			this.name = copyField.name.ToString();
 			this.type = copyField.type;
-			switch (copyField.type)
+			// an unset value (null) is copied as it is
+			switch (copyField.value == null ? SqliteFieldType.Undefined : copyField.type)
 			{
 				case SqliteFieldType.String:
 					this.value = copyField.GetStringValue();

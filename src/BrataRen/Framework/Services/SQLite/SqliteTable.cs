@@ -43,7 +43,11 @@ namespace BrataRen.Framework.Services.SQLite
 			this.nullables = new List<string>();
 			foreach (SqliteField field in copyTable.fields)
 			{
-				AddField(field.name, field.type, copyTable.nullables != null && copyTable.nullables.Contains(field.name));
+				// the primary key is already the first field
+				if (field.name != copyTable.primaryKey.name)
+				{
+					AddField(field.name, field.type, copyTable.nullables != null && copyTable.nullables.Contains(field.name));
+				}
 			}
 		}
 
