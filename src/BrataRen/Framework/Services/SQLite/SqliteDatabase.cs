@@ -80,8 +80,9 @@ namespace BrataRen.Framework.Services.SQLite
 		public bool TryCloseConnection()
 		{
 			// the connection is null once closed
-			if (_connection != null && (_connection.State == ConnectionState.Open
-				|| _connection.State == ConnectionState.Broken))
+			if (   _connection == null
+				|| _connection.State == ConnectionState.Open
+				|| _connection.State == ConnectionState.Broken)
 			{
 				CloseConnectionImmediately();
 				return true;
