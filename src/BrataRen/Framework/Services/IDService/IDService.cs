@@ -77,7 +77,7 @@ namespace BrataRen.Framework.Services.IDService
 
         public string GetGameCenterID()
         {
-            return this.idMap["apple_gamecenter_id"];
+            return this.idMap.ContainsKey("apple_gamecenter_id") ? this.idMap["apple_gamecenter_id"] : null;
         }
 
         public bool AssignGooglePlayID(string i_googlePlayID)
@@ -87,7 +87,7 @@ namespace BrataRen.Framework.Services.IDService
 
         public string GetGooglePlayID()
         {
-            return this.idMap["google_play_id"];
+            return this.idMap.ContainsKey("google_play_id") ? this.idMap["google_play_id"] : null;
         }
 
         public bool AssignFacebookID(string i_facebookID)
@@ -97,7 +97,7 @@ namespace BrataRen.Framework.Services.IDService
 
         public string GetFacebookID()
         {
-            return this.idMap["facebook_id"];
+            return this.idMap.ContainsKey("facebook_id") ? this.idMap["facebook_id"] : null;
         }
 
         public bool AssignAmazonID(string i_amazonID)
@@ -107,7 +107,7 @@ namespace BrataRen.Framework.Services.IDService
 
         public string GetAmazonID()
         {
-            return this.idMap["amazon_id"];
+            return this.idMap.ContainsKey("amazon_id") ? this.idMap["amazon_id"] : null;
         }
 
         public string GetNativeDeviceID()
