@@ -9,6 +9,7 @@ using BrataRen.Framework.Services.ABTest;
 using BrataRen.Framework.Services.Analytics;
 using BrataRen.Framework.Services.Database;
 using BrataRen.Framework.Services.DataPolicy;
+using BrataRen.Framework.Services.GameConfig;
 using BrataRen.Framework.Services.User;
 using StandIns;
 using Xunit;
@@ -41,8 +42,8 @@ public class ServicesTests
         Assert.Equal(Device.VersionCode, GGApp.AppBuildNumber);
     }
 
-    // J29: the first start records an install; the first start of a new version records the update;
-    // the same version again records nothing.
+    // J29: the first start records an install (and is the first launch); the first start of a new
+    // version records the update; the same version again records nothing.
     [Fact]
     public void J29_TheFirstStartRecordsTheInstallAndANewVersionsFirstStartTheUpdate()
     {
@@ -52,9 +53,11 @@ public class ServicesTests
             Device.VersionName = "1.0";
             Start(folder);
             Assert.Equal(EnumAction.INSTALL, GGAppVersionTracker.TrackData.VersionChangeHistory.Single().Action);
+            Assert.True(GameConfigProvider.IsFirstLaunch());
 
             Device.VersionName = "1.1";
             Restart(folder);
+            Assert.False(GameConfigProvider.IsFirstLaunch());
             Restart(folder);
         }
         finally { Device.VersionName = version; }

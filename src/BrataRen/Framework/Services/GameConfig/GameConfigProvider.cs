@@ -10,6 +10,7 @@ namespace BrataRen.Framework.Services.GameConfig
     public class GameConfigProvider : IGameConfig
     {
         private const string KEY_IS_FIRST_LAUNCH = "GameConfigProvider_isFirstLaunch?";
+        private static bool _isFirstLaunch;
 
         private Dictionary<string, object> _abTest;
         private bool _isReady;
@@ -64,6 +65,10 @@ namespace BrataRen.Framework.Services.GameConfig
 
         public void Start()
         {
+            // The key marks every launch after the first, which this one is if it is not there yet.
+            _isFirstLaunch = !PlayerPrefs.HasKey(KEY_IS_FIRST_LAUNCH);
+            PlayerPrefs.SetInt(KEY_IS_FIRST_LAUNCH, 1);
+            PlayerPrefs.Save();
             GetPersistedABTestValues();
             OnReady();
         }
@@ -201,7 +206,7 @@ namespace BrataRen.Framework.Services.GameConfig
 
         public static bool IsFirstLaunch()
         {
-            return !PlayerPrefs.HasKey(KEY_IS_FIRST_LAUNCH);
+            return _isFirstLaunch;
         }
 
         private void ProcessJsonData(Dictionary<string, object> parsedObject)
