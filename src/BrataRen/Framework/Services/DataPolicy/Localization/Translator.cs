@@ -91,9 +91,10 @@ namespace BrataRen.Framework.Services.DataPolicy.Localization
                 {
                     continue;
                 }
-                if (phraseMap.ContainsKey(pair.Key))
+                // Instance: the translator of the new language if it was switched above
+                if (Instance.phraseMap.ContainsKey(pair.Key))
                 {
-                    phraseMap[pair.Key] = pair.Value;
+                    Instance.phraseMap[pair.Key] = pair.Value;
                 }
                 else
                 {
