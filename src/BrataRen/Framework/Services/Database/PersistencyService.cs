@@ -93,6 +93,10 @@ namespace BrataRen.Framework.Services.Database
                 // 1.Add to adapters (to make sure events fire when changing locally now)
                 // 2.Sync databases
                 this.adapters.Add(toAdd);
+                if( toAdd is IDataStoreAdapterFuture adapterWriteFuture )
+                {
+                    this.futureAdapters.Add( adapterWriteFuture );
+                }
                 this.SyncDatabases();
             }
         }
@@ -102,6 +106,7 @@ namespace BrataRen.Framework.Services.Database
             if(this.adapters.Contains(toRemove))
             {
                 this.adapters.Remove(toRemove);
+                this.futureAdapters.Remove(toRemove as IDataStoreAdapterFuture);
                 this.SyncDatabases();
             }
         }
@@ -309,9 +314,9 @@ namespace BrataRen.Framework.Services.Database
                 System.Type keyType = value.GetType();
                 this.CheckType(keyType);
                 localCache[keyType][key] = value;
-                foreach(IDataStoreAdapter adapter in this.adapters)
+                foreach(IDataStoreAdapter currentAdapter in this.adapters)
                 {
-                    ((IWDataStore) adapter)[key] = value;
+                    this.ExecDbMethod( currentAdapter, ((adapter) => { ((IWDataStore) adapter)[key] = value; } ) );
                 }
                 this.FireListeners(key, value);
             }
