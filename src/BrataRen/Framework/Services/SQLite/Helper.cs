@@ -72,7 +72,7 @@ namespace BrataRen.Framework.Services.SQLite
             token = token.Trim();
 
             // Trim left
-            var rx = new Regex(@"^(AND|OR)\s+", RegexOptions.Multiline);
+            var rx = new Regex(@"^(AND|OR)\s+");
             if (rx.Match(token).Success)
             {
                 token = rx.Replace(token, string.Empty);
