@@ -205,6 +205,9 @@ namespace BrataRen.Framework.Services
 				kp.Value.Destroy();
 			}
 
+			// a later LoadServices boots the services anew
+			serviceDict.Clear();
+			firstRun = true;
 			isBooted = false;
 		}
 	}
