@@ -96,6 +96,7 @@ namespace BrataRen.Framework.Services.Theme
         public void Destroy()
         {
             _listeners.Clear();
+            GameServices.GetSettings().RemoveSettingsListener(SettingsType.THEME, OnThemeChange);
             UnityEngine.Object.Destroy(_currentDictionary.gameObject);
         }
 
