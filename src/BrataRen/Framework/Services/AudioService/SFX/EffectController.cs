@@ -33,12 +33,13 @@ namespace BrataRen.Framework.Services.AudioService.SFX
         }
 
         /// <summary>
-        /// Unsubscribes the same handler the constructor registered; the EffectPlayer object is
-        /// left in place.
+        /// Unsubscribes the same handler the constructor registered and destroys the EffectPlayer
+        /// object.
         /// </summary>
         public void Destroy()
         {
             GameServices.GetSettings().RemoveSettingsListener(SettingsType.SFX, OnSfxSettingsChanged);
+            UnityEngine.Object.Destroy(_player.gameObject);
         }
     }
 }
