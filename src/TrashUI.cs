@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using BrataRen.Framework.Bridge;
 using BrataRen.Framework.Services;
+using BrataRen.Framework.Services.PieceTrashService;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -36,6 +37,9 @@ public class TrashUI : MonoBehaviour
         UIBridge.RemoveListener(UIEvent.TrashDrop, OnVideoTrashDrop);
         UIBridge.RemoveListener(UIEvent.LoadFromSave, OnLoadFromSave);
         UIBridge.RemoveListener(UIEvent.GameCleanStart, OnCleanStart);
+        // At quit the services are gone before the UI.
+        if (ServiceLocator.Instance.HasService<IPieceTrash>())
+            GameServices.GetPieceTrashService().RemoveListener(OnPieceTrashUpdated);
     }
 
     void Start()

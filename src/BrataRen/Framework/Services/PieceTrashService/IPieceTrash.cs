@@ -9,6 +9,7 @@ namespace BrataRen.Framework.Services.PieceTrashService
     public interface IPieceTrash : IProvider
     {
         void AddListener(Action<int, int> listener);
+        void RemoveListener(Action<int, int> listener);
         bool HasFreeSpace();
         bool IsVideoAvailable();
         void UseVideo();
