@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using BrataRen.Framework.Context;
 using BrataRen.Framework.Core;
 using BrataRen.Framework.Services;
+using StandIns;
 using Xunit;
 
 [Collection("Engine")]
@@ -33,6 +34,14 @@ public class CoreTests
         context.PutData("CoreTests.GDPR", "RollbackTimeScaleValue", 0f, false);
         Assert.Equal("APP2", context.GetData("CoreTests.Analytics", "ApplicationId"));
         Assert.Equal(1f, (float)context.GetData("CoreTests.GDPR", "RollbackTimeScaleValue"));
+    }
+
+    // The framework's log lines reach the device's log (logcat) on Android.
+    [Fact]
+    public void FrameworkLogReachesTheDeviceLog()
+    {
+        GameRunner.Start(NewDataFolder());
+        Assert.Contains(Device.Logcat, l => l.StartsWith("I/GGApp: ") && l.Contains("GGApp init completed"));
     }
 
     interface IMissingService : IService { }

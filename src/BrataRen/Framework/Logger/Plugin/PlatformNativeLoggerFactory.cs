@@ -12,8 +12,8 @@ namespace BrataRen.Framework.Logger.Plugin{
         /// </summary>
         public static IPlugin Create() {
             IPlugin platformLogger = null;
-            #if UNITY_ANDROID || UNITY_IOS
-                platformLogger = new PlatformNativeLoggerMock();
+            #if UNITY_ANDROID
+                platformLogger = new PlatformNativeLoggerAndroid();
             #else
                 platformLogger = new PlatformNativeLoggerMock();
             #endif
