@@ -128,6 +128,20 @@ public class ABTestTests : IDisposable
         Assert.Equal(0, Config.GetInt("StarSystemEnabled"));
     }
 
+    // A proxy answers the register call with its maintenance page (HTTP 200, no JSON).
+    [Fact]
+    public void AMaintenancePageInsteadOfTheAnswerTakesTheRegisterFailPath()
+    {
+        Serve("stars", "{ \"on\": { \"StarSystemEnabled\": 1 } }");
+        server.Route("maintenance/", request => StandInResponse.Text("<html>Down for maintenance</html>", 200, "text/html"));
+        Environment.SetEnvironmentVariable(StandInServer.Setting, server.BaseUrl + "/maintenance");
+        Start();
+        Assert.True(Engine.Until(Completed));
+        Assert.Equal(new[] { "fail 10000", "completed" }, calls);
+        Assert.Null(service.GetRegisteredTest());
+        Assert.Equal(0, Config.GetInt("StarSystemEnabled"));
+    }
+
     [Fact]
     public void AnAnswerNotSignedWithTheSharedSecretIsRefused()
     {

@@ -36,7 +36,15 @@ namespace BrataRen.Framework.Core.GGREST
 				}
 				else
 				{
-					var successResponse = JsonConvert.DeserializeObject<RESPONSE_TYPE>(i_responseAsText);
+					RESPONSE_TYPE successResponse = null;
+					try
+					{
+						successResponse = JsonConvert.DeserializeObject<RESPONSE_TYPE>(i_responseAsText);
+					}
+					catch (JsonException)
+					{
+						//Not a response (e.g. a proxy's page): fails the validation below
+					}
 
 					//4. Validate Response by header
 					var validateResult = GGRESTAdapterHelper.validateAPIResponse(successResponse, i_adapterConfig.SharedS);
