@@ -86,14 +86,16 @@ namespace BrataRen.Framework.Http
             HttpResponseMessage responseMessage;
 
             var data = new ByteArrayContent(i_payload);
+            var reqMessage = new HttpRequestMessage(HttpMethod.Post, i_url) { Content = data };
 
             if (i_headers != null) {
                 foreach (var header in i_headers)
-                    data.Headers.Add(header.Key, header.Value);
+                    if (!reqMessage.Headers.TryAddWithoutValidation(header.Key, header.Value))
+                        data.Headers.Add(header.Key, header.Value);
             }
 
             try {
-                responseMessage = await HttpAdapterAsyncImpl.client.PostAsync(i_url, data);
+                responseMessage = await HttpAdapterAsyncImpl.client.SendAsync(reqMessage);
                 return responseMessage;
             } catch (Exception e) {
                 throw GGExceptionHelper.CreateException(GGCoreErrors.HTTP_ADAPTER_EXCEPTION, e);
@@ -111,14 +113,16 @@ namespace BrataRen.Framework.Http
             HttpResponseMessage responseMessage;
 
             var data = new ByteArrayContent(i_payload);
+            var reqMessage = new HttpRequestMessage(HttpMethod.Put, i_url) { Content = data };
 
             if (i_headers != null) {
                 foreach (var header in i_headers)
-                    data.Headers.Add(header.Key, header.Value);
+                    if (!reqMessage.Headers.TryAddWithoutValidation(header.Key, header.Value))
+                        data.Headers.Add(header.Key, header.Value);
             }
 
             try {
-                responseMessage = await HttpAdapterAsyncImpl.client.PutAsync(i_url, data);
+                responseMessage = await HttpAdapterAsyncImpl.client.SendAsync(reqMessage);
                 return responseMessage;
             } catch (Exception e) {
                 throw GGExceptionHelper.CreateException(GGCoreErrors.HTTP_ADAPTER_EXCEPTION, e);
@@ -144,7 +148,8 @@ namespace BrataRen.Framework.Http
             //SET HEADERS..
             if (i_headers != null) {
                 foreach (var header in i_headers)
-                    reqMessage.Headers.Add(header.Key, header.Value);
+                    if (!reqMessage.Headers.TryAddWithoutValidation(header.Key, header.Value))
+                        reqMessage.Content.Headers.Add(header.Key, header.Value);
             }
 
             //SEND REQUEST..
