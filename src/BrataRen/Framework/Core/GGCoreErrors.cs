@@ -123,7 +123,7 @@ namespace BrataRen.Framework.Core
         /// <param name="i_args"></param>
         /// <returns></returns>
         public static GGException CreateException(int i_errorCode, Exception i_exception, params string[] i_args) {
-            return new GGException(i_errorCode, CreateErrorMessage(i_errorCode, i_exception.Message, i_args), i_exception);
+            return new GGException(i_errorCode, CreateErrorMessage(i_errorCode, GGErrorRepository.GetErrorMessage(i_errorCode), i_args != null && i_args.Length > 0 ? i_args : new string[] { i_exception.Message }), i_exception);
         }
 
         /// <summary>
