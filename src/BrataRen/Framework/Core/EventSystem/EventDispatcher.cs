@@ -111,7 +111,7 @@ namespace BrataRen.Framework.Core.EventSystem
 
                         //CHECK IF THIS IS A DISPATCH ONCE CALLBACK
                         if (listener.DispatchOnce)
-                            EventDispatcher.RemoveEventListener(listener.EventType, listener.DispatchCallback);
+                            EventDispatcher.RemoveEventListener(listener.EventType, listener.ListenerRef);
                     }
                 }
             }
