@@ -65,12 +65,14 @@ namespace BrataRen.Framework.Http
 				else
 					i_callback(HttpError.Timeout + "", HttpError.Timeout, null, HttpError.Timeout + "", null);
 
+				www.Dispose();
 				www = null;
 				yield break;
 			}
 
 			i_callback(i_onlyBytes == false ? www.text : string.Empty, HttpError.None, www.bytes, null, i_includeHTTPHeader ? new Dictionary<string, string>(www.responseHeaders) : null);
 
+			www.Dispose();
 			www = null;
 		}
 
