@@ -50,6 +50,7 @@ namespace Assets.Scripts.Framework.Services.Facebook {
       ServiceLocator.GetDB().SetBool(FACEBOOK_BOUND_KEY, false, false);
 
       TriggerListeners(FacebookEvent.LOGGED_OUT);
+      success();
     }
 
     public bool IsLoggedIn() {
@@ -115,7 +116,7 @@ namespace Assets.Scripts.Framework.Services.Facebook {
 
         // for user experience, only call login if we're connected to internet
         if (ServiceLocator.GetDB().GetBool(FACEBOOK_BOUND_KEY) && Application.internetReachability != NetworkReachability.NotReachable) {
-          Login(OnLoginCompleted, OnError);
+          Login(delegate { }, OnError);
         }
 
       } else {
@@ -154,7 +155,7 @@ namespace Assets.Scripts.Framework.Services.Facebook {
         if (!HasEveryPermission(userPermissions)) {
           Debug.Log("User does NOT have every permission, logging in again!");
 
-          Login(OnLoginCompleted, OnError);
+          Login(delegate { }, OnError);
         } else {
           Debug.Log("User HAS every permission needed, Loading 'self'");
 
