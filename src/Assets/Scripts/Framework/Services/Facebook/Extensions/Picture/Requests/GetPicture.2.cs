@@ -8,12 +8,12 @@ using UnityEngine;
 
 namespace Assets.Scripts.Framework.Services.Facebook.Extensions.Picture.Requests
 {
-    internal class GetPicture
+    internal class GetApiPicture
     {
         private readonly Action _failureCallback;
         private readonly Action<Texture2D> _successCallback;
 
-        public GetPicture(string facebookId, Action<Texture2D> successCallback, Action failureCallback)
+        public GetApiPicture(string facebookId, Action<Texture2D> successCallback, Action failureCallback)
         {
             _successCallback = successCallback;
             _failureCallback = failureCallback;

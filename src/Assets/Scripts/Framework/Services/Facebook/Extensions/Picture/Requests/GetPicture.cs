@@ -33,21 +33,25 @@ namespace Assets.Scripts.Framework.Services.Facebook.Extensions.Picture.Requests
             // Wait for download to complete
             yield return www;
 
-            // A network error calls the failure callback without looking at the texture.
+            // A network error calls the failure callback without looking at the texture. Each read
+            // of www.texture makes a new Texture2D, so it is read once.
+            var texture = www.error == null ? www.texture : null;
             if (www.error != null)
             {
                 _failureCallback();
             }
-            else if (www.texture && www.texture.name == string.Empty && www.texture.height == 8 && www.texture.width == 8)
+            else if (texture && texture.name == string.Empty && texture.height == 8 && texture.width == 8)
             {
                 //fb returns incorrect pictures for deleted profiles so failcheck here
+                UnityEngine.Object.Destroy(texture);
                 _failureCallback();
             }
-            else if (www.texture != null)
+            else if (texture != null)
             {
                 // If there is no error and no texture, neither callback is called.
-                _successCallback(www.texture);
+                _successCallback(texture);
             }
+            www.Dispose();
         }
     }
 }
