@@ -60,11 +60,11 @@ namespace Assets.Scripts.Framework.Services.GameConfig {
       foreach (var pair in _defaults) {
         if (ServiceLocator.GetABTest().ContainsValueFor(pair.Key)) {
           if (_defaultsTypes[pair.Key] == typeof (int)) {
-            var val = GetInt(pair.Key);
+            var val = ServiceLocator.GetABTest().GetInt(pair.Key);
             changedValues[pair.Key] = val;
             _persist.SetInt(pair.Key, val, false);
           } else if (_defaultsTypes[pair.Key] == typeof (string)) {
-            var val = GetString(pair.Key);
+            var val = ServiceLocator.GetABTest().GetString(pair.Key);
             changedValues[pair.Key] = val;
             _persist.SetString(pair.Key, val, false);
           }
