@@ -20,8 +20,8 @@ public class MigrationTests
     const string Corner = "1000010000111000000000000,0010000100111000000000000,1110010000100000000000000,1110000100001000000000000&5cbee4";
     const string Square = "1100011000000000000000000&98dc55";
 
-    // The keys it reads and then drops ("sndEnabled" it leaves).
-    static readonly string[] OldKeys = { "bestScore", "selectedTheme", "adsDeleted", "saved.game", "promoVersion" };
+    // The keys it reads and then drops.
+    static readonly string[] OldKeys = { "bestScore", "selectedTheme", "adsDeleted", "sndEnabled", "saved.game", "promoVersion" };
 
     static Type[][][] TrayPieces() { return Engine.Find("Piece Tray").GetComponent<PieceTray>().GetCurrentPieces(); }
 

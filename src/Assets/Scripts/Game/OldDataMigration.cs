@@ -193,6 +193,7 @@ namespace Assets.Scripts.Game
                 var sndEnabled = PlayerPrefs.GetInt("sndEnabled", 1);
                 if (sndEnabled == 0)
                     BrataRen.Framework.Services.GameServices.GetSettings().SetSetting(SettingsType.SFX, false);
+                PlayerPrefs.DeleteKey("sndEnabled");
             }
             
             // The old save is one string: the score, then after a '|' 100 comma-separated cells,
