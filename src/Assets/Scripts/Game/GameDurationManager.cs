@@ -40,6 +40,11 @@ namespace Assets.Scripts.Game
                     }
                 }
             }
+            else
+            {
+                // A new game counts from zero, whatever an unfinished earlier game left stored.
+                SetTotalGameDuration(0);
+            }
             
             GameServices.GetDB().SetLong(GAME_START_TIME, Util.Util.GetUnixTimestampMS(), false);
             Debug.Log("[GameDuration] Game is started at: " + Util.Util.GetUnixTimestampMS());
