@@ -9,7 +9,7 @@ namespace Assets.Scripts.Game.Component.Blocks
     // Parent object, that manages Component and Block
     public class Block : MonoBehaviour
     {
-        private static readonly GameObject staticRoot = new GameObject("StaticBlockRoot");
+        private static GameObject staticRoot;
 
         private BlockRenderer _blockRenderer;
         private GridBlock _parent;
@@ -150,6 +150,7 @@ namespace Assets.Scripts.Game.Component.Blocks
                 gameObject.transform.localPosition = Vector3.zero;
             }
 
+            if (staticRoot == null) staticRoot = new GameObject("StaticBlockRoot");
             StaticBatchingUtility.Combine(new GameObject[] {gameObject}, staticRoot);
         }
 
