@@ -193,7 +193,7 @@ namespace Assets.Scripts.Framework.Services.Store
             {
                 StoreItemType.THEME_PURPLE, purchase =>
                 {
-                    TrackRevenue("1010_theme_purple", StoreItemType.THEME_BLACK, 1, purchase);
+                    TrackRevenue("1010_theme_purple", StoreItemType.THEME_PURPLE, 1, purchase);
                 }
             },
             {

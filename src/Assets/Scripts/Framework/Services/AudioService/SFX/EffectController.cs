@@ -47,6 +47,7 @@ namespace Assets.Scripts.Framework.Services.AudioService.SFX
             #region Settings
             ServiceLocator.GetSettings().RemoveSettingsListener(SettingsType.SFX, OnSfxSettingsChanged);
             #endregion
+            Object.Destroy(player.gameObject);
         }
     }
     #endregion
