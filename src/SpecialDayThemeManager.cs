@@ -35,11 +35,11 @@ public class SpecialDayThemeManager : UnityEngine.MonoBehaviour
 	private void Start()
 	{
 		GameServices.GetThemeService().AddListener(OnThemeChanged);
-		int @int = GameServices.GetNetConfig().GetInt("specialDayTheme", -1);
-		if (@int != -1)
+		int themeValue = GameServices.GetNetConfig().GetInt("specialDayTheme", -1);
+		if (themeValue != -1)
 		{
 			isSpecialDayThemeActivated = true;
-			specialDayTheme = (Theme)@int;
+			specialDayTheme = (Theme)themeValue;
 		}
 	}
 
@@ -68,8 +68,8 @@ public class SpecialDayThemeManager : UnityEngine.MonoBehaviour
 			UnityEngine.Debug.Log("[SpecialDayThemeManager] Theme " + theme + " is not exist in current theme enum");
 			return;
 		}
-		int @int = GameServices.GetDB().GetInt("activeSpecialTheme", -1);
-		if (@int != (int)theme)
+		int activeTheme = GameServices.GetDB().GetInt("activeSpecialTheme", -1);
+		if (activeTheme != (int)theme)
 		{
 			GameServices.GetDB().SetInt("themeBeforeSpecialTheme", (int)GameServices.GetThemeService().GetCurrentTheme(), save: true);
 			isSpecialDayThemeActivated = true;
@@ -83,8 +83,8 @@ public class SpecialDayThemeManager : UnityEngine.MonoBehaviour
 	{
 		if (GameServices.GetThemeService().GetCurrentTheme() == specialDayTheme)
 		{
-			int @int = GameServices.GetDB().GetInt("themeBeforeSpecialTheme", 2);
-			GameServices.GetThemeService().SwitchTheme((Theme)@int);
+			int themeBefore = GameServices.GetDB().GetInt("themeBeforeSpecialTheme", 2);
+			GameServices.GetThemeService().SwitchTheme((Theme)themeBefore);
 		}
 		isSpecialDayThemeActivated = false;
 		specialDayTheme = Theme.EMPTY;
