@@ -8,17 +8,17 @@ public class StarAnimation : UnityEngine.MonoBehaviour
 
 	public void StartAnimation(float delay, UnityEngine.Vector3 startPosition, UnityEngine.GameObject targetSprite, UnityEngine.GameObject targetText, float moveTime, bool useParticle = false)
 	{
-		UnityEngine.GameObject gameObject = GetComponentInChildren<UnityEngine.UI.Image>().gameObject;
-		gameObject.GetComponent<UnityEngine.UI.Image>().color = GameServices.GetThemeService().GetCurrentDictionary().StarAnimationStarColor;
+		UnityEngine.GameObject starGameObject = GetComponentInChildren<UnityEngine.UI.Image>().gameObject;
+		starGameObject.GetComponent<UnityEngine.UI.Image>().color = GameServices.GetThemeService().GetCurrentDictionary().StarAnimationStarColor;
 		explosion.startColor = GameServices.GetThemeService().GetCurrentDictionary().StarAnimationParticleColor;
 		sparks.startColor = GameServices.GetThemeService().GetCurrentDictionary().StarAnimationParticleColor;
-		gameObject.transform.position = startPosition;
-		UnityEngine.Vector3 localScale = gameObject.transform.localScale;
-		gameObject.transform.localScale = UnityEngine.Vector3.zero;
-		gameObject.gameObject.SetActive(value: true);
-		LeanTween.scale(gameObject.gameObject, localScale, 0.25f).setEase(LeanTweenType.easeOutBack).setOnComplete(() =>
+		starGameObject.transform.position = startPosition;
+		UnityEngine.Vector3 localScale = starGameObject.transform.localScale;
+		starGameObject.transform.localScale = UnityEngine.Vector3.zero;
+		starGameObject.SetActive(value: true);
+		LeanTween.scale(starGameObject, localScale, 0.25f).setEase(LeanTweenType.easeOutBack).setOnComplete(() =>
 		{
-			MoveAnimation(gameObject, startPosition, targetSprite, targetText, moveTime, useParticle);
+			MoveAnimation(starGameObject, startPosition, targetSprite, targetText, moveTime, useParticle);
 		}).setDelay(delay);
 	}
 
@@ -62,10 +62,10 @@ public class StarAnimation : UnityEngine.MonoBehaviour
 			LeanTween.scale(targetSprite, new UnityEngine.Vector3(startScale.x, startScale.y, startScale.z), 0.065f);
 		});
 		LeanTween.cancel(targetText);
-		UnityEngine.Vector3 startScale2 = targetText.transform.localScale;
-		LeanTween.scale(targetText, new UnityEngine.Vector3(startScale2.x * 1.3f, startScale2.y * 1.3f, startScale2.z * 1.3f), 0.065f).setOnComplete(() =>
+		UnityEngine.Vector3 textStartScale = targetText.transform.localScale;
+		LeanTween.scale(targetText, new UnityEngine.Vector3(textStartScale.x * 1.3f, textStartScale.y * 1.3f, textStartScale.z * 1.3f), 0.065f).setOnComplete(() =>
 		{
-			LeanTween.scale(targetText, new UnityEngine.Vector3(startScale2.x, startScale2.y, startScale2.z), 0.065f);
+			LeanTween.scale(targetText, new UnityEngine.Vector3(textStartScale.x, textStartScale.y, textStartScale.z), 0.065f);
 		});
 	}
 }
