@@ -36,11 +36,11 @@ public class NativeShare
         AndroidJavaObject intentObject = new AndroidJavaObject("android.content.Intent");
         intentObject.Call<AndroidJavaObject>("setAction", intentClass.GetStatic<string>("ACTION_SEND"));
         AndroidJavaClass uriClass = new AndroidJavaClass("android.net.Uri");
-        AndroidJavaObject uriObject = new AndroidJavaObject("java.io.File", path);
-        uriObject.Call<bool>("setReadable", true, false);
-        AndroidJavaObject uriObject2 = uriClass.CallStatic<AndroidJavaObject>("fromFile", uriObject);
+        AndroidJavaObject fileObject = new AndroidJavaObject("java.io.File", path);
+        fileObject.Call<bool>("setReadable", true, false);
+        AndroidJavaObject uriObject = uriClass.CallStatic<AndroidJavaObject>("fromFile", fileObject);
         intentObject.Call<AndroidJavaObject>("addFlags", intentClass.GetStatic<int>("FLAG_GRANT_READ_URI_PERMISSION"));
-        intentObject.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_STREAM"), uriObject2);
+        intentObject.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_STREAM"), uriObject);
         intentObject.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_TEXT"), "Beat my score!");
         intentObject.Call<AndroidJavaObject>("setType", "image/*");
 
