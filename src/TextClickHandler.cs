@@ -25,12 +25,12 @@ public class TextClickHandler : MonoBehaviour, IPointerClickHandler {
           {
             if ( string.IsNullOrEmpty(current.name) || !current.name.EndsWith("Dialog")) 
             {
-                Transform ch = current.transform.parent;
-                if (ch == null) 
+                Transform parent = current.transform.parent;
+                if (parent == null) 
                 { 
                     break;
                 }
-                current = ch.gameObject;
+                current = parent.gameObject;
 
             } else 
             { 
