@@ -51,14 +51,14 @@ public class GooglePlayServicesProvider : IGameService, IProvider
 	private void onPlayerAuthenticated (bool isAuthenticated)
 	{
 		if (isAuthenticated) {
-			string token = ((PlayGamesPlatform)PlayGamesPlatform.Instance).GetIdToken();
+			string token = PlayGamesPlatform.Instance.GetIdToken();
 			Debug.Log ("Succesfully authenticated with GooglePlay! " + token);
 			_isAuthenticated = true;
 
 			int score = (int)GameServices.GetHighScore ().GetHighScore ();
 			postScore (score);
 
-			((PlayGamesPlatform)PlayGamesPlatform.Instance).LoadScores(
+			PlayGamesPlatform.Instance.LoadScores(
 				LEADERBOARD_ID,
 				LeaderboardStart.PlayerCentered,
 				1,
