@@ -98,8 +98,8 @@ public class ThemeManager : MonoBehaviour {
         MainMenuPanel.Instance.RemoveAdsIcon.color = themeDict.MainMenuRemoveAdButtonIconColor;
         MainMenuPanel.Instance.SettingsIcon.color = themeDict.MainMenuSettingsIcon;
 
-        foreach (Image a in SettingsPanel.Instance.Images) {
-            a.color = themeDict.SettingsMenuIcon;
+        foreach (Image image in SettingsPanel.Instance.Images) {
+            image.color = themeDict.SettingsMenuIcon;
         }
 
         SettingsPanel.Instance.SettingsDisabledIcon.color = themeDict.SettingsMenuIcon;

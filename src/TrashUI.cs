@@ -74,8 +74,8 @@ public class TrashUI : MonoBehaviour
         LeanTween.move(PlayImage.GetComponent<RectTransform>(), new Vector2(90f, 90f), .2f).setEase(LeanTweenType.easeOutQuad);
         LeanTween.move(TrashIcon.GetComponent<RectTransform>(), new Vector2(90f, 90f), .2f).setEase(LeanTweenType.easeOutQuad);
         Background.color = theme.TrashButtonOverBGColor;
-        foreach (var x in TrashImages) {
-            x.color = theme.TrashButtonOverTrashIconColor;
+        foreach (var image in TrashImages) {
+            image.color = theme.TrashButtonOverTrashIconColor;
         }
 
         PlayImage.color = theme.TrashButtonOverPlayIconColor;
@@ -92,8 +92,8 @@ public class TrashUI : MonoBehaviour
         LeanTween.move(PlayImage.GetComponent<RectTransform>(), new Vector2(0f, 30f), .2f).setEase(LeanTweenType.easeInQuad);
         LeanTween.move(TrashIcon.GetComponent<RectTransform>(), new Vector2(0f, 30f), .2f).setEase(LeanTweenType.easeInQuad);
         Background.color = theme.TrashButtonBGColor;
-        foreach (var x in TrashImages) {
-            x.color = theme.TrashButtonTrashIconColor;
+        foreach (var image in TrashImages) {
+            image.color = theme.TrashButtonTrashIconColor;
         }
 
         PlayImage.color = theme.TrashButtonPlayIconColor;
@@ -206,8 +206,8 @@ public class TrashUI : MonoBehaviour
         }
         ThemeDictionary theme = GameServices.GetThemeService().GetCurrentDictionary();
         PlayImage.color = theme.TrashButtonPlayIconColor;
-        foreach (var x in TrashImages) {
-            x.color = theme.TrashButtonTrashIconColor;
+        foreach (var image in TrashImages) {
+            image.color = theme.TrashButtonTrashIconColor;
         }
         Background.color = theme.TrashButtonBGColor;
     }
