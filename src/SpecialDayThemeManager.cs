@@ -35,7 +35,7 @@ public class SpecialDayThemeManager : UnityEngine.MonoBehaviour
 	private void Start()
 	{
 		GameServices.GetThemeService().AddListener(OnThemeChanged);
-		int themeValue = GameServices.GetNetConfig().GetInt("specialDayTheme", -1);
+		int themeValue = GameServices.GetNetConfig().GetInt(SPECIAL_DAY_THEME, -1);
 		if (themeValue != -1)
 		{
 			isSpecialDayThemeActivated = true;
@@ -47,7 +47,7 @@ public class SpecialDayThemeManager : UnityEngine.MonoBehaviour
 	{
 		if (IsSpecialThemeActive() && GameServices.GetThemeService().GetCurrentTheme() != specialDayTheme)
 		{
-			GameServices.GetDB().SetInt("themeBeforeSpecialTheme", (int)GameServices.GetThemeService().GetCurrentTheme(), save: true);
+			GameServices.GetDB().SetInt(DB_KEY__THEME_BEFORE_SPECIAL, (int)GameServices.GetThemeService().GetCurrentTheme(), save: true);
 		}
 	}
 
@@ -68,14 +68,14 @@ public class SpecialDayThemeManager : UnityEngine.MonoBehaviour
 			UnityEngine.Debug.Log("[SpecialDayThemeManager] Theme " + theme + " is not exist in current theme enum");
 			return;
 		}
-		int activeTheme = GameServices.GetDB().GetInt("activeSpecialTheme", -1);
+		int activeTheme = GameServices.GetDB().GetInt(DB_KEY__ACTIVE_SPECIAL_DAY_THEME, -1);
 		if (activeTheme != (int)theme)
 		{
-			GameServices.GetDB().SetInt("themeBeforeSpecialTheme", (int)GameServices.GetThemeService().GetCurrentTheme(), save: true);
+			GameServices.GetDB().SetInt(DB_KEY__THEME_BEFORE_SPECIAL, (int)GameServices.GetThemeService().GetCurrentTheme(), save: true);
 			isSpecialDayThemeActivated = true;
 			specialDayTheme = theme;
 			GameServices.GetThemeService().SwitchTheme(specialDayTheme);
-			GameServices.GetDB().SetInt("activeSpecialTheme", (int)theme, save: true);
+			GameServices.GetDB().SetInt(DB_KEY__ACTIVE_SPECIAL_DAY_THEME, (int)theme, save: true);
 		}
 	}
 
@@ -83,12 +83,12 @@ public class SpecialDayThemeManager : UnityEngine.MonoBehaviour
 	{
 		if (GameServices.GetThemeService().GetCurrentTheme() == specialDayTheme)
 		{
-			int themeBefore = GameServices.GetDB().GetInt("themeBeforeSpecialTheme", 2);
+			int themeBefore = GameServices.GetDB().GetInt(DB_KEY__THEME_BEFORE_SPECIAL, (int)Theme.DAY);
 			GameServices.GetThemeService().SwitchTheme((Theme)themeBefore);
 		}
 		isSpecialDayThemeActivated = false;
 		specialDayTheme = Theme.EMPTY;
 		// Cleared, so the same special day can be activated again later.
-		GameServices.GetDB().SetInt("activeSpecialTheme", -1, save: true);
+		GameServices.GetDB().SetInt(DB_KEY__ACTIVE_SPECIAL_DAY_THEME, -1, save: true);
 	}
 }
