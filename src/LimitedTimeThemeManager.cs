@@ -21,7 +21,7 @@ public class LimitedTimeThemeManager : MonoBehaviour {
 
     private const string RES_KEY__LIMITED_THEMES = "Data/LimitedThemes";
 
-    private const int DISABLED_THEME_ID = 39;
+    private const int DISABLED_THEME_ID = (int)Theme.EMPTY;
 
     private string data = null;
     private List<LimitedThemeData> cheapLimitedThemes = new List<LimitedThemeData>();
