@@ -124,8 +124,7 @@ public class TenTenReplay
 				Block[] blocks = piece.GetBlocks();
 				Type blockType = blocks[0].GetBlockType();
 				List<int[]> positions = new List<int[]>();
-				Block[] array = blocks;
-				foreach (Block block in array)
+				foreach (Block block in blocks)
 				{
 					positions.Add(new int[2] { block.GetX(), block.GetY() });
 				}
@@ -153,8 +152,7 @@ public class TenTenReplay
 
 		Type type = blocks[0].GetBlockType();
 		List<int[]> positions = new List<int[]>();
-		Block[] array = blocks;
-		foreach (Block block in array)
+		foreach (Block block in blocks)
 		{
 			positions.Add(new int[2] { block.GetX(), block.GetY() });
 		}
