@@ -318,24 +318,24 @@ public class TenTenReplay
 				else if (type == ActionType.PIECE_TRAY_REMOVE)
 				{
 					int pieceIndex = (int)action[1];
-					TenTenReplayScene scene2 = TenTenReplayScene.Singleton;
-					scene2.Pieces[pieceIndex].Clear();
+					TenTenReplayScene scene = TenTenReplayScene.Singleton;
+					scene.Pieces[pieceIndex].Clear();
 					yield return Game.GetInstance().StartCoroutine(TakeScreenshot());
 				}
 				else if (type == ActionType.ADD_BLOCKS)
 				{
-					JArray data2 = (JArray)action[1];
-					Type blockType = (Type)(int)data2[0];
-					foreach (JArray position2 in (JArray)data2[1])
+					JArray data = (JArray)action[1];
+					Type blockType = (Type)(int)data[0];
+					foreach (JArray position in (JArray)data[1])
 					{
-						YieldInstruction waitForSeconds2 = new WaitForSeconds(0.05f);
-						GridBlock gridBlock = TenTenReplayScene.Singleton.Grid.GetBlockXY((int)position2[0], (int)position2[1]);
+						YieldInstruction waitForSeconds = new WaitForSeconds(0.05f);
+						GridBlock gridBlock = TenTenReplayScene.Singleton.Grid.GetBlockXY((int)position[0], (int)position[1]);
 						gridBlock.SetBackgroundVisible(true);
 						gridBlock.SetType(blockType, Color.white, Explosion: false, 0f, Tween: true);
 						gridBlock.SetVisibility(false);
 						yield return null;
 						gridBlock.SetVisibility(true);
-						yield return waitForSeconds2;
+						yield return waitForSeconds;
 					}
 					yield return Game.GetInstance().StartCoroutine(TakeScreenshot());
 				}
@@ -349,10 +349,10 @@ public class TenTenReplay
 						{
 							for (int x = 0; x < 10; x++)
 							{
-								GridBlock gridBlock2 = TenTenReplayScene.Singleton.Grid.GetBlockXY(x, lineIndex);
-								if (gridBlock2 != null)
+								GridBlock gridBlock = TenTenReplayScene.Singleton.Grid.GetBlockXY(x, lineIndex);
+								if (gridBlock != null)
 								{
-									gridBlock2.SetType(Type.NONE, Color.white, Explosion: false, 0f, Tween: false);
+									gridBlock.SetType(Type.NONE, Color.white, Explosion: false, 0f, Tween: false);
 								}
 								yield return Game.GetInstance().StartCoroutine(TakeScreenshot());
 							}
@@ -360,12 +360,12 @@ public class TenTenReplay
 					}
 					else
 					{
-						for (int i2 = 0; i2 < 10; i2++)
+						for (int y = 0; y < 10; y++)
 						{
-							GridBlock gridBlock3 = TenTenReplayScene.Singleton.Grid.GetBlockXY(lineIndex, i2);
-							if (gridBlock3 != null)
+							GridBlock gridBlock = TenTenReplayScene.Singleton.Grid.GetBlockXY(lineIndex, y);
+							if (gridBlock != null)
 							{
-								gridBlock3.SetType(Type.NONE, Color.white, Explosion: false, 0f, Tween: false);
+								gridBlock.SetType(Type.NONE, Color.white, Explosion: false, 0f, Tween: false);
 							}
 							yield return Game.GetInstance().StartCoroutine(TakeScreenshot());
 						}
