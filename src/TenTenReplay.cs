@@ -379,7 +379,7 @@ public class TenTenReplay
 				frameIndex++;
 				Texture2D[] frames = GIF.GetFrames();
 				OnFrameReady(frameIndex, (frames.Length > 0) ? frames[frames.Length - 1] : null, frameIndex == framesCount);
-				OnProgress((float)frameIndex * 30f / (float)framesCount);
+				OnProgress(frameIndex * 30f / framesCount);
 				yield return null;
 				lastAction = type;
 			}
