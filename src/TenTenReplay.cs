@@ -165,19 +165,19 @@ public class TenTenReplay
 		Init();
 		yield return Game.GetInstance().StartCoroutine(CheckScoreQueue());
 
-		foreach (List<GridBlock> list in strings)
+		foreach (List<GridBlock> line in strings)
 		{
 			RemoveLineDirection direction = RemoveLineDirection.NONE;
 			int lineIndex = 0;
-			if (list[0].GetX() == list[1].GetX())
+			if (line[0].GetX() == line[1].GetX())
 			{
 				direction = RemoveLineDirection.VERTICAL;
-				lineIndex = list[0].GetX();
+				lineIndex = line[0].GetX();
 			}
-			if (list[0].GetY() == list[1].GetY())
+			if (line[0].GetY() == line[1].GetY())
 			{
 				direction = RemoveLineDirection.HORIZONTAL;
-				lineIndex = list[0].GetY();
+				lineIndex = line[0].GetY();
 			}
 			if (direction != RemoveLineDirection.NONE)
 			{
