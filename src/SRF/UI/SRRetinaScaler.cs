@@ -39,17 +39,17 @@ namespace SRF.UI
 
 		private void Start()
 		{
-			float num = Screen.dpi;
+			float dpi = Screen.dpi;
 			// Screen.dpi is 0 when unknown, so such devices keep their scaling; with the defaults
 			// a 326 DPI screen passes 250 and a scale factor of 1 becomes 2.
-			if (!(num <= 0f) && num > (float)ThresholdDpi)
+			if (!(dpi <= 0f) && dpi > ThresholdDpi)
 			{
-				CanvasScaler component = GetComponent<CanvasScaler>();
-				component.uiScaleMode = CanvasScaler.ScaleMode.ConstantPixelSize;
-				component.scaleFactor *= RetinaScale;
+				CanvasScaler canvasScaler = GetComponent<CanvasScaler>();
+				canvasScaler.uiScaleMode = CanvasScaler.ScaleMode.ConstantPixelSize;
+				canvasScaler.scaleFactor *= RetinaScale;
 				if (_disablePixelPerfect)
 				{
-					base.GetComponent<Canvas>().pixelPerfect = false;
+					GetComponent<Canvas>().pixelPerfect = false;
 				}
 			}
 		}
