@@ -23,8 +23,8 @@ namespace SRF.UI
 		{
 			// The key's index in _keys selects the style at the same index in _styles; a duplicate
 			// key yields its first entry, and a key found nowhere in the chain yields null.
-			int num = _keys.IndexOf(key);
-			if (num < 0)
+			int index = _keys.IndexOf(key);
+			if (index < 0)
 			{
 				if (searchParent && Parent != null)
 				{
@@ -32,7 +32,7 @@ namespace SRF.UI
 				}
 				return null;
 			}
-			return _styles[num];
+			return _styles[index];
 		}
 	}
 }
