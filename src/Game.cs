@@ -195,8 +195,8 @@ public class Game : MonoBehaviour {
 	void Update() {
 		if( Application.platform == RuntimePlatform.IPhonePlayer || Application.platform == RuntimePlatform.Android ){
 			int validTouch = 0;
-			foreach (Touch obj in Input.touches) {
-				if (obj.phase != TouchPhase.Ended && obj.phase != TouchPhase.Canceled) {
+			foreach (Touch touch in Input.touches) {
+				if (touch.phase != TouchPhase.Ended && touch.phase != TouchPhase.Canceled) {
 					validTouch++;
 				}
 			}
