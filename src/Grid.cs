@@ -131,7 +131,7 @@ public class Grid : MonoBehaviour {
 			}
 		}
 
-		int i2 = 0;
+		int clearedLines = 0;
 		foreach(int index in rows2Clear){
 			for(int i = 0; i < gridWidth; i++){
 				if(board[i,index] != null){
@@ -141,8 +141,8 @@ public class Grid : MonoBehaviour {
 					board[i,index] = null;
 				}
 			}
-			i2++;
-			Game.current.addScore((int)(i2 * gridWidth) , true);
+			clearedLines++;
+			Game.current.addScore((int)(clearedLines * gridWidth) , true);
 		}
 		foreach(int index in cols2Clear){
 			for(int i = 0; i < gridHeight; i++){
@@ -153,8 +153,8 @@ public class Grid : MonoBehaviour {
 					board[index,i] = null;
 				}
 			}
-			i2++;
-			Game.current.addScore((int)(i2 * gridHeight) , true);
+			clearedLines++;
+			Game.current.addScore((int)(clearedLines * gridHeight) , true);
 		}
 		return true;
 	}
