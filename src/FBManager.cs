@@ -192,8 +192,8 @@ public class FBManager
 		if (!String.IsNullOrEmpty(result.Error))
 			return;
 		GraphScoreResponse gsr = JsonReader.Deserialize<GraphScoreResponse>(result.Text);
-		List<GraphScoreResponse.GraphScore> llist = gsr.data;
-		foreach(GraphScoreResponse.GraphScore sc in llist)
+		List<GraphScoreResponse.GraphScore> scores = gsr.data;
+		foreach(GraphScoreResponse.GraphScore sc in scores)
 		{
 			if(setUserScore(sc.user.id, sc.score) == false)
 			{
@@ -205,7 +205,7 @@ public class FBManager
 		for(int i = friends.Count -1 ; i >= 0 ; i--) {
 			bool found = false;
 			FBFriend f = friends[i];
-			foreach(GraphScoreResponse.GraphScore sc in llist)
+			foreach(GraphScoreResponse.GraphScore sc in scores)
 			{
 				if(sc.user.id == f.fuid) {
 					found = true;
