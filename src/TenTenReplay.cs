@@ -124,8 +124,7 @@ public class TenTenReplay
 				Block[] blocks = piece.GetBlocks();
 				Type blockType = blocks[0].GetBlockType();
 				List<int[]> positions = new List<int[]>();
-				Block[] array = blocks;
-				foreach (Block block in array)
+				foreach (Block block in blocks)
 				{
 					positions.Add(new int[2] { block.GetX(), block.GetY() });
 				}
@@ -153,8 +152,7 @@ public class TenTenReplay
 
 		Type type = blocks[0].GetBlockType();
 		List<int[]> positions = new List<int[]>();
-		Block[] array = blocks;
-		foreach (Block block in array)
+		foreach (Block block in blocks)
 		{
 			positions.Add(new int[2] { block.GetX(), block.GetY() });
 		}
@@ -167,19 +165,19 @@ public class TenTenReplay
 		Init();
 		yield return Game.GetInstance().StartCoroutine(CheckScoreQueue());
 
-		foreach (List<GridBlock> list in strings)
+		foreach (List<GridBlock> line in strings)
 		{
 			RemoveLineDirection direction = RemoveLineDirection.NONE;
 			int lineIndex = 0;
-			if (list[0].GetX() == list[1].GetX())
+			if (line[0].GetX() == line[1].GetX())
 			{
 				direction = RemoveLineDirection.VERTICAL;
-				lineIndex = list[0].GetX();
+				lineIndex = line[0].GetX();
 			}
-			if (list[0].GetY() == list[1].GetY())
+			if (line[0].GetY() == line[1].GetY())
 			{
 				direction = RemoveLineDirection.HORIZONTAL;
-				lineIndex = list[0].GetY();
+				lineIndex = line[0].GetY();
 			}
 			if (direction != RemoveLineDirection.NONE)
 			{
@@ -320,24 +318,24 @@ public class TenTenReplay
 				else if (type == ActionType.PIECE_TRAY_REMOVE)
 				{
 					int pieceIndex = (int)action[1];
-					TenTenReplayScene scene2 = TenTenReplayScene.Singleton;
-					scene2.Pieces[pieceIndex].Clear();
+					TenTenReplayScene scene = TenTenReplayScene.Singleton;
+					scene.Pieces[pieceIndex].Clear();
 					yield return Game.GetInstance().StartCoroutine(TakeScreenshot());
 				}
 				else if (type == ActionType.ADD_BLOCKS)
 				{
-					JArray data2 = (JArray)action[1];
-					Type blockType = (Type)(int)data2[0];
-					foreach (JArray position2 in (JArray)data2[1])
+					JArray data = (JArray)action[1];
+					Type blockType = (Type)(int)data[0];
+					foreach (JArray position in (JArray)data[1])
 					{
-						YieldInstruction waitForSeconds2 = new WaitForSeconds(0.05f);
-						GridBlock gridBlock = TenTenReplayScene.Singleton.Grid.GetBlockXY((int)position2[0], (int)position2[1]);
+						YieldInstruction waitForSeconds = new WaitForSeconds(0.05f);
+						GridBlock gridBlock = TenTenReplayScene.Singleton.Grid.GetBlockXY((int)position[0], (int)position[1]);
 						gridBlock.SetBackgroundVisible(true);
 						gridBlock.SetType(blockType, Color.white, Explosion: false, 0f, Tween: true);
 						gridBlock.SetVisibility(false);
 						yield return null;
 						gridBlock.SetVisibility(true);
-						yield return waitForSeconds2;
+						yield return waitForSeconds;
 					}
 					yield return Game.GetInstance().StartCoroutine(TakeScreenshot());
 				}
@@ -351,10 +349,10 @@ public class TenTenReplay
 						{
 							for (int x = 0; x < 10; x++)
 							{
-								GridBlock gridBlock2 = TenTenReplayScene.Singleton.Grid.GetBlockXY(x, lineIndex);
-								if (gridBlock2 != null)
+								GridBlock gridBlock = TenTenReplayScene.Singleton.Grid.GetBlockXY(x, lineIndex);
+								if (gridBlock != null)
 								{
-									gridBlock2.SetType(Type.NONE, Color.white, Explosion: false, 0f, Tween: false);
+									gridBlock.SetType(Type.NONE, Color.white, Explosion: false, 0f, Tween: false);
 								}
 								yield return Game.GetInstance().StartCoroutine(TakeScreenshot());
 							}
@@ -362,12 +360,12 @@ public class TenTenReplay
 					}
 					else
 					{
-						for (int i2 = 0; i2 < 10; i2++)
+						for (int y = 0; y < 10; y++)
 						{
-							GridBlock gridBlock3 = TenTenReplayScene.Singleton.Grid.GetBlockXY(lineIndex, i2);
-							if (gridBlock3 != null)
+							GridBlock gridBlock = TenTenReplayScene.Singleton.Grid.GetBlockXY(lineIndex, y);
+							if (gridBlock != null)
 							{
-								gridBlock3.SetType(Type.NONE, Color.white, Explosion: false, 0f, Tween: false);
+								gridBlock.SetType(Type.NONE, Color.white, Explosion: false, 0f, Tween: false);
 							}
 							yield return Game.GetInstance().StartCoroutine(TakeScreenshot());
 						}
@@ -381,7 +379,7 @@ public class TenTenReplay
 				frameIndex++;
 				Texture2D[] frames = GIF.GetFrames();
 				OnFrameReady(frameIndex, (frames.Length > 0) ? frames[frames.Length - 1] : null, frameIndex == framesCount);
-				OnProgress((float)frameIndex * 30f / (float)framesCount);
+				OnProgress(frameIndex * 30f / framesCount);
 				yield return null;
 				lastAction = type;
 			}
