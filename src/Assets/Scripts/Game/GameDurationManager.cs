@@ -138,7 +138,7 @@ namespace Assets.Scripts.Game
         DurationState GetSavedState()
         {
             DurationState state = DurationState.NOT_RUNNING;
-            int savedState = (int)GameServices.GetDB().GetInt(GAME_DURATION_LAST_STATE, -1);
+            int savedState = GameServices.GetDB().GetInt(GAME_DURATION_LAST_STATE, -1);
             if (savedState != -1)
             {
                 state = (DurationState)savedState;

@@ -82,7 +82,7 @@ namespace Assets.Scripts.Game.Component.Pieces
                 _currentPieces[i].transform.localScale = new Vector3(_cubeScale, _cubeScale, 1);
                 _currentPieces[i].transform.localPosition = new Vector3(_pos[i] + 10, 0, 0);
 
-                LeanTween.moveLocalX(_currentPieces[i].gameObject, _currentPieces[i].transform.localPosition.x - 10, 0.17f + ((float)i)*0.1f).setEase(
+                LeanTween.moveLocalX(_currentPieces[i].gameObject, _currentPieces[i].transform.localPosition.x - 10, 0.17f + i*0.1f).setEase(
                     LeanTweenType.easeOutCirc);
 
                 // Set starting position so that Piece can return to it when dropped

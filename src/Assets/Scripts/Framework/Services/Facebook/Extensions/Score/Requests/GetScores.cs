@@ -33,7 +33,7 @@ namespace Assets.Scripts.Framework.Services.Facebook.Extensions.Score.Requests
                 // Each data entry holds a score and a user object, and the user's id becomes the
                 // key. An empty data list yields an empty map, which is still passed to the
                 // success callback.
-                for (int i = 0; i < ((ICollection) dataIList).Count; i++)
+                for (int i = 0; i < dataIList.Count; i++)
                 {
                     var scoreIDict = (IDictionary) dataIList[i];
                     var userIDict = (IDictionary) scoreIDict["user"];
