@@ -244,8 +244,8 @@ namespace Assets.Scripts.Game
         {
             Debug.Log("[Currently staring new game.");
             bool hasLastGameData = GetLastBoardGameData() != null;
-            bool done = didRestart ? true : hasLastGameData ? false : true;
-            StartGame(parameters,hasLastGameData ? GetLastBoardGameData() : GameServices.GetGameSettings().GetDefaultGameData(), done);
+            bool newGame = didRestart ? true : hasLastGameData ? false : true;
+            StartGame(parameters,hasLastGameData ? GetLastBoardGameData() : GameServices.GetGameSettings().GetDefaultGameData(), newGame);
         }
 
         void EndGame(bool back = false, bool gameOver = false, bool didRestart = false)
@@ -283,15 +283,15 @@ namespace Assets.Scripts.Game
             return _board;
         }
 
-        void OnUserEndGame(string iEventType, Dictionary<string, object> obj)
+        void OnUserEndGame(string iEventType, Dictionary<string, object> iEventPayload)
         {
             if (!IsCurrentlyInGameMode())
             {
                 return;
             }
 
-            bool back = obj.ContainsKey("back") ? (bool)obj["back"] : false;
-            bool gameOver = obj.ContainsKey("gameOver") ? (bool)obj["gameOver"] : false;
+            bool back = iEventPayload.ContainsKey("back") ? (bool)iEventPayload["back"] : false;
+            bool gameOver = iEventPayload.ContainsKey("gameOver") ? (bool)iEventPayload["gameOver"] : false;
             EndGame(back, gameOver);
         }
         
