@@ -381,19 +381,19 @@ namespace Assets.Scripts.Game
         private bool IsContinueAllowed()
         {
             GridBlock[][] blocks = _grid.GetGridBlocks();
-            float n = 0;
-            float p = 0;
+            float cellCount = 0;
+            float filledCount = 0;
             long duration = durationManager.GetTotalGameDuration();
 
             for (int i = 0; i < blocks.Length; i++)
             {
                 for (int j = 0; j < blocks[i].Length; j++)
                 {
-                    n++;
+                    cellCount++;
                     GridBlock block = blocks[i][j];
                     if (block.GetBlockType() != Component.Blocks.Type.Empty)
                     {
-                        ++p;
+                        ++filledCount;
                     }
                 }
             }
@@ -402,7 +402,7 @@ namespace Assets.Scripts.Game
             // The continue is part of the star system: only there does the panel get this board and
             // the rewarded video's reward reach it (InitComponents, UIManager.Init).
             return GameServices.GetGameConfig().GetInt("StarSystemEnabled") == 1 &&
-                   p / n >= 0.5 && _scoreController.GetScore() >= 300 &&
+                   filledCount / cellCount >= 0.5 && _scoreController.GetScore() >= 300 &&
                    GameServices.GetAdvertising().CanShowRewardedVideo("REWARDED_VID") &&
                    !usedRvContinue && (activateRewardedPlayButton == "rewardedCheckmark" || activateRewardedPlayButton == "rewardedPlaybutton");
         }
