@@ -34,9 +34,9 @@ namespace Assets.Scripts.Game.Component.Controllers
 
         private void OnLineDestroy(Event anEvent)
         {
-            var rowCount = (List<List<GridBlock>>) anEvent.Data["strings"];
+            var rows = (List<List<GridBlock>>) anEvent.Data["strings"];
 
-            switch (rowCount.Count)
+            switch (rows.Count)
             {
                 case 1:
                     break;

@@ -63,7 +63,7 @@ namespace Assets.Scripts.Game.Component.Controllers
             var combo = 0;
             var points = rows.Count * 10;
 
-            foreach (var block in rows)
+            foreach (var row in rows)
             {
                 points += combo * 10;
                 combo += 1;
