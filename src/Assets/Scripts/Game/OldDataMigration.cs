@@ -218,9 +218,9 @@ namespace Assets.Scripts.Game
                     // game is started from it.
                     if (gameString.Trim().Length > 0)
                     {
-                        var array = gameString.Split('|');
-                        gameData.StartingScore = Int32.Parse(array[0]);
-                        var blocks = array[1].Split(',');
+                        var parts = gameString.Split('|');
+                        gameData.StartingScore = Int32.Parse(parts[0]);
+                        var blocks = parts[1].Split(',');
                         int k = 0;
                         // Cells are read row by row: k = i * 10 + j, so cell 23 becomes row 2,
                         // column 3. Empty cells add no block but still advance k.
@@ -237,15 +237,15 @@ namespace Assets.Scripts.Game
                             }
                         }
 
-                        for(int i=2;i<array.Length;++i)
+                        for(int i=2;i<parts.Length;++i)
                         {
                             // Each entry has the form "patterns&color:index:count": the part
                             // before the first ':' splits on '&' into comma-separated patterns and
                             // a saved color (an old color name or a hex color).
-                            var piece = array[i].Split(':');
-                            var ct = piece[0].Split('&');
-                            var type = OldColorToType(OldColorName(ct[1]));
-                            var blockMaps = ct[0].Split(',');
+                            var piece = parts[i].Split(':');
+                            var patternsAndColor = piece[0].Split('&');
+                            var type = OldColorToType(OldColorName(patternsAndColor[1]));
+                            var blockMaps = patternsAndColor[0].Split(',');
 
                             // Uses the pattern at position piece[1] when it is in range, otherwise
                             // the first one; with three patterns and piece[1] = 5 the first
