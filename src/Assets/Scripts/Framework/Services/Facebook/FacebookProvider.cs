@@ -132,8 +132,8 @@ namespace Assets.Scripts.Framework.Services.Facebook {
       new GetMe(OnSelfRetrieved, OnError);
     }
 
-    private void OnSelfRetrieved(FBUser obj) {
-      _self = obj;
+    private void OnSelfRetrieved(FBUser self) {
+      _self = self;
       LoadFriends();
     }
 
@@ -145,8 +145,8 @@ namespace Assets.Scripts.Framework.Services.Facebook {
       Debug.LogError("There was an error in Facebook Provider.");
     }
 
-    private void OnFriendsCompleted(FBUser[] obj) {
-      _friends = obj;
+    private void OnFriendsCompleted(FBUser[] friends) {
+      _friends = friends;
       TriggerListeners(FacebookEvent.LOGGED_IN);
     }
 

@@ -95,15 +95,15 @@ namespace Assets.Scripts.Framework.Services.Facebook.Extensions.Score {
       // include self?
       if (includeSelf) {
         // add myself to list of friends
-        var newSelf = new FBUser[friends.Length + 1];
+        var friendsWithSelf = new FBUser[friends.Length + 1];
 
         for (var i = 0; i < friends.Length; i++) {
-          newSelf[i] = friends[i];
+          friendsWithSelf[i] = friends[i];
         }
 
-        newSelf[newSelf.Length - 1] = fbProvider.GetMe();
+        friendsWithSelf[friendsWithSelf.Length - 1] = fbProvider.GetMe();
 
-        friends = newSelf;
+        friends = friendsWithSelf;
       }
 
       // first, check to see if we have every single friend cached
