@@ -235,7 +235,7 @@ namespace Assets.Scripts.Framework.Services.Analytics.Implementations.Omniata
 
         public Dictionary<string, string> GetSummary()
         {
-            var d = new Dictionary<string, string>
+            var summary = new Dictionary<string, string>
                 {
                     {"UserUniqueId", UserUniqueId},
                     {"SessionNumber", _sessionNumber.ToString()},
@@ -245,10 +245,10 @@ namespace Assets.Scripts.Framework.Services.Analytics.Implementations.Omniata
             // Time elapsed from this session's start to the call, so each event reports how far
             // into the session it happened.
             long sessionTime = Util.Util.GetTime() - _sessionStart;
-            d.Add("SessionTime", sessionTime.ToString());
-            d.Add("ApplicationVersion", 37.ToString());
-            d.Add("SelectedTheme", ServiceLocator.GetThemeService().GetCurrentTheme().ToString());
-            return d;
+            summary.Add("SessionTime", sessionTime.ToString());
+            summary.Add("ApplicationVersion", 37.ToString());
+            summary.Add("SelectedTheme", ServiceLocator.GetThemeService().GetCurrentTheme().ToString());
+            return summary;
         }
 
 
