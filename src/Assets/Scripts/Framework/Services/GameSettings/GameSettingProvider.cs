@@ -34,12 +34,10 @@ namespace Assets.Scripts.Framework.Services.GameSettings {
     }
 
     public GameData GetDefaultGameData() {
-      var gameData = new GameData {
+      return new GameData {
         Pieces = _pieceDatas,
         InitialBlocks = new InitialBlock[0]
       };
-
-      return gameData;
     }
 
     public void SaveGame(GameData gameData, bool flush = true) {

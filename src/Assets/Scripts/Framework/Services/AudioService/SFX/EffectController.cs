@@ -57,9 +57,7 @@ namespace Assets.Scripts.Framework.Services.AudioService.SFX
         public static EffectPlayer NewPlayer()
         {
             var go = new GameObject("EffectPlayer");
-            var player = go.AddComponent<EffectPlayer>();
-
-            return player;
+            return go.AddComponent<EffectPlayer>();
         }
 
         public void PlayEffect(Effect effect)
