@@ -10,7 +10,7 @@ namespace BrataRen.Framework.Core.GGREST
 		public static void DoRESTPost<REQUEST_TYPE, RESPONSE_TYPE>(AdapterConfig i_adapterConfig, string i_endpoint, REQUEST_TYPE i_request, Action<RESPONSE_TYPE, string> i_successResponseHandler, Action<GGRESTErrorResponse, string> i_errorResponseHandler) where REQUEST_TYPE : GGRESTBaseRequest where RESPONSE_TYPE : GGRESTBaseResponse
 		{
 			if (i_adapterConfig == null || !i_adapterConfig.Validate() || i_request == null || i_successResponseHandler == null || i_errorResponseHandler == null)
-				throw GGExceptionHelper.CreateException(10006, typeof(GGRESTAdapterHelper), "none");
+				throw GGExceptionHelper.CreateException(GGCoreErrors.PARAMETERS_CANNOT_BE_VALIDATED, typeof(GGRESTAdapterHelper), "none");
 
 			//1. Fix platform
 			GGRESTUtils.FixRequestPlatform(i_request);
