@@ -73,13 +73,13 @@ namespace BrataRen.Framework.Logger
 		/// <param name="i_rule">The filter rule in String format.</param>
 		public Boolean SetFilterRule(String i_rule)
 		{
-			Dictionary<LogLevel, Boolean> d = LoggerRuleProcessor.GetAffectedLogLevelsByRule(i_rule, category);
+			Dictionary<LogLevel, Boolean> affectedLogLevels = LoggerRuleProcessor.GetAffectedLogLevelsByRule(i_rule, category);
 
-			int len = d.Count;
+			int len = affectedLogLevels.Count;
 			if(len > 0) { 
 				for(int i = 0; i < len; i++ ) { 
-					SetEnabled(d.ElementAt(i).Key, d.ElementAt(i).Value);					
-					UnityEngine.Debug.Log("[Category] Setting Log Level: " + d.ElementAt(i).Key.ToString() + " -> " + (d.ElementAt(i).Value ? "YES" : "NO"));
+					SetEnabled(affectedLogLevels.ElementAt(i).Key, affectedLogLevels.ElementAt(i).Value);					
+					UnityEngine.Debug.Log("[Category] Setting Log Level: " + affectedLogLevels.ElementAt(i).Key.ToString() + " -> " + (affectedLogLevels.ElementAt(i).Value ? "YES" : "NO"));
 				}
 				return true;
 			}
