@@ -107,16 +107,16 @@ namespace BrataRen.Framework.Core.App
                 versionChangeRecord.ToVersion = GGApp.AppVersion;
                 versionChangeRecord.Index = 1;
 
-                var tackData = new VersionTrackData();
-                tackData.CurrentIndex = 1;
-                tackData.LastTrackedBuildNumber = GGApp.AppBuildNumber;
-                tackData.LastTrackedVersion = GGApp.AppVersion;
-                tackData.VersionChangeHistory = new List<VersionChangeRecord>() { versionChangeRecord };
+                var trackData = new VersionTrackData();
+                trackData.CurrentIndex = 1;
+                trackData.LastTrackedBuildNumber = GGApp.AppBuildNumber;
+                trackData.LastTrackedVersion = GGApp.AppVersion;
+                trackData.VersionChangeHistory = new List<VersionChangeRecord>() { versionChangeRecord };
 
-                data = JsonConvert.SerializeObject(tackData);
+                data = JsonConvert.SerializeObject(trackData);
 
                 persistencyService.SetString(GGAppVersionTracker.PERSISTENCY__CORE_APP_VERSION_TRACK_DATA, data, true);
-                GGAppVersionTracker.TrackData = tackData;
+                GGAppVersionTracker.TrackData = trackData;
 
                 logger.Info("Version change tracked: " + JsonConvert.SerializeObject(versionChangeRecord));
 
