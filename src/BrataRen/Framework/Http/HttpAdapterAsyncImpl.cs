@@ -66,10 +66,8 @@ namespace BrataRen.Framework.Http
         /// <param name="i_url"></param>
         /// <returns></returns>
         public async System.Threading.Tasks.Task<HttpResponseMessage> Get(string i_url) {
-            HttpResponseMessage responseMessage;
             try {
-                responseMessage = await HttpAdapterAsyncImpl.client.GetAsync(i_url);
-                return responseMessage;
+                return await HttpAdapterAsyncImpl.client.GetAsync(i_url);
             } catch (Exception e) {
                 throw GGExceptionHelper.CreateException(GGCoreErrors.HTTP_ADAPTER_EXCEPTION, e);
             }
@@ -83,8 +81,6 @@ namespace BrataRen.Framework.Http
         /// <param name="i_headers"></param>
         /// <returns></returns>
         public async System.Threading.Tasks.Task<HttpResponseMessage> Post(string i_url, byte[] i_payload, Dictionary<string, string> i_headers = null) {
-            HttpResponseMessage responseMessage;
-
             var data = new ByteArrayContent(i_payload);
             var reqMessage = new HttpRequestMessage(HttpMethod.Post, i_url) { Content = data };
 
@@ -95,8 +91,7 @@ namespace BrataRen.Framework.Http
             }
 
             try {
-                responseMessage = await HttpAdapterAsyncImpl.client.SendAsync(reqMessage);
-                return responseMessage;
+                return await HttpAdapterAsyncImpl.client.SendAsync(reqMessage);
             } catch (Exception e) {
                 throw GGExceptionHelper.CreateException(GGCoreErrors.HTTP_ADAPTER_EXCEPTION, e);
             }
@@ -110,8 +105,6 @@ namespace BrataRen.Framework.Http
         /// <param name="i_headers"></param>
         /// <returns></returns>
         public async System.Threading.Tasks.Task<HttpResponseMessage> Put(string i_url, byte[] i_payload, Dictionary<string, string> i_headers = null) {
-            HttpResponseMessage responseMessage;
-
             var data = new ByteArrayContent(i_payload);
             var reqMessage = new HttpRequestMessage(HttpMethod.Put, i_url) { Content = data };
 
@@ -122,8 +115,7 @@ namespace BrataRen.Framework.Http
             }
 
             try {
-                responseMessage = await HttpAdapterAsyncImpl.client.SendAsync(reqMessage);
-                return responseMessage;
+                return await HttpAdapterAsyncImpl.client.SendAsync(reqMessage);
             } catch (Exception e) {
                 throw GGExceptionHelper.CreateException(GGCoreErrors.HTTP_ADAPTER_EXCEPTION, e);
             }
@@ -153,10 +145,8 @@ namespace BrataRen.Framework.Http
             }
 
             //SEND REQUEST..
-            HttpResponseMessage responseMessage;
             try {
-                responseMessage = await HttpAdapterAsyncImpl.client.SendAsync(reqMessage);
-                return responseMessage;
+                return await HttpAdapterAsyncImpl.client.SendAsync(reqMessage);
             } catch (Exception e) {
                 throw GGExceptionHelper.CreateException(GGCoreErrors.HTTP_ADAPTER_EXCEPTION, e);
             }
