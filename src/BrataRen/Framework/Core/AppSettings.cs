@@ -8,11 +8,8 @@ namespace BrataRen.Framework.Core
 		{
 			get
 			{
-				string ret = null;
 				AndroidJavaObject packageInfo = GetPackageInfo();
-				ret = packageInfo.Get<string>("versionName");
-
-				return ret;
+				return packageInfo.Get<string>("versionName");
 			}
 		}
 
@@ -20,11 +17,8 @@ namespace BrataRen.Framework.Core
 		{
 			get
 			{
-				int ret = 0;
 				AndroidJavaObject packageInfo = GetPackageInfo();
-				ret = packageInfo.Get<int>("versionCode");
-
-				return ret;
+				return packageInfo.Get<int>("versionCode");
 			}
 		}
 
@@ -32,9 +26,7 @@ namespace BrataRen.Framework.Core
 		{
 			get
 			{
-				int ret = 0;
-
-				return ret;
+				return 0;
 			}
 
 			set
@@ -46,10 +38,7 @@ namespace BrataRen.Framework.Core
 		{
 			get
 			{
-				string ret = string.Empty;
-				ret = GetPackageInfo().Get<string>("packageName");
-
-				return ret;
+				return GetPackageInfo().Get<string>("packageName");
 			}
 		}
 
@@ -61,11 +50,9 @@ namespace BrataRen.Framework.Core
 			AndroidJavaObject context = currentActivity.Call<AndroidJavaObject>("getApplicationContext");
 			AndroidJavaObject packageObject = context.Call<AndroidJavaObject>("getPackageManager");
 
-			var ret = packageObject.Call<AndroidJavaObject>("getPackageInfo",
+			return packageObject.Call<AndroidJavaObject>("getPackageInfo",
 															context.Call<string>("getPackageName"),
 															0);
-
-			return ret;
 		}
 
 		public static string CurrentLocale
