@@ -63,13 +63,13 @@ namespace BrataRen.Framework.Services.DataPolicy
         {
             if (persistenceService == null)
             {
-                aba.Critical("Service dependency did not work");
+                logger.Critical("Service dependency did not work");
                 return;
             }
 
             if (userService == null)
             {
-                aba.Critical("Service dependency did not work");
+                logger.Critical("Service dependency did not work");
                 return;
             }
 
@@ -122,7 +122,7 @@ namespace BrataRen.Framework.Services.DataPolicy
                 }
                 else
                 {
-                    aba.Critical("Internet is not reachable and DialogController is not instantiating.");
+                    logger.Critical("Internet is not reachable and DialogController is not instantiating.");
                 }
             }
             else if (dialogLoaded)
@@ -192,7 +192,7 @@ namespace BrataRen.Framework.Services.DataPolicy
 
             if (!context.ContainsData("GDPRClientService", "RollbackTimeScaleValue"))
             {
-                aba.Warning("Context has not been initialised with rollback time scale value. It will be set to 1f.");
+                logger.Warning("Context has not been initialised with rollback time scale value. It will be set to 1f.");
                 rollbackTimeScale = 1f;
             }
             else
@@ -216,14 +216,14 @@ namespace BrataRen.Framework.Services.DataPolicy
 
             if (originalObject == null)
             {
-                aba.Debug("No Resources found as " + prefabName);
+                logger.Debug("No Resources found as " + prefabName);
                 return false;
             }
 
             var dialogGO = Object.Instantiate(originalObject) as GameObject;
             if (dialogGO == null)
             {
-                aba.Debug("Cannot instantiate " + prefabName + " object.");
+                logger.Debug("Cannot instantiate " + prefabName + " object.");
                 return false;
             }
 
@@ -246,7 +246,7 @@ namespace BrataRen.Framework.Services.DataPolicy
 
                 if (!eventSystemInstantiationSucceed)
                 {
-                    aba.Critical("EventSystem is not exists in scene & we can't load our prefabbed EventSystem. UI won't be interactive.");
+                    logger.Critical("EventSystem is not exists in scene & we can't load our prefabbed EventSystem. UI won't be interactive.");
                 }
             }
 
@@ -268,7 +268,7 @@ namespace BrataRen.Framework.Services.DataPolicy
                 var isNetworkListChanged = isAdNetworksChanged();
                 showConsent = (isFirstTimeConsentAnswer && !hasBeenShown) || isNetworkListChanged;
 
-                aba.Debug("Consent Visibility Status Detection for EEA User: " + showConsent +
+                logger.Debug("Consent Visibility Status Detection for EEA User: " + showConsent +
                     " (First Time = " + isFirstTimeConsentAnswer +
                     ", Showed Once = " + hasBeenShown +
                     "), Is Ad Network List Changed : " + isNetworkListChanged);
@@ -333,7 +333,7 @@ namespace BrataRen.Framework.Services.DataPolicy
                             setTermsOfServiceStatusSynced(true);
                             syncConsentStatusIfNecessary();
                         },
-                        (response, text) => { aba.Warning("AcceptToSRESTRequest sync wasn't successfull."); });
+                        (response, text) => { logger.Warning("AcceptToSRESTRequest sync wasn't successfull."); });
                 }
                 else
                 {
@@ -716,7 +716,7 @@ namespace BrataRen.Framework.Services.DataPolicy
         {
             if (isConsentStatusSynced()) { return; }
 
-            aba.Debug("[GDPR] Syncing Consent Status : " + GetConsentStatus());
+            logger.Debug("[GDPR] Syncing Consent Status : " + GetConsentStatus());
 
             var consentStatus = GetConsentStatus();
             if (consentStatus == ConsentStatus.ACCEPT)
@@ -734,8 +734,8 @@ namespace BrataRen.Framework.Services.DataPolicy
                 };
                 
                 adapter.AcceptConsent(acceptConsentRequest,
-                                     (response, text) => { aba.Debug("[GDPR] Accept Consent Sync Succeed"); setConsentStatusSynced(true); },
-                                     (response, text) => { aba.Warning("AcceptConsent sync failed."); });
+                                     (response, text) => { logger.Debug("[GDPR] Accept Consent Sync Succeed"); setConsentStatusSynced(true); },
+                                     (response, text) => { logger.Warning("AcceptConsent sync failed."); });
             }
             else if (consentStatus == ConsentStatus.DENY)
             {
@@ -752,8 +752,8 @@ namespace BrataRen.Framework.Services.DataPolicy
                 };
 
                 adapter.DenyConsent(denyConsentRequest,
-                                               (response, text) => { aba.Debug("[GDPR] Deny Consent Sync Succeed"); setConsentStatusSynced(true); },
-                                               (response, text) => { aba.Warning("DenyConsent sync failed."); });
+                                               (response, text) => { logger.Debug("[GDPR] Deny Consent Sync Succeed"); setConsentStatusSynced(true); },
+                                               (response, text) => { logger.Warning("DenyConsent sync failed."); });
             }
         }
 
@@ -770,13 +770,13 @@ namespace BrataRen.Framework.Services.DataPolicy
 
             if (generatedAdNetworkList == null)
             {
-                aba.Debug("[GDPR] Generated network list is null");
+                logger.Debug("[GDPR] Generated network list is null");
                 return false;
             }
 
             if (String.IsNullOrEmpty(lastReadAdNetworkList))
             {
-                aba.Debug("[GDPR] Last read network list is empty");
+                logger.Debug("[GDPR] Last read network list is empty");
                 return true;
             }
 
@@ -798,11 +798,11 @@ namespace BrataRen.Framework.Services.DataPolicy
 
             if (generatedAdNetworkList == null)
             {
-                aba.Debug("[GDPR] Network list is null");
+                logger.Debug("[GDPR] Network list is null");
                 return;
             }
 
-            aba.Debug("[GDPR] Last read ad network list saved");
+            logger.Debug("[GDPR] Last read ad network list saved");
             setLastReadAdNetworkList(generatedAdNetworkList.text);
             setLastNetworkListCheckedAppVersion(GGApp.AppVersion);
         }
@@ -933,7 +933,7 @@ namespace BrataRen.Framework.Services.DataPolicy
         {
             if (analyticsService == null)
             {
-                aba.Critical("Service dependency did not work");
+                logger.Critical("Service dependency did not work");
                 return;
             }
 
