@@ -17,8 +17,7 @@ namespace BrataRen.Framework.Services.AudioService.SFX
         public static EffectPlayer NewPlayer()
         {
             GameObject go = new GameObject("EffectPlayer");
-            EffectPlayer player = go.AddComponent<EffectPlayer>();
-            return player;
+            return go.AddComponent<EffectPlayer>();
         }
 
         public void PlayEffect(string effect)

@@ -34,8 +34,7 @@ namespace BrataRen.Framework.Services.DataPolicy.Localization
 
         public string GetPhrase(string phraseKey)
         {
-            string msg = phraseMap.ContainsKey(phraseKey) ? phraseMap[phraseKey] : "{" + phraseKey + "}";
-            return msg;
+            return phraseMap.ContainsKey(phraseKey) ? phraseMap[phraseKey] : "{" + phraseKey + "}";
         }
 
         public string GetPhrase(string phraseKey, params object[] parameters)
