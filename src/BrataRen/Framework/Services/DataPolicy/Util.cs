@@ -10,8 +10,8 @@ namespace BrataRen.Framework.Services.DataPolicy {
         public static string MarkDownToTextMeshProRichText(string markdownText) {
             CommonMarkSettings.Default.OutputDelegate = (doc, output, settings) => new TextMeshProFormatter(output, settings).WriteDocument(doc);
 
-            string trimmedText = CommonMarkConverter.Convert(markdownText);
-            return trimmedText.Trim();
+            string richText = CommonMarkConverter.Convert(markdownText);
+            return richText.Trim();
         }
 
         public static bool IsEEAUser(string currentLocale = null) { 
