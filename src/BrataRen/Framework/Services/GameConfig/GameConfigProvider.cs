@@ -20,21 +20,21 @@ namespace BrataRen.Framework.Services.GameConfig
         
         private static readonly Dictionary<string, object> _defaults = new Dictionary<string, object>()
     {
-        {"TrashCan", (int) 0},
-        {"StarSystemEnabled", (int) 0},
-        {"Social", (int) 0},
-        {"VideoCPM", (int) 15},
-        {"IntersCPM", (int) 3},
-        {"ThemePriceVariant", (int) 1},
-        {"Themes", (int) 1},
+        {"TrashCan", 0},
+        {"StarSystemEnabled", 0},
+        {"Social", 0},
+        {"VideoCPM", 15},
+        {"IntersCPM", 3},
+        {"ThemePriceVariant", 1},
+        {"Themes", 1},
 
-        {"StarRewardPerAdVideo", (int) 15},
-        {"IngameScorePerStar", (int) 100},
-        {"StarTier1Cost", (int) 250},
-        {"StarTier2Cost", (int) 500},
-        {"StarTier3Cost", (int) 1000},
-        {"StarTier4Cost", (int) 2000},
-        {"StarTier5Cost", (int) 3000},
+        {"StarRewardPerAdVideo", 15},
+        {"IngameScorePerStar", 100},
+        {"StarTier1Cost", 250},
+        {"StarTier2Cost", 500},
+        {"StarTier3Cost", 1000},
+        {"StarTier4Cost", 2000},
+        {"StarTier5Cost", 3000},
         {"Inter_key", ""},
         {"RewardedContinue_key", ""}
     };
