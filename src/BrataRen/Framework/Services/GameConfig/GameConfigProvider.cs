@@ -76,7 +76,7 @@ namespace BrataRen.Framework.Services.GameConfig
         public void GetPersistedABTestValues()
         {
            
-            var InstanceStatedDict = new Dictionary<string, object>();
+            var persistedValues = new Dictionary<string, object>();
             foreach(var de in _defaults)
             {
                 if (_defaultsTypes[de.Key] == typeof(int))
@@ -84,7 +84,7 @@ namespace BrataRen.Framework.Services.GameConfig
                     var readValue = _persist.GetInt(de.Key, (int)de.Value);
                     if(readValue != (int)de.Value)
                     {
-                       InstanceStatedDict[de.Key] = readValue;
+                       persistedValues[de.Key] = readValue;
                     }
                      
                 }
@@ -93,15 +93,15 @@ namespace BrataRen.Framework.Services.GameConfig
                         var readValue = _persist.GetString(de.Key, de.Value.ToString());
                         if (readValue != (string)de.Value)
                         {
-                            InstanceStatedDict[de.Key] = readValue;
+                            persistedValues[de.Key] = readValue;
                         }
                 } 
             }
 
-            if(InstanceStatedDict.Count > 0)
+            if(persistedValues.Count > 0)
             {
                 _abTest = new Dictionary<string, object>();
-                foreach(var kvp in InstanceStatedDict)
+                foreach(var kvp in persistedValues)
                 {
                     _abTest[kvp.Key] = kvp.Value;
                 }
