@@ -16,8 +16,8 @@ namespace BrataRen.Framework.Services.GameSettings
 
         public void Awake()
         {
-            TextAsset noiseImage = Resources.Load<TextAsset>("Services/GameSettings/Pieces");
-            PDataWrapper wrapper = Json.Deserialize<PDataWrapper>(noiseImage.text);
+            TextAsset piecesAsset = Resources.Load<TextAsset>("Services/GameSettings/Pieces");
+            PDataWrapper wrapper = Json.Deserialize<PDataWrapper>(piecesAsset.text);
 
             PData[] pDatas = wrapper.PieceDatas;
 
@@ -42,14 +42,13 @@ namespace BrataRen.Framework.Services.GameSettings
 
         public GameData GetDefaultGameData()
         {
-            var gameData = new GameData
+            return new GameData
             {
                 Pieces = _pieceDatas,
                 InitialBlocks = new InitialBlock[0],
                 StartingScore = 0,
 				UsedRvContinue = false,
             };
-            return gameData;
         }
 
         public void SaveGame(GameData gameData, bool flush = true)
