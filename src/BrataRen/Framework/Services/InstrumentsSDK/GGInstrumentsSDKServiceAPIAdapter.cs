@@ -21,16 +21,13 @@ namespace BrataRen.Framework.Services.InstrumentsSDK
         }
 
         public async Task<GetPublicIPRESTResponse> GetPublicIP() {
-            GetPublicIPRESTResponse resp = null;
-
             try
             {
                 string apiEndpoint = getAPIEndpoint() + "/ip";                
                 HttpResponse response = await httpAdapter.Get(apiEndpoint);
                 response.EnsureSuccessStatusCode();
                 string jsonString = await response.Content.ReadAsStringAsync();
-                resp = JsonConvert.DeserializeObject<GetPublicIPRESTResponse>(jsonString);
-                return resp;
+                return JsonConvert.DeserializeObject<GetPublicIPRESTResponse>(jsonString);
             }
             catch (Exception ex)
             {
