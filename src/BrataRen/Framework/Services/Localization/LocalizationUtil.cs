@@ -22,8 +22,8 @@ namespace BrataRen.Framework.Services.Localization
 		/// Every system language, matched or not, maps to Language.EN, so the device language never
 		/// selects anything else.
 		/// </summary>
-		public static Language GetLanguageTypeBySystemLanguage(SystemLanguage languageName) {
-			switch (languageName) {
+		public static Language GetLanguageTypeBySystemLanguage(SystemLanguage systemLanguage) {
+			switch (systemLanguage) {
 				case SystemLanguage.English:
 					return Language.EN;
 			}
