@@ -43,9 +43,9 @@ namespace BrataRen.Framework.Services.Notifications
         {
             if (_listener == null)
             {
-                var go = new GameObject("NotificationService");
-                UnityEngine.Object.DontDestroyOnLoad(go);
-                _listener = go.AddComponent<NotificationListener>();
+                var listenerObject = new GameObject("NotificationService");
+                UnityEngine.Object.DontDestroyOnLoad(listenerObject);
+                _listener = listenerObject.AddComponent<NotificationListener>();
                 _listener.Provider = this;
             }
             CancelAll();
