@@ -89,8 +89,7 @@ namespace BrataRen.Framework.Services.Settings
 				}
                 // The stored int is unboxed straight to T, which the runtime allows when T is an
                 // enum whose underlying type is int.
-                var value = ((T)settingsObjects[type].GetValue());
-                return value;
+                return (T)settingsObjects[type].GetValue();
 			}
 			throw new Exception ("No Settings of type : " + type);
 
@@ -155,12 +154,12 @@ namespace BrataRen.Framework.Services.Settings
 		/// </summary>
 		private void notifyListeners(List<Action> listeners)
 		{
-			Action[] sobs = new Action[listeners.Count];
-			listeners.CopyTo(sobs);
-			for (int i = 0; i < sobs.Length; i++)
+			Action[] listenersCopy = new Action[listeners.Count];
+			listeners.CopyTo(listenersCopy);
+			for (int i = 0; i < listenersCopy.Length; i++)
 			{
-				if(sobs[i]!=null){
-					sobs [i] ();
+				if(listenersCopy[i]!=null){
+					listenersCopy [i] ();
 				}
 			}
 		}
