@@ -118,11 +118,11 @@ namespace BrataRen.Framework.Services.StarService
 		private void TriggerListeners()
 		{
 			// Iterates a copy so a listener may add or remove listeners during the callback.
-			var stars = new List<Action<int>>();
-			stars.AddRange(_listeners);
-			for (int i = 0; i < stars.Count; i++)
+			var listeners = new List<Action<int>>();
+			listeners.AddRange(_listeners);
+			for (int i = 0; i < listeners.Count; i++)
 			{
-				stars[i](_starCount);
+				listeners[i](_starCount);
 			}
 		}
 	}
