@@ -234,13 +234,13 @@ namespace BrataRen.Framework.Services.Theme
             // Loads Themes/ plus the prefab name from Resources, for example Themes/Theme_Autumn
             // for AUTUMN, and places it at the origin. A _currentTheme missing from the table
             // throws KeyNotFoundException here.
-            var theme = UnityEngine.Object.Instantiate(
+            var themeObject = UnityEngine.Object.Instantiate(
                 Resources.Load(THEME_FOLDER_PATH + themeDictionary[_currentTheme].PrefabPath),
                 Vector3.zero,
                 Quaternion.identity) as GameObject;
             // Removes the (Clone) suffix that Unity adds to instantiated objects.
-            theme.name = themeDictionary[_currentTheme].PrefabPath;
-            _currentDictionary = theme.GetComponent<ThemeDictionary>();
+            themeObject.name = themeDictionary[_currentTheme].PrefabPath;
+            _currentDictionary = themeObject.GetComponent<ThemeDictionary>();
             // Listeners run only after _currentDictionary points at the new theme, so they read
             // its sprites and colours.
             ThemeUpdated();
