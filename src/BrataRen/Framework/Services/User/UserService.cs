@@ -63,14 +63,10 @@ namespace BrataRen.Framework.Services.User
 
 		public string GetDeviceID()
 		{
-			string deviceId = null;
-
 			AndroidJavaClass UnityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 			AndroidJavaObject currentActivity = UnityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
 			AndroidJavaClass utilities = new AndroidJavaClass( "com.brataren.utilitylibrary.Utilities");
-			deviceId = utilities.CallStatic<string>("GetAndroidID", currentActivity);
-			
-			return deviceId;
+			return utilities.CallStatic<string>("GetAndroidID", currentActivity);
 		}
 
 		private void startWithDataProvider()
@@ -113,8 +109,7 @@ namespace BrataRen.Framework.Services.User
 
 		private string getiOSIDFA()
 		{
-			var idfa = string.Empty;
-			return idfa;
+			return string.Empty;
 		}
 
 		private string getAndroidIDFA()
@@ -175,18 +170,16 @@ namespace BrataRen.Framework.Services.User
 
 		private static bool isDeviceIDBlacklisted(string i_deviceIdFromUnity)
 		{
-			var isDeviceIDBlacklisted = 
+			return
 				!string.IsNullOrEmpty(i_deviceIdFromUnity) && 
 				UserServiceConsts.BLACKLISTED_DEVICE_ID_MAP.Contains(i_deviceIdFromUnity);
-			return isDeviceIDBlacklisted;
 		}
 
 		private static bool isUserIDInKnownDuplicateUserIDsMap(string i_ggUserId)
 		{
-			var isUserIDInKnownDuplicateUserIDsMap = 
+			return
 				!String.IsNullOrEmpty(i_ggUserId) && 
 				UserServiceConsts.KNOWN_DUPLICATE_USER_ID_MAP.Contains(i_ggUserId);
-			return isUserIDInKnownDuplicateUserIDsMap;
 		}
     }
 }
