@@ -43,16 +43,16 @@ namespace BrataRen.Framework.Services
 		{
 			bool success = false;
 
-			Queue<KeyValuePair<Type, IService>> q = new Queue<KeyValuePair<Type, IService>>();
+			Queue<KeyValuePair<Type, IService>> serviceQueue = new Queue<KeyValuePair<Type, IService>>();
 
 			foreach (KeyValuePair<Type, IService> kvp in i_services)
 			{
-				q.Enqueue(kvp);
+				serviceQueue.Enqueue(kvp);
 			}
 
-			while (q.Count > 0)
+			while (serviceQueue.Count > 0)
 			{
-				KeyValuePair<Type, IService> currentService = q.Dequeue();
+				KeyValuePair<Type, IService> currentService = serviceQueue.Dequeue();
 
 				BootService(currentService.Key, currentService.Value);
 			}
