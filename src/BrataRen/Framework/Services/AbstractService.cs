@@ -89,9 +89,9 @@ namespace BrataRen.Framework.Services
 
 		private void resolveDependencies()
 		{
-			var fieldsThisTimeWithOnlyPublicOrWithAttribute = this.GetType().GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+			var instanceFields = this.GetType().GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
 
-			foreach (var fieldInfo in fieldsThisTimeWithOnlyPublicOrWithAttribute)
+			foreach (var fieldInfo in instanceFields)
 			{
 				var depAttributes = (ServiceDependencyAttribute[]) fieldInfo.GetCustomAttributes(typeof(ServiceDependencyAttribute), false);
 
