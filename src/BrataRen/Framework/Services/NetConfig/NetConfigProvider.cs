@@ -322,10 +322,10 @@ namespace BrataRen.Framework.Services.NetConfig
             // values win and cached keys absent from the download are kept.
             if (_data.Count > 0)
             {
-                var tmpData = new Dictionary<object, string>(_data);
+                var netData = new Dictionary<object, string>(_data);
                 // Read data from local store, overwrite net values with newly read data
                 ReadFromLocalDatabase();
-                SyncDatabase(tmpData);
+                SyncDatabase(netData);
             } else {
                 // Read data from local store without any overwrites
                 ReadFromLocalDatabase();
