@@ -110,14 +110,14 @@ namespace BrataRen.Framework.Services
 						}
 						else
 						{
-							throw GGExceptionHelper.CreateException(10003, this.GetType(), currentDependency.Dependency.FullName);
+							throw GGExceptionHelper.CreateException(GGCoreErrors.SERVICE_DEPENDENCY_NOT_INITIALIZED_OR_NOT_FOUND, this.GetType(), currentDependency.Dependency.FullName);
 						}
 					}
 				}
 				catch (GGException e)
 				{
-					if (e.ErrorCode == 10002)
-						throw GGExceptionHelper.CreateException(10003, this.GetType(), currentDependency != null ? new string[] { currentDependency.Dependency.FullName } : null);
+					if (e.ErrorCode == GGCoreErrors.SERVICE_NOT_INITIALIZED_OR_NOT_FOUND)
+						throw GGExceptionHelper.CreateException(GGCoreErrors.SERVICE_DEPENDENCY_NOT_INITIALIZED_OR_NOT_FOUND, this.GetType(), currentDependency != null ? new string[] { currentDependency.Dependency.FullName } : null);
 					else
 						throw;
 				}
@@ -132,7 +132,7 @@ namespace BrataRen.Framework.Services
 				string invalidReason;
 				if (!contextDef.Validate(out invalidReason))
 				{
-					throw GGExceptionHelper.CreateException(10005, this.GetType(), invalidReason);
+					throw GGExceptionHelper.CreateException(GGCoreErrors.SDK_SUB_CONTEXT_CANNOT_BE_VALIDATED, this.GetType(), invalidReason);
 				}
 			}
 		}

@@ -138,8 +138,8 @@ namespace BrataRen.Framework.Services
 			}
 			else
 			{
-				logger.Critical(GGExceptionHelper.CreateErrorMessage(10002, i_serviceType, i_serviceType != null ? i_serviceType.FullName : "UNKNOWN"));
-				throw GGExceptionHelper.CreateException(10002, i_serviceType, i_serviceType != null ? i_serviceType.FullName : "UNKNOWN");
+				logger.Critical(GGExceptionHelper.CreateErrorMessage(GGCoreErrors.SERVICE_NOT_INITIALIZED_OR_NOT_FOUND, i_serviceType, i_serviceType != null ? i_serviceType.FullName : "UNKNOWN"));
+				throw GGExceptionHelper.CreateException(GGCoreErrors.SERVICE_NOT_INITIALIZED_OR_NOT_FOUND, i_serviceType, i_serviceType != null ? i_serviceType.FullName : "UNKNOWN");
 			}
 
 			return retVal;

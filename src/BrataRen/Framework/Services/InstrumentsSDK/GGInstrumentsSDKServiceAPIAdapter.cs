@@ -35,7 +35,7 @@ namespace BrataRen.Framework.Services.InstrumentsSDK
                 {
                     throw;
                 }
-                throw GGExceptionHelper.CreateException(10008, ex, null);
+                throw GGExceptionHelper.CreateException(GGCoreErrors.SERVICE_ADAPTER_GENERIC_ERROR, ex, null);
             }
         }
 
