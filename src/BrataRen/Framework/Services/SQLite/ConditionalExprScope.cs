@@ -108,10 +108,10 @@ namespace BrataRen.Framework.Services.SQLite {
         public virtual void ApplyConditionalExpr(Type sender, string token)
         {
             // The types of interface implemented by the sender
-            var ierfaces = sender.GetInterfaces();
+            var senderInterfaces = sender.GetInterfaces();
 
             // The sender is a subquery
-            if (ierfaces.Contains(typeof(IConditionalExpr<IConditionalExprScope<T>>)))
+            if (senderInterfaces.Contains(typeof(IConditionalExpr<IConditionalExprScope<T>>)))
             {
                 // Non-first exist are ANDed
                 if (_tokens.Count > 0)
@@ -120,7 +120,7 @@ namespace BrataRen.Framework.Services.SQLite {
                 }
 
             // The sender is a Scope
-            } else if (ierfaces.Contains(typeof(IConditionalExprScope<IConditionalExprScope<T>>)))
+            } else if (senderInterfaces.Contains(typeof(IConditionalExprScope<IConditionalExprScope<T>>)))
             {
                 // Child scopes are always encapsuled and ANDed
                 token = "AND (" + Helper.LeftLogicalOprTrim(token) + ")";
