@@ -408,7 +408,7 @@ namespace BrataRen.Framework.Services.SQLite
 				{
 					dbCmd.CommandType = CommandType.Text;
 					dbCmd.CommandText = command;
-					int rows = dbCmd.ExecuteNonQuery();
+					dbCmd.ExecuteNonQuery();
 				}
 			}
 		}
