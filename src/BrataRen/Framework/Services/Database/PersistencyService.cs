@@ -210,7 +210,7 @@ namespace BrataRen.Framework.Services.Database
             this.localCache[typeof(float)][key] = valueToSet;
             foreach(IDataStoreAdapter currentAdapter in this.adapters)
             {
-                this.ExecDbMethod(currentAdapter, ((adapter) => { ((IWDataStore) adapter).SetFloat(key, valueToSet, flush); } ) );
+                this.ExecDbMethod(currentAdapter, ((adapter) => { adapter.SetFloat(key, valueToSet, flush); } ) );
             }
             this.FireListeners(key, valueToSet);
         }
@@ -220,7 +220,7 @@ namespace BrataRen.Framework.Services.Database
             this.localCache[typeof(long)][key] = valueToSet;
             foreach(IDataStoreAdapter currentAdapter in this.adapters)
             {
-                this.ExecDbMethod( currentAdapter, ((adapter) => { ((IWDataStore) adapter).SetLong(key, valueToSet, flush); } ) );
+                this.ExecDbMethod( currentAdapter, ((adapter) => { adapter.SetLong(key, valueToSet, flush); } ) );
             }
             this.FireListeners(key, valueToSet);
         }
@@ -230,7 +230,7 @@ namespace BrataRen.Framework.Services.Database
             this.localCache[typeof(int)][key] = valueToSet;
             foreach(IDataStoreAdapter currentAdapter in this.adapters)
             {
-                this.ExecDbMethod( currentAdapter,  ((adapter) => { ((IWDataStore) adapter).SetInt(key, valueToSet, flush); } ) );
+                this.ExecDbMethod( currentAdapter,  ((adapter) => { adapter.SetInt(key, valueToSet, flush); } ) );
             }
             this.FireListeners(key, valueToSet);
         }
@@ -240,7 +240,7 @@ namespace BrataRen.Framework.Services.Database
             this.localCache[typeof(string)][key] = valueToSet;
             foreach(IDataStoreAdapter currentAdapter in this.adapters)
             {
-                this.ExecDbMethod( currentAdapter,  ((adapter) => { ((IWDataStore) adapter).SetString(key, valueToSet, flush); } ) );
+                this.ExecDbMethod( currentAdapter,  ((adapter) => { adapter.SetString(key, valueToSet, flush); } ) );
             }
             this.FireListeners(key, valueToSet);
         }
@@ -250,7 +250,7 @@ namespace BrataRen.Framework.Services.Database
             this.localCache[typeof(bool)][key] = valueToSet;
             foreach(IDataStoreAdapter currentAdapter in this.adapters)
             {
-                this.ExecDbMethod( currentAdapter, ((adapter) => { ((IWDataStore) adapter).SetBool(key, valueToSet, flush); } ) );
+                this.ExecDbMethod( currentAdapter, ((adapter) => { adapter.SetBool(key, valueToSet, flush); } ) );
             }
             this.FireListeners(key, valueToSet);
         }
@@ -316,7 +316,7 @@ namespace BrataRen.Framework.Services.Database
                 localCache[keyType][key] = value;
                 foreach(IDataStoreAdapter currentAdapter in this.adapters)
                 {
-                    this.ExecDbMethod( currentAdapter, ((adapter) => { ((IWDataStore) adapter)[key] = value; } ) );
+                    this.ExecDbMethod( currentAdapter, ((adapter) => { adapter[key] = value; } ) );
                 }
                 this.FireListeners(key, value);
             }
