@@ -206,12 +206,12 @@ namespace BrataRen.Framework.Services.SQLite.Example {
             } else if (result.rows.Count == 0) {
                 strBuilder.Append(" ~ No result found ~ \n");
             } else {
-                bool addHeader = false;
+                bool headerAdded = false;
                 for (int index = 0; index < result.rows.Count; index++)
                 {
 
                     SqliteQueryResultRow row = result.rows[index];
-                    if ( ! addHeader )
+                    if ( ! headerAdded )
                     {
                         StringBuilder headerLine = new StringBuilder(" ");
                         foreach (var field in row.fields) {
@@ -223,7 +223,7 @@ namespace BrataRen.Framework.Services.SQLite.Example {
                         }
                         headerLine.Append("\n");
                         strBuilder.Append(headerLine.ToString());
-                        addHeader = true;
+                        headerAdded = true;
                     }
 
                     StringBuilder builderLine = new StringBuilder(" ");
