@@ -21,11 +21,7 @@ namespace BrataRen.Framework.Services
 		}
 
 		//Logger
-		protected LogWriter aba;
-
-		//Subclasses read the same writer as logger or Log
-		protected LogWriter logger { get { return aba; } }
-		protected LogWriter Log { get { return aba; } }
+		protected LogWriter logger;
 
 		//Sub context def
 		protected ISubContextDef contextDef;
@@ -47,7 +43,7 @@ namespace BrataRen.Framework.Services
 			Debug.Log("----------------------------> preAwake " + this.GetType().FullName);
 
 			//Init logger
-			aba = GGLogger.GetLogWriter(this.GetType());
+			logger = GGLogger.GetLogWriter(this.GetType());
 
 			//Inject dependencies
 			resolveDependencies();
@@ -106,7 +102,7 @@ namespace BrataRen.Framework.Services
 						if (dependencyService != null)
 						{
 							fieldInfo.SetValue(this, ServiceLocator.Instance.GetService(currentDependency.Dependency));
-							aba.Info("Injecting service \"" + dependencyService.GetType().FullName + "\" as dependency to \"" + this.GetType().FullName + "\"");
+							logger.Info("Injecting service \"" + dependencyService.GetType().FullName + "\" as dependency to \"" + this.GetType().FullName + "\"");
 						}
 						else
 						{

@@ -54,7 +54,7 @@ namespace BrataRen.Framework.Services.DataPolicy
 
         public void Awake()
         {
-            aba = GGLogger.GetLogWriter(typeof(GDPRClientService), false);
+            logger = GGLogger.GetLogWriter(typeof(GDPRClientService), false);
 
             adapter = new BrataRenGDPRClientAPIAdapter();
         }

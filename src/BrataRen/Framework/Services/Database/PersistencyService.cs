@@ -75,7 +75,7 @@ namespace BrataRen.Framework.Services.Database
 
         public void Start()
         {
-            Log.Info("Databases set up and ready!");
+            logger.Info("Databases set up and ready!");
         }
 
         public void Destroy()
@@ -114,7 +114,7 @@ namespace BrataRen.Framework.Services.Database
         public void SyncDatabases()
         {
             // local changes
-            Log.Info("Syncing databases!");
+            logger.Info("Syncing databases!");
             this.LocalToForeignSync(true);
             this.ForeignToLocalSync();
         }
@@ -201,7 +201,7 @@ namespace BrataRen.Framework.Services.Database
             }
             catch(Exception ex)
             {
-                Log.Warning($"Future adapter got exception while writing: '{ex.Message}' when execution a command. Adapter: {db} Trace: {ex.StackTrace}");
+                logger.Warning($"Future adapter got exception while writing: '{ex.Message}' when execution a command. Adapter: {db} Trace: {ex.StackTrace}");
             }
         }
         #region IWDataStore: Setter
@@ -340,7 +340,7 @@ namespace BrataRen.Framework.Services.Database
                 }
                 catch(Exception ex)
                 {
-                    Log.Warning($"Future adapter got exception while reading: '{ex.Message}' when execution a command. Adapter: {futureAdapter} Trace: {ex.StackTrace}");
+                    logger.Warning($"Future adapter got exception while reading: '{ex.Message}' when execution a command. Adapter: {futureAdapter} Trace: {ex.StackTrace}");
                 }
             }
         }
@@ -365,7 +365,7 @@ namespace BrataRen.Framework.Services.Database
             System.Type keyType = this.GetTypeForKey(key);
             if(verificationKey != keyType)
             {
-                Log.Debug("Key Type verification failed for "+key+". Actual Type: "+keyType+" Wanted Type: "+verificationKey);
+                logger.Debug("Key Type verification failed for "+key+". Actual Type: "+keyType+" Wanted Type: "+verificationKey);
                 return false;
             }
             return true;
@@ -386,7 +386,7 @@ namespace BrataRen.Framework.Services.Database
                 }
                 catch(Exception ex)
                 {
-                    Log.Warning("Data casting failed with following error: " + ex.Message + " Trace: " + ex.StackTrace );
+                    logger.Warning("Data casting failed with following error: " + ex.Message + " Trace: " + ex.StackTrace );
                 }
             }
             CheckDataInconsistenciesForFutureAdapters( ((futureAdapter) => Mathf.Approximately(futureAdapter.GetFloat(key,def), value ) ), key, def, value  );
@@ -408,7 +408,7 @@ namespace BrataRen.Framework.Services.Database
                 }
                 catch(Exception ex)
                 {
-                    Log.Warning("Data casting failed with following error: " + ex.Message + " Trace: " + ex.StackTrace );
+                    logger.Warning("Data casting failed with following error: " + ex.Message + " Trace: " + ex.StackTrace );
                 }
             }
             CheckDataInconsistenciesForFutureAdapters( ((futureAdapter) => futureAdapter.GetLong(key,def) == value ), key, def, value  );
@@ -430,7 +430,7 @@ namespace BrataRen.Framework.Services.Database
                 }
                 catch(Exception ex)
                 {
-                    Log.Warning("Data casting failed with following error: " + ex.Message + " Trace: " + ex.StackTrace );
+                    logger.Warning("Data casting failed with following error: " + ex.Message + " Trace: " + ex.StackTrace );
                 }
             }
             CheckDataInconsistenciesForFutureAdapters( ((futureAdapter) => futureAdapter.GetInt(key,def) == value ), key, def, value  );
@@ -452,7 +452,7 @@ namespace BrataRen.Framework.Services.Database
                 }
                 catch(Exception ex)
                 {
-                    Log.Warning("Data casting failed with following error: " + ex.Message + " Trace: " + ex.StackTrace );
+                    logger.Warning("Data casting failed with following error: " + ex.Message + " Trace: " + ex.StackTrace );
                 }
             }
             CheckDataInconsistenciesForFutureAdapters( ((futureAdapter) => futureAdapter.GetString(key,def) == value ), key, def, value  );
@@ -474,7 +474,7 @@ namespace BrataRen.Framework.Services.Database
                 }
                 catch(Exception ex)
                 {
-                    Log.Warning("Data casting failed with following error: " + ex.Message + " Trace: " + ex.StackTrace );
+                    logger.Warning("Data casting failed with following error: " + ex.Message + " Trace: " + ex.StackTrace );
                 }
             }
             CheckDataInconsistenciesForFutureAdapters( ((futureAdapter) => futureAdapter.GetBool(key,def) == value ), key, def, value  );

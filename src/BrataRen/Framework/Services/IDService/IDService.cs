@@ -145,16 +145,16 @@ namespace BrataRen.Framework.Services.IDService
 
                 if (this.idMap != null && this.idMap.ContainsKey("ggdevice_id") && !String.IsNullOrEmpty(this.idMap["ggdevice_id"]))
                 {
-                    Log.Info("GGDeviceID value found, reading value...");
+                    logger.Info("GGDeviceID value found, reading value...");
                     isGGDeviceIDFound = true;
                 }
             }
 
             if (!isGGDeviceIDFound)
             {
-                Log.Info("GGDeviceID value not found, generating new one...");
+                logger.Info("GGDeviceID value not found, generating new one...");
                 var generatedDeviceID = this.generateGGDeviceID();
-                Log.Info("Generated GGDeviceID is \"" + generatedDeviceID + "\"");
+                logger.Info("Generated GGDeviceID is \"" + generatedDeviceID + "\"");
                 this.idMap["ggdevice_id"] = generatedDeviceID;
                 this.persistIDMap();
             }
@@ -212,7 +212,7 @@ namespace BrataRen.Framework.Services.IDService
             logContent.Append("\n-- facebook_id: " + (!String.IsNullOrEmpty(facebookID) ? facebookID : "NOT_FOUND!"));
             logContent.Append("\n-----------------------------------------------------------------------------------------------------------------------------------------");
                         
-            Log.Info(logContent.ToString());
+            logger.Info(logContent.ToString());
         }
 
         private void persistIDMap()
@@ -229,11 +229,11 @@ namespace BrataRen.Framework.Services.IDService
                 if (this.idMap.ContainsKey(i_idType) && !String.IsNullOrEmpty(this.idMap[i_idType]))
                 {
                     isAssigned = false;
-                    Log.Info(i_idType + " already assigned, cannot override...");
+                    logger.Info(i_idType + " already assigned, cannot override...");
                 }
                 else
                 {
-                    Log.Info(i_idType + " assigned to " + i_idValue + "successfully...");
+                    logger.Info(i_idType + " assigned to " + i_idValue + "successfully...");
                     this.idMap[i_idType] = i_idValue;
                     this.persistIDMap();
                     isAssigned = true;

@@ -32,8 +32,8 @@ namespace BrataRen.Framework.Services.OFACIntegrationSDK
         public void Start()
         {
             // Initial check.
-            this.CheckStatusForClient((i_status) => aba.Debug("OFAC Wellezo initial check result status: " + i_status),
-                                      () => aba.Debug("OFAC Wellezo initial check failed!!!"));
+            this.CheckStatusForClient((i_status) => logger.Debug("OFAC Wellezo initial check result status: " + i_status),
+                                      () => logger.Debug("OFAC Wellezo initial check failed!!!"));
         }
 
         public void Destroy()

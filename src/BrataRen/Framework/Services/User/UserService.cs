@@ -78,7 +78,7 @@ namespace BrataRen.Framework.Services.User
 				if (this.dataStoreProvider.HasKey(UserServiceConsts.PERSISTENCY__USER_ID_KEY))
 				{
 					this.userID = this.dataStoreProvider.GetString(UserServiceConsts.PERSISTENCY__USER_ID_KEY, String.Empty);
-					aba.Info("User found in data storage. Reading userId from database: " + this.userID);
+					logger.Info("User found in data storage. Reading userId from database: " + this.userID);
 					this.firstInstallFlag = false; //Not first install: a stored user id was found
 				}
 				else
@@ -94,11 +94,11 @@ namespace BrataRen.Framework.Services.User
 					this.userID = generateUserId();
 					if(isUserIDInKnownDuplicateUserIDsMap)
 					{
-						aba.Info("User id is in known duplicate user id's map, so regenerating [oldUserId:"+ggUserId_readFromPersistency+", newUserId:"+this.userID+"]");
+						logger.Info("User id is in known duplicate user id's map, so regenerating [oldUserId:"+ggUserId_readFromPersistency+", newUserId:"+this.userID+"]");
 					}
 					else
 					{
-						aba.Info("User cannot be found in data storage (firstInstall:true). Generating userId: " + this.userID);
+						logger.Info("User cannot be found in data storage (firstInstall:true). Generating userId: " + this.userID);
 					}
 				}
 
@@ -132,7 +132,7 @@ namespace BrataRen.Framework.Services.User
 			}
 			catch (System.Exception e)
 			{
-				aba.Critical("Error getting Android IDFA: " + e.Message);
+				logger.Critical("Error getting Android IDFA: " + e.Message);
 				return string.Empty;
 			}
 #endif
@@ -157,13 +157,13 @@ namespace BrataRen.Framework.Services.User
 			bool deviceIDIsBlacklisted = UserService.isDeviceIDBlacklisted(deviceinfo);//returns false if an empty id is provided
 			if (string.IsNullOrEmpty(deviceinfo) || deviceIDIsBlacklisted)
 			{
-				aba.Info("Device id is blacklisted not using for user id generation [deviceID:"+deviceinfo+"]");
+				logger.Info("Device id is blacklisted not using for user id generation [deviceID:"+deviceinfo+"]");
 				deviceinfo = Guid.NewGuid().ToString();
 			}
 
 			var userId = MD5Tool.CalculateMD5Hash(deviceinfo);
 
-			aba.Info("Generated Id for user: " + userId + "[skipDeviceID:" + skipDeviceIDUsage + "]");
+			logger.Info("Generated Id for user: " + userId + "[skipDeviceID:" + skipDeviceIDUsage + "]");
 			
 			return userId;
 		}
