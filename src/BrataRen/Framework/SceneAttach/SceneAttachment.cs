@@ -2,7 +2,6 @@
  * The scene object that runs the framework's coroutines: services are no MonoBehaviours, so they
  * attach theirs here (modelled on GGAnalytics' SceneAdapter). It is created on first use, kept
  * across scene loads, and is the ICoroutineController handed to HttpAdapterUnityImpl.
- * The older framework namespace (Assets.Scripts.Framework.SceneAttach) names the same object.
  */
 using System.Collections;
 using BrataRen.Framework.CoroutineController;
@@ -52,12 +51,5 @@ namespace BrataRen.Framework.SceneAttach
                 StopCoroutine(coroutine);
             }
         }
-    }
-}
-
-namespace Assets.Scripts.Framework.SceneAttach
-{
-    public class SceneAttachment : BrataRen.Framework.SceneAttach.SceneAttachment
-    {
     }
 }

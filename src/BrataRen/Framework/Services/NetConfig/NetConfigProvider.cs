@@ -12,7 +12,7 @@ using System.Collections;
 using System.Collections.Generic;
 using BrataRen.Framework.Services.Database;
 using UnityEngine;
-using Assets.Scripts.Framework.SceneAttach;
+using BrataRen.Framework.SceneAttach;
 using BrataRen.Framework;
 using Newtonsoft.Json;
 
