@@ -41,7 +41,7 @@ namespace BrataRen.Framework.Core
 
 		public static GGRESTErrorResponse CreateGenericResponseParseError(string i_responseText)
 		{
-			return new GGRESTErrorResponse() { Header = null, Status = "error", ErrorCode = GGRESTConsts.CommonResponseCodes.UNKNWOWN, ErrorMessage = !string.IsNullOrEmpty(i_responseText) ? i_responseText : "Cannot parse error response" };
+			return new GGRESTErrorResponse() { Header = null, Status = GGRESTConsts.PAYLOAD_KEY__RESPONSE_STATUS__ERROR, ErrorCode = GGRESTConsts.CommonResponseCodes.UNKNWOWN, ErrorMessage = !string.IsNullOrEmpty(i_responseText) ? i_responseText : "Cannot parse error response" };
 		}
 
 		public static string CreateCallLogString(string i_serviceName, string i_httpMethod, string i_apiEndpoint, string i_endpointURL, string i_requestData, string i_sdkVersion)

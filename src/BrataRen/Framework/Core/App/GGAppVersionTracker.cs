@@ -53,9 +53,9 @@ namespace BrataRen.Framework.Core.App
             {
                 persistencyService = ServiceLocator.Instance.GetService<IPersistencyService>();
 
-                if (Context.Context.GetInstance().ContainsData("ctx/coreapp", "versionchangemigratormap"))
+                if (Context.Context.GetInstance().ContainsData(CoreAppConsts.Context.NAME, CoreAppConsts.Context.KEY__VERSION_CHANGE_MIGRATOR_MAP))
                 {
-                    var migratorList = Context.Context.GetInstance().GetData("ctx/coreapp", "versionchangemigratormap") as List<IVersionChangeMigrator>;
+                    var migratorList = Context.Context.GetInstance().GetData(CoreAppConsts.Context.NAME, CoreAppConsts.Context.KEY__VERSION_CHANGE_MIGRATOR_MAP) as List<IVersionChangeMigrator>;
 
                     if (migratorList != null && migratorList.Count > 0)
                     {

@@ -55,7 +55,7 @@ namespace BrataRen.Framework.Core.GGREST
 					else
 					{
 						if (string.IsNullOrEmpty(successResponse.Status))
-							successResponse.Status = "ok";
+							successResponse.Status = GGRESTConsts.PAYLOAD_KEY__RESPONSE_STATUS__SUCCESS;
 						
 						i_successResponseHandler(successResponse, i_responseAsText);
 					}
